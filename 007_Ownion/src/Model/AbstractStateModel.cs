@@ -1,0 +1,40 @@
+using Signal;
+
+namespace Ownion.Model
+{
+    public abstract class AbstractStateModel : IModel, IWaitableModel
+    {
+        public Signal<ModelState> stateChanged { get { return _stateChanged; } }
+
+        public ModelState state
+        {
+            get
+            {
+                return _state;
+            }
+            set
+            {
+                // Setting the same state again fires nothing.
+                if(value != _state)
+                {
+                    _state = value;
+                    _stateChanged.Execute(_state);
+                    // Listeners are cleared after each change, so any binding hears only the next
+                    // state change and must rebind for later ones.
+                    _stateChanged.Dispose();
+                }
+            }
+        }
+
+        ModelState _state = ModelState.INITALIZE;
+        Signal<ModelState> _stateChanged = new Signal<ModelState>();
+        public virtual void Reset()
+        {
+            _stateChanged.Dispose();
+        }
+        public virtual void Destroy()
+        {
+            _stateChanged.Dispose();
+        }
+    }
+}
