@@ -13,7 +13,8 @@ namespace Ownion.Model
         /// </summary>
         INITALIZE,
         READY,
-        DESTROY
+        DESTROY,
+        INITIALIZING = INITALIZE, NOT_BUSY = READY, Ok = READY
     }
 
     /// <summary>

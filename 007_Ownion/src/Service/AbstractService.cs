@@ -68,7 +68,8 @@ namespace Ownion.Service
         public enum ServiceUpdateMode
         {
             MONITORING,
-            FRAME_UPDATE
+            FRAME_UPDATE,
+            NONE = MONITORING, None = MONITORING, UpdateOnly = FRAME_UPDATE
         }
         /// <summary>
         /// オーバーライド可能な破棄処理
