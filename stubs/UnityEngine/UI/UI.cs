@@ -40,6 +40,12 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
     }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEngine.Events.UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
 }
 
 namespace UnityEngine.EventSystems
