@@ -6,6 +6,7 @@ using Fentanor.Enum;
 using Fentanor.Collections;
 
 using Fentanor.Type;
+using Fentanor.AI.Core;
 
 using Fentanor.AI.Core.Msa.Module;
 

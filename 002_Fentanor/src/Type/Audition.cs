@@ -62,8 +62,8 @@ namespace Fentanor.Type {
         /// </summary>
         /// <param name="value">Value.</param>
         public void SetVolume(float value) {
-            // The volume changed signal is not executed here.
             volume = Mathf.Clamp(value, 0.0f, 1.0f);
+            _volumeChanged.Execute(volume);
         }
 	}
 }

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 
 using Fentanor.Enum;
 using Fentanor.Collections;
+using Fentanor.AI.Core.Msa;
+using Fentanor.AI.Core.Msa.Module;
 
 using Json.Parser;
 
@@ -446,8 +448,7 @@ namespace Fentanor.AI.Core
         }
 
         /// <summary>
-        /// Assumes the agent has locomotion and registered key, data and tracking entries; a
-        /// missing one throws.
+        /// Assumes the agent has registered key, data and tracking entries; a missing one throws.
         /// </summary>
         public void RemoveAgent(Agent agent)
         {
@@ -456,7 +457,7 @@ namespace Fentanor.AI.Core
             string agentKey = GetAgentKeyTable()[agent.id];
             DataContainer container = GetAgentDatabase()[agent.id];
             
-            if (locomotion.moved.HasCallback(LocomotionModuleChangedHandler))
+            if (locomotion != null && locomotion.moved.HasCallback(LocomotionModuleChangedHandler))
                 locomotion.moved.Unbind(LocomotionModuleChangedHandler);
 
             foreach (uint dependentAgentId in _agentToAgentVariables[agent.id])

@@ -2,6 +2,8 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
+using Fentanor.AI.Core.Msa;
+using Environment = Fentanor.AI.Core.Msa.Environment;
 
 namespace Fentanor.AI.Core
 {

@@ -46,7 +46,7 @@ namespace Fentanor.AI.Core.Msa
 					_agentToDistance[agent] = nearAgents[i].v1;
 					// The index is into the filtered _agents list, not into nearAgents, since
 					// skipped ids are never added.
-					_matchAgents.Add(i);
+					_matchAgents.Add(_agents.Count - 1);
 				}
 			}
 
@@ -68,7 +68,7 @@ namespace Fentanor.AI.Core.Msa
 				{
 					_agents.Add(agent);
 					_agentToDistance[agent] = nearAgentsDistance[i];
-					_matchAgents.Add(i);
+					_matchAgents.Add(_agents.Count - 1);
 				}
 			}
 			

@@ -13,6 +13,7 @@ using Module = Fentanor.AI.Core.Msa.Module;
 namespace Fentanor.AI.Core.Msa
 {
 	using Signal;
+	using Terrain = UnityEngine.Terrain;
 
 	/// <summary>Class for all the entities within an environment.</summary>
 	/// <remarks>An environment hold all the agents within the simulation.all when it updates all the agents which are inside it will also get updated.

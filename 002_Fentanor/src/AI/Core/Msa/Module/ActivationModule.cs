@@ -87,7 +87,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			_owner.environment.Proxy.SetActiveAgent(_owner);
 			_owner.environment.Proxy.TryUpdateAgent(_owner);
 			_locomotion.changed.Bind(Update);
-			Update(_owner.environment);
+			Update((Environment)_owner.environment);
 		}
 
 		public override void Update(Environment environment) {

@@ -1,4 +1,5 @@
 using Fentanor.Binding;
+using Fentanor.Collections;
 using Fentanor.Type;
 using Signal;
 using System.Collections.Generic;

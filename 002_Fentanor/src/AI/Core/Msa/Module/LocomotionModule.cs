@@ -6,6 +6,7 @@ using Signal;
 using Fentanor.AI.Core.Msa;
 
 namespace Fentanor.AI.Core.Msa.Module {
+	using Terrain = UnityEngine.Terrain;
 	
 	/// <summary>
 	/// This locomotion module let you control a basic avatar in an <see cref="Environment"/> ( that can be seen as 

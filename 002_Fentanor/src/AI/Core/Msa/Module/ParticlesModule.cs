@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Fentanor.AI.Core.Msa.Entity;
 using Fentanor.AI.Core.Msa.Module;
-using Fentanor.AI.Core.Msa.Environment;
 using Fentanor.Type;
 using Fentanor.Utils;
 namespace Fentanor.AI.Core.Msa.Module {

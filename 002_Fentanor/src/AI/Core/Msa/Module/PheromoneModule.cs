@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using Fentanor.Type;
 using Fentanor.AI.Core.Msa.Entity;
-using Fentanor.AI.Core.Msa.Environment;
 using Fentanor.AI.Core.Msa.Module;
 using Fentanor.AI.Core.Msa.Proxy;
 using Fentanor.Tween;
 using Fentanor.Utils;
-using Fentanor.Exception;
 namespace Fentanor.AI.Core.Msa.Module {
 	/// <summary>
 	/// A module that implement pheromone.

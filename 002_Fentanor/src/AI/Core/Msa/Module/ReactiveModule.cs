@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Fentanor.AI.Core.Msa.Module.Reactive;
 using Fentanor.AI.Core.Msa.Entity;
-using Fentanor.AI.Core.Msa.Environment;
 using Fentanor.Type;
 using Signal;
 namespace Fentanor.AI.Core.Msa.Module {

@@ -71,7 +71,6 @@ namespace Fentanor.AI.Core.Msa.Module
         {
             if (_agentToFind[currentAgent.id] == null)
                 return false;
-            Fail();
             return true;
         }
 

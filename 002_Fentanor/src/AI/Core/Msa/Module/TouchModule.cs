@@ -4,8 +4,6 @@ using Signal;
 using Fentanor.Type;
 using Fentanor.AI.Core.Msa.Entity;
 using Fentanor.AI.Core.Msa.Module;
-using Fentanor.AI.Core.Msa.Environment;
-using Fentanor.Exception;
 namespace Fentanor.AI.Core.Msa.Module { 
 	/// <summary>
 	/// Touch module is a module that enables an agent to make contact with the player.

@@ -218,8 +218,8 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 // The worker sleeps until the decorator pulses its locker. A pulse sent while a
                 // batch is being processed is not remembered by Monitor, so new work can wait for
                 // the next pulse.
-                if (_running)
-                    lock (_threadDecorator.locker)
+                lock (_threadDecorator.locker)
+                    if (_running)
                         Monitor.Wait(_threadDecorator.locker);
             }
         }

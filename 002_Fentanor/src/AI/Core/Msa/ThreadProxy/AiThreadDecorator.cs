@@ -109,7 +109,8 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
         public void Initialize(int size, int depth)
         {
             _aiThread = new AiThread(this, size, depth);
-            _thread = new Thread(_aiThread.Process);
+            // As in the engine, an exception on the worker is logged and ends the worker only.
+            _thread = new Thread(() => { try { _aiThread.Process(); } catch (System.Exception e) { UnityEngine.Debug.LogException(e); } });
         }
 
         /// <summary>

@@ -49,13 +49,9 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
             _endValue = fixedData;
         }
 
-        /// <summary>
-        /// This sets the mode to FIXED, so subclasses keep taking the FIXED branch; their
-        /// animation-curve branch runs only when mode is set through the mode property.
-        /// </summary>
         public void SetAnimationData(AnimationCurve animationCurve)
         {
-            _mode = TimelineUpdateMethod.FIXED;
+            _mode = TimelineUpdateMethod.ANIMATION_CURVE;
             _animationCurve = animationCurve;
         }
 

@@ -55,9 +55,8 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
             else if(mode == TimelineUpdateMethod.FIXED)
             {
                 _camera.fieldOfView = _endValue;
-                // This compares the ratio with interpolatedTime, so with 2 s the timeline ends
-                // once _time exceeds 4 s.
-                if (ratio > interpolatedTime)
+                // The value holds until interpolatedTime seconds have passed.
+                if (ratio > 1f)
                 {
                     terminated.Execute(this);
                 }

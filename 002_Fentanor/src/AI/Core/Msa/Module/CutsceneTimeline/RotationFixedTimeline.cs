@@ -49,9 +49,8 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
             else if (mode == TimelineUpdateMethod.FIXED)
             {
                 _transform.rotation = _rotation;
-                // This compares the ratio with interpolatedTime, so the timeline ends after
-                // interpolatedTime squared seconds.
-                if (ratio > interpolatedTime)
+                // The value holds until interpolatedTime seconds have passed.
+                if (ratio > 1f)
                 {
                     terminated.Execute(this);
                 }

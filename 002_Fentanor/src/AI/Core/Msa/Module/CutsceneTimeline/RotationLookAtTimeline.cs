@@ -55,9 +55,8 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
             else if (mode == TimelineUpdateMethod.FIXED)
             {
                 _transform.rotation = Quaternion.LookRotation(Vector3.Normalize(_position - _transform.position));
-                // This uses the same squared-duration rule as the other fixed modes: an
-                // interpolatedTime of 2 ends the timeline after 4 s.
-                if (ratio > interpolatedTime)
+                // The value holds until interpolatedTime seconds have passed.
+                if (ratio > 1f)
                 {
                     terminated.Execute(this);
                 }

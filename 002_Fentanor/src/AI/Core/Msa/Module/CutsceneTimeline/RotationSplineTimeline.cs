@@ -55,7 +55,7 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
                 // A zero tangent, such as one from a key whose tangent length is 0, gives
                 // LookRotation a zero vector.
                 _transform.rotation = Quaternion.LookRotation(Vector3.Normalize(spline.TangentAt(currentKeyTime / interpolatedTime)));
-                if (ratio > interpolatedTime)
+                if (ratio > 1f)
                 {
                     terminated.Execute(this);
                 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Fentanor.Enum;
 using Fentanor.Type;
 using Fentanor.AI.Core.Msa.Entity;
-using Fentanor.AI.Core.Msa.Environment;
 using Fentanor.AI.Core.Msa.Module;
 using Signal;
 namespace Fentanor.AI.Core.Msa.Module.Tag {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Fentanor.Enum;
 using Fentanor.Type;
 using Fentanor.AI.Core.Msa.Entity;
-using Fentanor.AI.Core.Msa.Environment;
 using Fentanor.AI.Core.Msa.Module;
 namespace Fentanor.AI.Core.Msa.Module.Tag {
 	/// <summary>
