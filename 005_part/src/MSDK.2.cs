@@ -176,9 +176,9 @@ public partial class MSDK {
         MSDK_USERPROFILE_PRIVATE = 1,
     }
 
-    private delegate void notificationDelegate(System.IntPtr p_notifs, int p_index);
-    private delegate void storeRefreshDelegate(char p_isIapAvailable);
-    private delegate void unregisterAccountDelegate(System.IntPtr p_currentProfile);
+    private delegate void Notification_Callback(System.IntPtr p_notifs, int p_index);
+    private delegate void Store_RefreshCallback(char p_isIapAvailable);
+    private delegate void UserProfile_DisplayUnregisterAccount(System.IntPtr p_currentProfile);
 }
 
 /// <summary>

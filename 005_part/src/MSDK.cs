@@ -952,7 +952,7 @@ public partial class MSDK{
 	/// To be called from the game code when offline mode is enabled
 	/// </summary>
 	/// <param name="p_vallaraTransactionId">Store item.</param>
-	[DllImport("mobilesdk", EntryPoint="Store_PrimaryStoreRequest")]
+	[DllImport("mobilesdk", EntryPoint="Store_ClearResumedTransaction")]
 	private static extern void Store_ClearResumedTransaction(IntPtr p_vallaraTransactionId);
 
 #endregion
@@ -1538,7 +1538,7 @@ public partial class MSDK{
 	/// Notification_CreateLocal that has not yet been released.
 	/// </summary>
 	[DllImport ("mobilesdk", EntryPoint = "Notification_SetIsDisplayed")]
-	public static extern void Notification_SetIsDisplayed(IntPtr p_ln, [MarshalAs(UnmanagedType.U4)]char p_isDisplayed);
+	public static extern void Notification_SetIsDisplayed(IntPtr p_ln, [MarshalAs(UnmanagedType.U1)]char p_isDisplayed);
 
 	/// <summary>
 	/// Sets the Notification title
@@ -2508,7 +2508,7 @@ public partial class MSDK{
 	/// </summary>
 	/// <param name="p_message">The immediate recipient</param>
 	/// <param name="p_title">The final recipient</param>
-	[DllImport ("mobilesdk", EntryPoint = "UserProfile_GetGameData")]
+	[DllImport ("mobilesdk", EntryPoint = "Mailbox_AddRecipient")]
 	private static extern void Mailbox_AddRecipient (IntPtr p_message, IntPtr p_title);
 	
     /// <summary>
@@ -2643,7 +2643,7 @@ public partial class MSDK{
 	/// Status of the call
 	/// </summary>
 	/// <returns>The call status</returns>
-	[DllImport ("mobilesdk", EntryPoint = "GameSession_CallCreate")]
+	[DllImport ("mobilesdk", EntryPoint = "GameSession_StatusCreate")]
 	public static extern msdk_Status GameSession_StatusCreate ();
 
 	/// <summary>
