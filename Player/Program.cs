@@ -20,10 +20,11 @@ namespace Player
 			SceneManager.AddBuilder("main", () => MainScene.Build());
 			SceneManager.LoadScene(scene);
 			PlayerLoop.RunFrames(frames);
+			Input.ShowScreen();
 			if (Console.IsInputRedirected)
 			{
 				string line;
-				while ((line = Console.ReadLine()) != null && Input.Play(line)) { }
+				while ((line = Console.ReadLine()) != null && Input.Play(line)) Input.ShowScreen();
 			}
 			PlayerLoop.Quit();
 			return 0;
@@ -31,10 +32,23 @@ namespace Player
 	}
 
 	/// <summary>
-	/// The player's input, one action a line: "frames N", "tap Button", "quit".
+	/// The player's input, one action a line: "frames N", "fps N" (the device's frame rate),
+	/// "tap Button", "quit"; after each, the texts that changed on screen are printed.
 	/// </summary>
 	public static class Input
 	{
+		static readonly System.Collections.Generic.Dictionary<Text, string> _shown = new System.Collections.Generic.Dictionary<Text, string>();
+
+		public static void ShowScreen()
+		{
+			foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
+			{
+				if (_shown.TryGetValue(t, out string old) && old == t.text) continue;
+				_shown[t] = t.text;
+				Console.WriteLine("[" + t.name + "] " + t.text.TrimEnd().Replace("\n", " | "));
+			}
+		}
+
 		public static bool Play(string line)
 		{
 			string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -44,6 +58,7 @@ namespace Player
 			{
 				case "quit": return false;
 				case "frames": PlayerLoop.RunFrames(int.Parse(w[1], CultureInfo.InvariantCulture)); break;
+				case "fps": PlayerLoop.frameTime = 1f / float.Parse(w[1], CultureInfo.InvariantCulture); break;
 				case "tap": Find(w[1]).GetComponent<Button>().onClick.Invoke(); PlayerLoop.RunFrame(); break;
 				default: Console.WriteLine("unknown action: " + w[0]); break;
 			}

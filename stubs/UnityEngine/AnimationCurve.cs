@@ -17,6 +17,7 @@ namespace UnityEngine
     {
         Keyframe[] _keys = new Keyframe[0];
 
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         /// <summary>Keys sorted by time; a copy, as the engine returns.</summary>

@@ -285,7 +285,7 @@ namespace UnityEngine
                 foreach (object e in list) c.Add(CopyValue(e, map));
                 return c;
             }
-            if (t.IsSerializable && !(v is Delegate))
+            if ((t.Attributes & TypeAttributes.Serializable) != 0 && !(v is Delegate))
             {
                 object c = t.IsValueType ? v : Activator.CreateInstance(t, true);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

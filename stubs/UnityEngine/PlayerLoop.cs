@@ -114,7 +114,7 @@ namespace UnityEngine
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
 
         /// <summary>Quits the application: OnApplicationQuit, then OnDisable and OnDestroy on every live
-        /// object; the world is then empty.</summary>
+        /// object; the world is then empty, as in a new run.</summary>
         public static void Quit()
         {
             foreach (MonoBehaviour mb in _behaviours.ToArray())
@@ -123,6 +123,7 @@ namespace UnityEngine
                 if (!go._destroyed && go.transform.parent == null) DestroyNow(go);
             liveObjects.Clear(); _behaviours.Clear(); _coroutines.Clear(); _destroyQueue.Clear();
             SceneManagement.SceneManager.Clear();
+            QualitySettings.Reset();
         }
 
         #region destroy

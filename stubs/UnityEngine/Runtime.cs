@@ -112,6 +112,7 @@ namespace UnityEngine
         public static int GetQualityLevel() { return _level; }
         public static void SetQualityLevel(int index) { _level = index; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { _level = index; }
+        internal static void Reset() { _level = 3; }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
