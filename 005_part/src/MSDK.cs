@@ -738,7 +738,7 @@ public partial class MSDK{
 	/// </summary>
 	[DllImport ("mobilesdk", EntryPoint="GamePreferences_GetFloat")]
 	[return: MarshalAs(UnmanagedType.R4)]
-	private static extern float GamePreferences_GetFloat(IntPtr p_key, [MarshalAs(UnmanagedType.R4)] float p_default);
+	internal static extern float GamePreferences_GetFloat(IntPtr p_key, [MarshalAs(UnmanagedType.R4)] float p_default);
 
 	/// <summary>
 	/// The value pointer must hold a null-terminated string valid for the duration of the call.
@@ -759,7 +759,7 @@ public partial class MSDK{
 	/// key.
 	/// </summary>
 	[DllImport ("mobilesdk", EntryPoint="GamePreferences_UpdateFloat")]
-	private static extern void GamePreferences_UpdateFloat(IntPtr p_key, [MarshalAs(UnmanagedType.R4)] float p_value);
+	internal static extern void GamePreferences_UpdateFloat(IntPtr p_key, [MarshalAs(UnmanagedType.R4)] float p_value);
 
 	/// <summary>
 	/// The key is a native string pointer. Reading the key again afterwards goes through the Get
@@ -932,7 +932,7 @@ public partial class MSDK{
 	/// </summary>
 	/// <returns>The store.</returns>
 	[DllImport ("mobilesdk", EntryPoint = "Store_GetPrimaryStore")]
-	private static extern IntPtr Store_GetPrimaryStore();
+	internal static extern IntPtr Store_GetPrimaryStore();
 
 	/// <summary>
 	/// Get a structure containing all transactions information.
@@ -1213,7 +1213,7 @@ public partial class MSDK{
 	/// </param>
 	[DllImport ("mobilesdk", EntryPoint = "IAPManager_CallBuyUsingProductId")]
 	[return: MarshalAs(UnmanagedType.I1)]
-	private static extern char IAPManager_CallBuyUsingProductId(IntPtr productId);
+	internal static extern char IAPManager_CallBuyUsingProductId(IntPtr productId);
 	
 	/// <summary>
 	/// Result of communication
@@ -1222,7 +1222,7 @@ public partial class MSDK{
 	/// The result
 	/// </returns>
 	[DllImport ("mobilesdk", EntryPoint = "IAPManager_ResultBuyUsingProductId")]
-	private static extern IntPtr IAPManager_ResultBuyUsingProductId([MarshalAs(UnmanagedType.I1)] char requestId);
+	internal static extern IntPtr IAPManager_ResultBuyUsingProductId([MarshalAs(UnmanagedType.I1)] char requestId);
 
 	/// <summary>
 	/// Status of communication
@@ -1252,7 +1252,7 @@ public partial class MSDK{
 	/// </param>
 	[DllImport ("mobilesdk", EntryPoint = "IAPManager_CallConsumeProduct")]
 	[return: MarshalAs(UnmanagedType.I1)]
-	private static extern char IAPManager_CallConsumeProduct(IntPtr productId);
+	internal static extern char IAPManager_CallConsumeProduct(IntPtr productId);
 	
 	/// <summary>
 	/// Result of communication

@@ -4,7 +4,8 @@
  * and MSDKPrimaryStoreService reach. Requests complete at once in memory (status MSDK_ENDED,
  * result MSDK_SUCCESS, ids 1..127); preferences and local notifications keep what they are given
  * while the process runs; device calls answer from this machine. The store answers unpaid: a
- * purchase ends cancelled, and only a test's own call to msdk_test_SetStorePaid changes that. */
+ * purchase ends cancelled, and only a test's own call to msdk_test_SetStorePaid changes that; the
+ * store lists no item unless a test lists one with msdk_test_ListStoreItem. */
 #include <malloc.h>
 #include <stdarg.h>
 #include <stddef.h>
@@ -68,10 +69,14 @@ STATUS(Ad_StatusVirtualCurrency, char id) NOOP(Ad_ReleaseVirtualCurrency, char i
 typedef struct { int result; int status; } msdk_PrimaryPurchaseResult;
 typedef struct { float m_price; char* m_formattedPrice; } msdk_StorePack;
 typedef struct { char* identifier; msdk_StorePack storePack; } msdk_PrimaryItem;
-static struct { uint32_t count; msdk_PrimaryItem* items; } primary_store;
+static msdk_PrimaryItem listed[16];
+static struct { uint32_t count; msdk_PrimaryItem* items; } primary_store = { 0, listed };
 static char paid;
 static msdk_PrimaryPurchaseResult purchase;
 void msdk_test_SetStorePaid(char p_paid) { paid = p_paid; } /* tests only */
+void msdk_test_ListStoreItem(const char* identifier, float price, const char* formattedPrice) { /* tests only */
+    if (primary_store.count < 16) listed[primary_store.count++] = (msdk_PrimaryItem){ strdup(identifier), { price, strdup(formattedPrice) } };
+}
 NOOP(Store_CallInit, void) STATUS(Store_StatusInit, void) RESULT(Store_ResultInit, void) NOOP(Store_Release, void)
 void* Store_GetPrimaryStore(void) { return &primary_store; }
 NOOP(Store_ReleaseResumedTransactions, void) NOOP(Store_CallRestoreItems, void)

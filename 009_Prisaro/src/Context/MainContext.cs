@@ -1,6 +1,7 @@
 using UnityEngine;
 using Ownion.Context;
 using OwnionMusic.Context;
+using Prisaro.Service;
 using ZalriRo.Context;
 using ZalriRo.Type;
 
@@ -18,6 +19,11 @@ namespace Prisaro.Context
 		{
 			PlugExtension(new PerfExtension(perfLibrary));
 			PlugExtension(new MusicContextExtension());
+		}
+
+		public override void BindServices()
+		{
+			RegisterService(new MSDKPrimaryStoreService());
 		}
 	}
 }
