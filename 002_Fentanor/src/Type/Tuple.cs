@@ -28,5 +28,14 @@ namespace Fentanor.Type
       this.v1 = v1;
       this.v2 = v2;
     }
+
+    /// <summary>
+    /// Sets the first two values; v2 stays.
+    /// </summary>
+    public void Set(T0 v0, T1 v1)
+    {
+      this.v0 = v0;
+      this.v1 = v1;
+    }
   }
 }

@@ -1,0 +1,11 @@
+namespace Fentanor.Enum
+{
+	/// <summary>
+	/// Collision shape of a body.
+	/// </summary>
+	public enum Shape
+	{
+		SPHERE,
+		BOX
+	}
+}

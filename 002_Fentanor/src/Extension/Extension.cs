@@ -1,0 +1,4 @@
+// Fentanor.Extension is imported (AI/Pathfinding/NavigationZone.cs) but holds nothing used.
+namespace Fentanor.Extension
+{
+}
