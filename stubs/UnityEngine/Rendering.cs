@@ -8,6 +8,10 @@ namespace UnityEngine
         float[] _layerCullDistances = new float[32];
         public float farClipPlane = 1000f;
         public float aspect = 16f / 9f;
+        public RenderTexture targetTexture;
+
+        /// <summary>Nothing is drawn.</summary>
+        public void Render() { }
 
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
         public static Camera main { get { foreach (Camera c in allCameras) if (c.CompareTag("MainCamera")) return c; return null; } }

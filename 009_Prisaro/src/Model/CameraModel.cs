@@ -1,0 +1,11 @@
+using Ownion.Model;
+
+namespace Prisaro.Model
+{
+	/// <summary>
+	/// The game's cameras.
+	/// </summary>
+	public class CameraModel : AbstractStateModel
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using Ownion.Model;
+
+namespace Prisaro.Model
+{
+	/// <summary>
+	/// The trainers; the training screens wait for it.
+	/// </summary>
+	public class TrainersModel : AbstractStateModel
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace Prisaro.Type
+{
+	public enum ApplicationState
+	{
+		IN_GAME,
+		STORE,
+		PADDOCK,
+		TRAINING_CHOICE,
+		TRAINING_LEVEL_CHOICE
+	}
+}

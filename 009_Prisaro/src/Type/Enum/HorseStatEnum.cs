@@ -1,0 +1,9 @@
+namespace Prisaro.Type.Enum
+{
+	public enum HorseStatEnum
+	{
+		JUMP,
+		SPEED,
+		STAMINA
+	}
+}

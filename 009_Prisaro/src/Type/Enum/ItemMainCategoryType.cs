@@ -1,0 +1,9 @@
+namespace Prisaro.Type.Enum
+{
+	public enum ItemMainCategoryType
+	{
+		HORSE_ITEM,
+		RIDER_ITEM,
+		CONSUMABLE
+	}
+}
