@@ -26,6 +26,9 @@ namespace UnityEngine
             _pixels = new Color[width * height];
         }
 
+        /// <summary>The pixel at (x, y), the texture repeating past its edges.</summary>
+        public Color GetPixel(int x, int y) { return _pixels[((y % height) + height) % height * width + ((x % width) + width) % width]; }
+
         /// <summary>The block's pixels, row after row from its bottom row.</summary>
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -69,5 +72,8 @@ namespace UnityEngine
         Material _material = new Material();
         public Material material { get { return _material; } set { _material = value; } }
         public Material sharedMaterial { get { return _material; } set { _material = value; } }
+
+        /// <summary>World box of what is drawn, as the host sets it.</summary>
+        public Bounds bounds { get; set; }
     }
 }

@@ -13,7 +13,7 @@ namespace Fentanor.Type
     public class Body : IPoolItem
     {
         #region Members
-        public Shape shape = Shape.SPHERE;
+        public Fentanor.Enum.Shape shape = Fentanor.Enum.Shape.SPHERE;
         public Vector3 offset = Vector3.zero;
         public float boundingSphereRadius = 1;
         public float boundingBoxRadius = 1;
@@ -80,7 +80,7 @@ namespace Fentanor.Type
         /// </summary>
         public void ComputeBoundingSphereRadiusFromBox()
         {
-            if(shape == Shape.BOX)
+            if(shape == Fentanor.Enum.Shape.BOX)
             {
                 // For a box of 2 by 4 by 6, the sphere radius is 2/2 times 1.414, about 1.414, and
                 // the box radius is 6/2 times 1.414, about 4.242.

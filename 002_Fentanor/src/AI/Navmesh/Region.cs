@@ -448,9 +448,9 @@ namespace Fentanor.AI.Navmesh
       // farther than maxEdgeDistance from its edge.
       this._mandatoryVertices = new List<List<OpenSpan>>();
       if (this._mainContourId == -1)
-        Debug.Log((object) "pouet");
+        UnityEngine.Debug.Log((object) "pouet");
       if (this._mainContourId >= this._contours.Count)
-        Debug.Log((object) "pouet2");
+        UnityEngine.Debug.Log((object) "pouet2");
       // Fails with an out-of-range index when mainContourId is not a valid contour; the two log
       // calls above only report that case.
       int contourCount = this._contours[this._mainContourId].Count;
@@ -523,7 +523,7 @@ namespace Fentanor.AI.Navmesh
       for (int index = startIndex; index < endIndex; ++index)
       {
         OpenSpan openSpan = this._contours[this._mainContourId][index % this._contours[this._mainContourId].Count];
-        float distance = Utils.DistanceSegmentPoint(new Vector2((float) startVertice.x, (float) startVertice.z), new Vector2((float) endVertice.x, (float) endVertice.z), new Vector2((float) openSpan.x, (float) openSpan.z));
+        float distance = Type.Utils.DistanceSegmentPoint(new Vector2((float) startVertice.x, (float) startVertice.z), new Vector2((float) endVertice.x, (float) endVertice.z), new Vector2((float) openSpan.x, (float) openSpan.z));
         if ((double) distance > (double) maxDistance)
         {
           maxDistance = distance;
@@ -601,7 +601,7 @@ namespace Fentanor.AI.Navmesh
               Vector3 other = remaining.points[j];
               // Equal points are skipped with Vector3 ==, which Unity compares within a small
               // tolerance. Repeated vertices therefore cannot block their own ear.
-              if (other != previous && other != current && (other != next && Utils.PointInsideTriangleXZ(new Vector2(previous.x, previous.z), new Vector2(current.x, current.z), new Vector2(next.x, next.z), new Vector2(other.x, other.z))))
+              if (other != previous && other != current && (other != next && Type.Utils.PointInsideTriangleXZ(new Vector2(previous.x, previous.z), new Vector2(current.x, current.z), new Vector2(next.x, next.z), new Vector2(other.x, other.z))))
                 isEar = false;
             }
             if (isEar)

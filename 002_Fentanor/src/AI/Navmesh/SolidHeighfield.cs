@@ -65,7 +65,7 @@ namespace Fentanor.AI.Navmesh
 		/// <summary>
 		/// Fill this instance using the height values of a terrain
 		/// </summary>
-		public void FillFromTerrain(Terrain terrain) {
+		public void FillFromTerrain(UnityEngine.Terrain terrain) {
 			// i and j are world offsets from the origin and cpt_i, cpt_j are the matching matrix
 			// indices; both step together so each cell is sampled once, at its centre.
 			for (float i = 0f, cpt_i = 0f; i < _width; i += _cellSize, cpt_i++) {

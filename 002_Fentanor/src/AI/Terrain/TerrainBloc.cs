@@ -109,7 +109,7 @@ namespace Fentanor.AI.Terrain
 					FlatAStar<byte>.PathExist(
 						new Point(_currentNode.endX, _currentNode.endY),
 						new Point(_endNode.positionX, _endNode.positionY),
-						_currentNode.matrix, false, out result);
+						_currentNode.matrix, false, ref result);
 
 					if(!result)
 					{
