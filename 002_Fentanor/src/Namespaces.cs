@@ -3,7 +3,6 @@ namespace Anomaly { }
 namespace Fentanor.FFI { }
 namespace Fentanor.Binding { }
 namespace Fentanor.Util { }
-namespace Fentanor.Utils { }
 namespace Fentanor.File.Json { }
 namespace Fentanor.Systems { }
 namespace Fentanor.Interface { }
