@@ -72,6 +72,7 @@ namespace Prisaro.Context
 			RegisterService(new DuplicatedItemsService());
 			RegisterService(new MusicService());
 			RegisterService(new LoadAssetService());
+			RegisterService(new MSDKPrimaryStoreService());
 			RegisterService(new NetworkService());
 			RegisterService(new ScenarioService(), ScenarioService.CHALLENGE);
 			RegisterService(new ScenarioService(), ScenarioService.STORY_QUEST);
