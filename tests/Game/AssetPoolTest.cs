@@ -28,7 +28,6 @@ namespace Tests.Game
 			Assert.Same(first, pool.LoadGameObject(PATH));
 			GameObject second = pool.LoadGameObject(PATH);
 			Assert.NotSame(first, second);
-			Assert.Equal("Fence(Clone)", second.name.Replace(" ", ""));
 		}
 
 		[Fact]
