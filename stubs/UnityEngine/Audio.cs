@@ -2,4 +2,19 @@
 namespace UnityEngine
 {
     public class AudioClip : Object { }
+
+    /// <summary>Keeps what it is told to play; isPlaying tells whether it would be heard.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public bool loop;
+        public float maxDistance = 500f;
+        public float time;
+        public float volume = 1f;
+        public bool isPlaying { get; private set; }
+
+        public void Play() { isPlaying = clip != null; }
+        public void Pause() { isPlaying = false; }
+        public void Stop() { isPlaying = false; time = 0f; }
+    }
 }

@@ -7,11 +7,22 @@ namespace UnityEngine
     {
         float[] _layerCullDistances = new float[32];
         public float farClipPlane = 1000f;
+        public float nearClipPlane = 0.3f;
+        /// <summary>Vertical field of view in degrees.</summary>
+        public float fieldOfView = 60f;
         public float aspect = 16f / 9f;
         public RenderTexture targetTexture;
 
         /// <summary>Nothing is drawn.</summary>
         public void Render() { }
+
+        /// <summary>Ray from the camera through a screen point (pixels, origin bottom left).</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            float tan = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float x = (2f * position.x / Screen.width - 1f) * tan * aspect, y = (2f * position.y / Screen.height - 1f) * tan;
+            return new Ray(transform.position, transform.rotation * new Vector3(x, y, 1f));
+        }
 
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
         public static Camera main { get { foreach (Camera c in allCameras) if (c.CompareTag("MainCamera")) return c; return null; } }

@@ -26,6 +26,20 @@ namespace UnityEngine
             Vector3 a = min, b = max, c = o.min, d = o.max;
             return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
         }
+        /// <summary>True when the ray, from its origin on, passes through the box (slab test).</summary>
+        public bool IntersectRay(Ray ray)
+        {
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            Vector3 o = ray.origin, d = ray.direction, a = min, b = max;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-8f) { if (o[i] < a[i] || o[i] > b[i]) return false; continue; }
+                float t0 = (a[i] - o[i]) / d[i], t1 = (b[i] - o[i]) / d[i];
+                near = Math.Max(near, Math.Min(t0, t1));
+                far = Math.Min(far, Math.Max(t0, t1));
+            }
+            return near <= far && far >= 0f;
+        }
         public override string ToString() { return "Center: " + _center + ", Extents: " + _extents; }
     }
 

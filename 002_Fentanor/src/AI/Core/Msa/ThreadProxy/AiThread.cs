@@ -14,6 +14,7 @@ using Plane = Fentanor.Type.Plane;
 
 namespace Fentanor.AI.Core.Msa.ThreadProxy
 {
+    using Utils = Fentanor.Type.Utils;
 
     internal class AiThread
     {
