@@ -143,6 +143,15 @@ namespace UnityEngine
 
         public bool CompareTag(string t) { return tag == t; }
 
+        /// <summary>A shape with its renderer and collider; nothing is drawn.</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            GameObject go = new GameObject(type.ToString());
+            go.AddComponent<Renderer>();
+            go.AddComponent<Collider>();
+            return go;
+        }
+
         public static GameObject Find(string name)
         {
             foreach (GameObject go in PlayerLoop.liveObjects) if (go.name == name && go.activeInHierarchy) return go;

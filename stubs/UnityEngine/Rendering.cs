@@ -25,6 +25,8 @@ namespace UnityEngine
         }
 
         public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
+        /// <summary>The camera drawing now: the stand-in draws with the main camera.</summary>
+        public static Camera current { get { return main; } }
         public static Camera main { get { foreach (Camera c in allCameras) if (c.CompareTag("MainCamera")) return c; return null; } }
 
         /// <summary>A copy, as the engine returns.</summary>

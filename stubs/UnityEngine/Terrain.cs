@@ -39,6 +39,16 @@ namespace UnityEngine
             set { _heights = new float[value, value]; }
         }
 
+        public int heightmapWidth { get { return heightmapResolution; } }
+        public int heightmapHeight { get { return heightmapResolution; } }
+
+        /// <summary>Height (0 to size.y) of the sample (x, y), clamped to the map.</summary>
+        public float GetHeight(int x, int y)
+        {
+            int last = heightmapResolution - 1;
+            return _heights[Mathf.Clamp(y, 0, last), Mathf.Clamp(x, 0, last)] * size.y;
+        }
+
         /// <summary>Heights[y, x] from sample (xBase, yBase) on.</summary>
         public void SetHeights(int xBase, int yBase, float[,] heights)
         {

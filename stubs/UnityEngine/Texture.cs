@@ -61,7 +61,12 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
+        readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
+        public Shader shader;
         internal Material() { }
+        public Material(Shader shader) { this.shader = shader; }
+        public Color color { get { return _colors.TryGetValue("_Color", out Color c) ? c : Color.white; } set { _colors["_Color"] = value; } }
+        public void SetColor(string name, Color value) { _colors[name] = value; }
         public Texture GetTexture(string name) { return _textures.TryGetValue(name, out Texture t) ? t : null; }
         public void SetTexture(string name, Texture value) { _textures[name] = value; }
     }

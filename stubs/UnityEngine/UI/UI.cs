@@ -24,6 +24,11 @@ namespace UnityEngine.Events
     }
 }
 
+namespace UnityEngine
+{
+    public class Canvas : Behaviour { }
+}
+
 namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour

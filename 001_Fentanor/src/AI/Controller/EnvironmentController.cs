@@ -26,7 +26,7 @@ namespace Fentanor.AI.Controller
         // This variable was added to erase that problem.
         public int              skippedFrame    = 10;
 
-        public Terrain          terrainReference= null;
+        public UnityEngine.Terrain terrainReference= null;
 
         public Shader           depthShader     = null;
         // Base for on all objects that must not be inclothing layer comp.

@@ -83,7 +83,7 @@ namespace Fentanor.AI.Controller.Pathfinding
 
         private SolidHeighfield _solidHeightfield = null;
         private OpenHeighfield _openHeighfield = null;
-        private Terrain _terrain = null;
+        private UnityEngine.Terrain _terrain = null;
         private Vector3 _terrainPosition = Vector3.zero;
 
         private Stopwatch _stopWatch = null;
@@ -106,7 +106,7 @@ namespace Fentanor.AI.Controller.Pathfinding
         /// origin. With no Terrain present the position lookup throws.
         /// </summary>
         public void FindTerrain() {
-            _terrain = FindObjectOfType<Terrain>();
+            _terrain = FindObjectOfType<UnityEngine.Terrain>();
             _terrainPosition = _terrain.gameObject.transform.position;
         }
 
