@@ -18,6 +18,7 @@ namespace Player
 			string scene = args.Length > 0 ? args[0] : "main";
 			int frames = args.Length > 1 ? int.Parse(args[1]) : 120;
 			SceneManager.AddBuilder("main", () => MainScene.Build());
+			SceneManager.AddBuilder("ai", () => AiScene.Build());
 			SceneManager.LoadScene(scene);
 			PlayerLoop.RunFrames(frames);
 			Input.ShowScreen();

@@ -54,8 +54,8 @@ namespace Fentanor.AI.Behaviour
             // give 2.5, squared 6.25.
             _bodySqrMagnitude   = Mathf.Pow(body.Body.boundingSphereRadius + _followedBody.Body.boundingSphereRadius + 1f, 2f);
 
-            bindAction(SearchPath,      "searchPath");
             bindAction(CheckDistance,   "checkDistance");
+            bindAction(SearchPath,      "searchPath");
         }
 
         private void CheckDistance(Agent owner)
