@@ -239,7 +239,7 @@ namespace Fentanor.Collections
 			{
 				input[i] = waypoints[i].z;
 				step[i] = waypoints[i+1].x - waypoints[i].x;
-				error[i] = 3 / step[i] * (input[i+1] - input[i]) - 3 / step[i-1] * (input[i] - input[i-1]);
+				error[i] = 3 / step[i] * (waypoints[i+1].z - input[i]) - 3 / step[i-1] * (input[i] - input[i-1]);
 			}
 			
 			for( int i = 1; i < waypoints.Count - 1; ++i )

@@ -42,7 +42,7 @@ namespace Fentanor.AI.Navmesh
         return path;
       }
 
-      if(pathStack == null || pathStack.Count <= 1)
+      if(pathStack == null || pathStack.Count < 1)
       {
         path.Add(destination);
         return path;
@@ -77,7 +77,7 @@ namespace Fentanor.AI.Navmesh
         GraphNode<Polygon> nextNode = null;
 
         // if last edge has not been reached
-        if(pathStack.Count > 1)
+        if(pathStack.Count > 0)
         {
           nextNode = pathStack.Pop();
           Polygon nextPolygon = currentNodeRight.Content;
@@ -132,7 +132,7 @@ namespace Fentanor.AI.Navmesh
           while(pathStack.Peek().id != firstNode3.id)
             pathStack.Pop();
 
-          if(pathStack.Count > 0)
+          if(pathStack.Count > 1)
           {
             currentNodeLeft = pathStack.Pop();
             currentPolygon = currentNodeLeft.Content;
@@ -181,7 +181,7 @@ namespace Fentanor.AI.Navmesh
           while(pathStack.Peek().id != firstNode2.id)
             pathStack.Pop();
 
-          if(pathStack.Count > 0)
+          if(pathStack.Count > 1)
           {
             currentNodeLeft = pathStack.Pop();
             currentPolygon = currentNodeLeft.Content;
@@ -207,10 +207,10 @@ namespace Fentanor.AI.Navmesh
           }
         }
 
-        // Advances to the next portal; the loop ends when every node has been consumed.
+        // Advances to the next portal; the loop ends once the destination has closed the funnel.
         currentNodeRight = nextNode;
       }
-      while(pathStack.Count > 0);
+      while(currentNodeRight != null);
 
       path.Add(destination);
 
@@ -254,7 +254,9 @@ namespace Fentanor.AI.Navmesh
 
           bool hasIntersect = Fentanor.Type.Utils.SegmentPlaneIntersection(out intersect, position, direction, normal*-1f, start);
 
-          if(hasIntersect)
+          // Only a hit on the edge itself counts: merged polygons have collinear edges, whose
+          // planes the ray meets at the same point.
+          if(hasIntersect && Fentanor.Type.Utils.DistanceSegmentPoint(new Vector2(start.x, start.z), new Vector2(end.x, end.z), new Vector2(intersect.x, intersect.z)) < 0.001f)
           {
             float dist = Vector3.SqrMagnitude(intersect-position);
             if(dist < sqMinDist)

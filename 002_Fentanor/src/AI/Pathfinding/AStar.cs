@@ -28,7 +28,7 @@ namespace Fentanor.AI.Pathfinding {
 		/// Path cache shared by every caller of AStar&lt;T&gt;, keyed on the start and end ids; it
 		/// is never cleared, so a change in the graph is not seen by later lookups.
 		/// </summary>
-		private static Dictionary<uint , Stack<GraphNode<T>>> _nodeTupleToListId	= new Dictionary<uint , Stack<GraphNode<T>>>();
+		private static Dictionary<long , Stack<GraphNode<T>>> _nodeTupleToListId	= new Dictionary<long , Stack<GraphNode<T>>>();
 	
 		private static void AddInCloseList(AStarNode node, Dictionary<int, AStarNode> closeList, Dictionary<int, AStarNode> openList, Dictionary<int, GraphNode<T>> nodeIdToNode) {
 			closeList[node.nodeId ] = node;
@@ -107,9 +107,9 @@ namespace Fentanor.AI.Pathfinding {
 		}	//end: FindPath
 		
 		public static Stack<GraphNode<T>> GetPath(GraphNode<T> start, GraphNode<T> end) {
-			// The start id fills the high 16 bits and the end id the low bits; for example start 3
-			// and end 5 give 0x00030005. Ids must stay below 65536 or keys can collide.
-			uint beginId = (uint)((start.id << 16 & 0xffff0000) + end.id );
+			// The start id fills the high 32 bits and the end id the low bits; for example start 3
+			// and end 5 give 0x0000000300000005.
+			long beginId = ((long)start.id << 32) + end.id;
 			if (AStar<T>._nodeTupleToListId.ContainsKey (beginId)) 
 				return  new Stack<GraphNode<T>>(AStar<T>._nodeTupleToListId[beginId]); // A copy of the stack
 

@@ -40,8 +40,6 @@ namespace Fentanor.AI.Pathfinding
 			{
 				GraphNode<Vector3> node = q.Dequeue();
 
-				// Nodes are marked when dequeued, not when enqueued, so a node reachable from two
-				// others can be queued and processed twice.
 				hs.Add(node.id);
 
 				adjacents.Clear();
@@ -71,7 +69,8 @@ namespace Fentanor.AI.Pathfinding
 
 					adjacents.Add(navkernel);
 
-					if(!hs.Contains(edge.endNode.id))
+					// Marked when queued, so a node reached from two others is processed once.
+					if(hs.Add(edge.endNode.id))
 						q.Enqueue(edge.endNode);
 				}
 

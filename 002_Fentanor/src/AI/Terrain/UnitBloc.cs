@@ -181,7 +181,7 @@ namespace Fentanor.AI.Terrain
 			{
 				matrix.Add(new List<int>());
 				for( int i = 0 ; i < height+1; i++)
-					matrix[j].Add(0);
+					matrix[j].Add(-1);
 			}
 
 			matrix[_start.positionX - currentMinX][_start.positionY - currentMinY] = (int)_start.enterDirection;
