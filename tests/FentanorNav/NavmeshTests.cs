@@ -11,7 +11,8 @@ using Xunit;
 namespace Tests.FentanorNav
 {
 	/// <summary>
-	/// A flat 40 x 20 terrain cut at x = 20 by a wall of two holes, with a door at z 8 to 14.
+	/// A flat 40 x 20 terrain cut at x = 20 by a wall of two holes, with a door at z 8 to 14, and
+	/// a walkable floor mesh 0.2 high over x 30 to 40.
 	/// </summary>
 	public class NavmeshTests : World
 	{
@@ -23,6 +24,15 @@ namespace Tests.FentanorNav
 			SolidHeighfield solid = new SolidHeighfield(40f, 20f, 10f, 1f, 0.5f, 0.8f, terrain.transform.position, 0.1f, float.MinValue);
 			solid.SetMask(null);
 			solid.FillFromTerrain(terrain);
+			GameObject floor = new GameObject("floor");
+			MeshFilter filter = new GameObject("floor mesh").AddComponent<MeshFilter>();
+			filter.transform.SetParent(floor.transform);
+			filter.transform.position = new Vector3(35f, 0.2f, 10f);
+			filter.sharedMesh = new Mesh {
+				vertices = new[] { new Vector3(-5f, 0f, -10f), new Vector3(-5f, 0f, 10f), new Vector3(5f, 0f, 10f), new Vector3(5f, 0f, -10f) },
+				normals = new[] { Vector3.up, Vector3.up, Vector3.up, Vector3.up },
+				triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+			solid.AddStaticFromTrianglesMeshObject(floor, true);
 			solid.AddStaticFromHole(new List<Transform3D> {
 				new Transform3D { position = new Vector3(20f, 0f, 4f), size = new Vector3(2f, 4f, 8f) },
 				new Transform3D { position = new Vector3(20f, 0f, 17f), size = new Vector3(2f, 4f, 6f) } });
@@ -58,6 +68,7 @@ namespace Tests.FentanorNav
 			GraphNode<Polygon> door = navmesh.GetNearestNodeFrom(new Vector3(19.5f, 0f, 11f));
 			GraphNode<Polygon> right = navmesh.GetNearestNodeFrom(new Vector3(35f, 0f, 5f));
 			Assert.True(door.Content.PointInside(new Vector3(19.5f, 0f, 11f)));
+			Assert.True(right.Content.PointInside(new Vector3(35f, 0f, 5f)));
 			Assert.Equal(new[] { left, right }.OrderBy(n => n.id), door.Edges.Select(e => e.endNode).OrderBy(n => n.id));
 			Assert.Equal(door, Assert.Single(left.Edges).endNode);
 			Assert.DoesNotContain(navmesh.Nodes, n => n.Content.PointInside(new Vector3(20f, 0f, 4f)));

@@ -372,7 +372,7 @@ namespace Fentanor.AI.Navmesh
 										, j		// y smin (floor)
 										, k				// z smin
 										, j	// y smax
-										, j + _cellSize	// y smax
+										, j + _cellheight	// y smax
 										, walkable ? Vector3.Dot(avgNormal, Vector3.up) : 0 // Avg normal
 										, _maxDot
 										, _minWalkableY
