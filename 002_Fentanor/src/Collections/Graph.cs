@@ -46,7 +46,7 @@ namespace Fentanor.Collections
 		public int NumNodes { get { return _nodes.Count; } }
 
 		/// <summary>
-		/// Start node of the graph, e.g. where a route is followed from.
+		/// Start node of the graph, e.g. where a route is followed from; the first node added until set.
 		/// </summary>
 		public GraphNode<T> CurrentNode { get { return _currentNode; } set { _currentNode = value; } }
 
@@ -88,6 +88,8 @@ namespace Fentanor.Collections
 		public void AddNode(GraphNode<T> node)
 		{
 			_nodes.Add(node);
+			if (_currentNode == null)
+				_currentNode = node;
 			if (!node.lockedChanged.HasCallback(_graphNodeLocked.Execute))
 				node.lockedChanged.Bind(_graphNodeLocked.Execute);
 		}

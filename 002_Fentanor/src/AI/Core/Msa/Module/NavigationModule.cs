@@ -739,7 +739,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			
 			Stack<GraphNode<Vector3>> path = Pathfinding.AStar<Vector3>.GetPath(start, end);
 			
-			if(path.Count == 0) return result;
+			if(path == null || path.Count == 0) return result;
 			
 			// The start node is added first; the returned stack is expected to hold the remaining
 			// nodes in walking order.
