@@ -49,5 +49,77 @@ namespace Tests.FentanorCore
 			Assert.Equal(5f, vision.IsOnSight(still), 3);
 			Assert.InRange(ears.NearAgents.Find(t => t.v0 == singer.id).v1, 3f, 7f);
 		}
+
+		[Theory]
+		[InlineData(0f, 5f, true)]
+		[InlineData(0f, 15f, false)]
+		[InlineData(0f, -5f, false)]
+		[InlineData(5f, 2f, false)]
+		[InlineData(2f, 5f, true)]
+		public void VisionKeepsToItsRangeAndFieldOfView(float x, float z, bool seen)
+		{
+			VisionModule vision = Watcher(Vector3.zero, 10f, 90f);
+			Agent target = Body(new Vector3(x, 0f, z), 0.1f);
+			env.AddAgent(target);
+			int answers = 0;
+			vision.synchronized.Bind(id => answers++);
+
+			Assert.True(RunUntil(() => answers > 2));
+
+			Assert.Equal(seen, vision.IsOnSight(target) > 0f);
+		}
+
+		[Fact]
+		public void AnOccluderBetweenHidesTheTarget()
+		{
+			byte[] cells = new byte[64 * 64];
+			for (int x = 0; x < 64; x++) cells[34 * 64 + x] = 1;
+			env.occluderRawMap = new RawMap(cells, 64, 64, LineOfSight.CameraDepth);
+			VisionModule vision = Watcher(Vector3.zero, 10f, 90f);
+			Agent behind = Body(new Vector3(0f, 0f, 5f)), before = Body(new Vector3(1f, 0f, 1.5f));
+			env.AddAgent(behind);
+			env.AddAgent(before);
+
+			Assert.True(RunUntil(() => vision.IsOnSight(before) > 0f));
+			Run(0.2f);
+
+			Assert.Equal(-1f, vision.IsOnSight(behind));
+		}
+
+		[Fact]
+		public void AFailureOnTheWorkerIsLoggedAndTheEnvironmentStillQuits()
+		{
+			List<LogType> logged = new List<LogType>();
+			Application.LogCallback onLog = (c, s, t) => { lock (logged) logged.Add(t); };
+			Application.logMessageReceived += onLog;
+			Agent blind = new Agent();
+			blind.AddModule(new VisionModule(new Vision { visionType = UpdateMethod.ON_UPDATE }));
+			env.AddAgent(blind);
+
+			bool failed = RunUntil(() => { lock (logged) return logged.Contains(LogType.Exception); });
+			Application.logMessageReceived -= onLog;
+
+			Assert.True(failed);
+		}
+
+		[Fact]
+		public void ANavigationZoneBringsAStrayWalkerBackToItsAxis()
+		{
+			Agent agent = Walker(new Vector3(3f, 0f, 0f));
+			NavigationModule navigation = new NavigationModule(new Gps());
+			agent.AddModule(navigation);
+			env.AddAgent(agent);
+			Fentanor.Collections.Graph<Fentanor.Type.Shape.Capsule> zone = new Fentanor.Collections.Graph<Fentanor.Type.Shape.Capsule>(true);
+			zone.AddNode(new Fentanor.Collections.GraphNode<Fentanor.Type.Shape.Capsule>(new Fentanor.Type.Shape.Capsule(Vector3.zero, new Vector3(0f, 0f, 40f), 1f)));
+			zone.Nodes[0].DataContainer.Set<float>("orientationCorrectionScale", 3f);
+			LocomotionModule locomotion = agent.GetModule<LocomotionModule>();
+
+			navigation.NavigationZone(zone);
+			locomotion.Restore();
+			locomotion.MoveForward();
+
+			Assert.True(RunUntil(() => Mathf.Abs(agent.actor.position.x) < 1f, 10f));
+			Assert.True(agent.actor.position.z > 0f);
+		}
 	}
 }
