@@ -47,14 +47,20 @@ namespace Player.Scenes
 
 			// The patrol: a loop round the terrain, started at its first corner.
 			GameObject patrol = Root("Patrol", roots);
-			patrol.AddComponent<WaypointGraphController>().graphKey = "patrol";
+			WaypointGraphController patrolGraph = patrol.AddComponent<WaypointGraphController>();
+			patrolGraph.graphKey = "patrol";
+			patrolGraph.displayOnGame = true;
 			Path(patrol.transform, true, new Vector3(2f, 0f, 2f), new Vector3(14f, 0f, 2f), new Vector3(14f, 0f, 14f), new Vector3(2f, 0f, 14f));
 
 			GameObject corridor = Root("Corridor", roots);
 			NavigationZoneController zone = corridor.AddComponent<NavigationZoneController>();
 			zone.graphKey = "corridor";
 			zone.radius = 1f;
-			Path(corridor.transform, false, new Vector3(2f, 0f, 8f), new Vector3(8f, 0f, 8f), new Vector3(14f, 0f, 8f));
+			zone.displayOnGame = true;
+			// Past the door the corridor widens.
+			WaypointController door = Path(corridor.transform, false, new Vector3(2f, 0f, 8f), new Vector3(8f, 0f, 8f), new Vector3(14f, 0f, 8f))[1];
+			door.overrideSize = true;
+			door.navZoneSize = 2f;
 
 			GameObject guard = AgentObject("Guard", new Vector3(2f, 0f, 2f), roots);
 			AgentController guardAgent = guard.GetComponent<AgentController>();
@@ -105,8 +111,28 @@ namespace Player.Scenes
 			generator.width = generator.depth = 16f;
 			generator.height = 10f;
 			generator.cellSize = 1f;
-			generator.cellheight = 0.1f;
-			generator.maxDot = 0.7f;
+			generator.cellheight = 0.5f;
+			generator.maxDot = 0.8f;
+			generator.solidSpanDelta = 0.1f;
+			generator.deltaHeight = 1.5f;
+			generator.stepHeight = 0.5f;
+			generator.regionMinSize = 4;
+			generator.maxEdgeDistance = 1.5f;
+
+			// A wall across the terrain with a door in its middle, and a walkable plank beside it.
+			GameObject wall = Root("Wall", roots);
+			wall.AddComponent<HoleNavigationController>().holes.AddRange(new[] {
+				new Transform3D { position = new Vector3(8f, 0f, 3f), size = new Vector3(2f, 4f, 6f) },
+				new Transform3D { position = new Vector3(8f, 0f, 13f), size = new Vector3(2f, 4f, 6f) } });
+			GameObject plank = Root("Plank", roots);
+			plank.AddComponent<StaticNavigationController>();
+			GameObject plankMesh = Root("PlankMesh", roots, plank.transform);
+			plankMesh.transform.position = new Vector3(13f, 0.2f, 4f);
+			plankMesh.AddComponent<Renderer>();
+			plankMesh.AddComponent<MeshFilter>().sharedMesh = new Mesh {
+				vertices = new[] { new Vector3(-1f, 0f, -2f), new Vector3(-1f, 0f, 2f), new Vector3(1f, 0f, 2f), new Vector3(1f, 0f, -2f) },
+				normals = new[] { Vector3.up, Vector3.up, Vector3.up, Vector3.up },
+				triangles = new[] { 0, 1, 2, 0, 2, 3 } };
 
 			// Prefabs: objects of the project, not of the world, so nothing in them wakes.
 			GameObject prefabs = Scene.Object("Prefabs");
@@ -190,7 +216,7 @@ namespace Player.Scenes
 
 		/// <summary>Child waypoints at the given points, each joined to the next (and the last to the first
 		/// when looped); the first is the start.</summary>
-		static void Path(Transform parent, bool loop, params Vector3[] points)
+		static WaypointController[] Path(Transform parent, bool loop, params Vector3[] points)
 		{
 			WaypointController[] waypoints = new WaypointController[points.Length];
 			for (int i = 0; i < points.Length; i++)
@@ -205,6 +231,7 @@ namespace Player.Scenes
 			for (int i = 0; i < points.Length; i++)
 				if (i + 1 < points.Length || loop)
 					waypoints[i].AddConnexion(new Waypoint { waypointController = waypoints[(i + 1) % points.Length] }, false);
+			return waypoints;
 		}
 
 		/// <summary>A 2 by 2 area from x on, its polygon computed as the editor does when it is drawn.</summary>

@@ -114,7 +114,7 @@ namespace UnityEngine
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
 
         /// <summary>Quits the application: OnApplicationQuit, then OnDisable and OnDestroy on every live
-        /// object; the world is then empty, as in a new run.</summary>
+        /// object; the world is then empty and the clock back at zero, as in a new run.</summary>
         public static void Quit()
         {
             foreach (MonoBehaviour mb in _behaviours.ToArray())
@@ -124,6 +124,8 @@ namespace UnityEngine
             liveObjects.Clear(); _behaviours.Clear(); _coroutines.Clear(); _destroyQueue.Clear();
             SceneManagement.SceneManager.Clear();
             QualitySettings.Reset();
+            _frameStart = 0.0;
+            Time.Reset();
         }
 
         #region destroy

@@ -25,6 +25,8 @@ namespace UnityEngine
             _time += _deltaTime;
             _unscaledTime += dt;
         }
+
+        internal static void Reset() { _time = _deltaTime = _unscaledTime = 0f; _frameCount = 0; }
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }

@@ -212,7 +212,7 @@ namespace Fentanor.AI.Controller
 				GameObject navZone = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
 				// The cylinder primitive is two units tall, so a height scale of half the segment
 				// length spans p0 to p1; e.g. points 4 apart give scale 2.
-				navZone.transform.localScale = new Vector3(radius * 2f, Vector3.Distance(node.Content.p0, node.Content.p1)/2f, node.Content.radius * 2f);
+				navZone.transform.localScale = new Vector3(node.Content.radius * 2f, Vector3.Distance(node.Content.p0, node.Content.p1)/2f, node.Content.radius * 2f);
 				navZone.transform.position = (node.Content.p0 + node.Content.p1)/2f;
 				navZone.transform.LookAt(node.Content.p1);
 				// LookAt aligns the local Z axis with the segment; this rotation lays the
