@@ -135,5 +135,35 @@ namespace Tests.FentanorCore
 			Assert.Equal(new[] { "A", "A", "A" }, log);
 			Assert.Empty(env.agents);
 		}
+
+		/// <summary>Counts its runs in a global variable and notes where its agent is on the blackboard.</summary>
+		class Note : ActionBehaviourNode
+		{
+			public override void Start() { }
+			public override void Step()
+			{
+				UpdateData<int>("notes", AccessData<int>("notes") + 1);
+				UpdateData<Vector3>("seenAt", AccessData<Vector3>("ME.position"));
+			}
+			public override bool Complete() { return true; }
+			public override ActionBehaviourNode Clone() { return new Note(); }
+		}
+
+		[Fact]
+		public void VariablesGoToTheBlackboardOrTheGlobalDataAndTheAgentsPositionIsMirrored()
+		{
+			Provider<ActionBehaviourNode>.instance.Register("Note", new Note());
+			Agent agent = Behave("{\"action\":\"Note\"}", "{\"blackboard\":[\"seenAt\"],\"global\":[\"notes\"]}");
+			LocomotionModule locomotion = agent.GetModule<LocomotionModule>();
+			locomotion.Restore();
+			locomotion.MoveTo(new Vector3(0f, 0f, 10f));
+
+			Run(1f);
+
+			Assert.InRange(BehaviourTree.globalData.Get<int>("notes"), 25, 31);
+			Vector3 seen = agent.GetModule<BlackboardModule>().data.Get<Vector3>("seenAt");
+			Assert.True(seen.z > 0.2f);
+			Assert.InRange(Vector3.Distance(seen, locomotion.Actor.position), 0f, 0.1f);
+		}
 	}
 }

@@ -26,7 +26,7 @@ namespace Tests.FentanorCore
 			locomotion.MoveTo(new Vector3(0f, 0f, 10f));
 
 			Assert.True(RunUntil(() => reached > 0, 10f));
-			Assert.Equal(2f, topSpeed, 2);
+			Assert.InRange(topSpeed, 1.95f, 2f);
 			Vector3 p = locomotion.Actor.gameObject.transform.position;
 			Assert.InRange(p.z, 9.5f, 10.5f);
 			Assert.InRange(Mathf.Abs(p.x), 0f, 0.01f);

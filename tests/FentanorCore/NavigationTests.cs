@@ -82,5 +82,22 @@ namespace Tests.FentanorCore
 			Assert.True(RunUntil(() => arrived > 0, 20f));
 			Assert.True(b.Content.PointInside(agent.actor.gameObject.transform.position));
 		}
+
+		[Fact]
+		public void OnANavmeshTheWorkerTellsWhenTheWalkerLeavesIt()
+		{
+			Agent agent = Walker(new Vector3(2f, 0f, 2f));
+			NavigationModule navigation = Navigator(agent);
+			Graph<Polygon> navmesh = new Graph<Polygon>(false);
+			navmesh.AddNode(new GraphNode<Polygon>(new Polygon(new[] { new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 4f), new Vector3(4f, 0f, 4f), new Vector3(4f, 0f, 0f) })));
+			int left = 0;
+			navigation.navmeshLeft.Bind(n => left++);
+
+			navigation.NavMesh(navmesh);
+			agent.GetModule<LocomotionModule>().MoveForward();
+
+			Assert.True(RunUntil(() => left > 0));
+			Assert.InRange(agent.actor.position.z, 3.5f, 6f);
+		}
 	}
 }

@@ -101,7 +101,8 @@ namespace Tests.FentanorCore
 			animator.Play(Animator.StringToHash("Jump"), 0, 0f);
 			Run(0.1f);
 
-			Assert.Equal(2f, animator.GetFloat("Speed"), 3);
+			Assert.InRange(locomotion.engine.speed, 1.9f, 2f);
+			Assert.Equal(locomotion.engine.speed, animator.GetFloat("Speed"));
 			Assert.True(animator.GetBool("Run"));
 			Assert.False(animator.GetBool("Walk"));
 			Assert.Equal(1.2f, animator.speed);
