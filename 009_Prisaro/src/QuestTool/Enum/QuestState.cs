@@ -1,0 +1,9 @@
+namespace QuestTool.Enum
+{
+	public enum QuestState
+	{
+		NOT_STARTED,
+		RUNNING,
+		COMPLETED
+	}
+}
