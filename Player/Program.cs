@@ -33,7 +33,8 @@ namespace Player
 
 	/// <summary>
 	/// The player's input, one action a line: "frames N", "fps N" (the device's frame rate),
-	/// "tap Button", "quit"; after each, the texts that changed on screen are printed.
+	/// "tap Button", "type Field text", "slide Slider value", "touch x y", "move x y", "release",
+	/// "quit"; after each, the texts that changed on screen are printed.
 	/// </summary>
 	public static class Input
 	{
@@ -54,15 +55,54 @@ namespace Player
 			string[] w = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) return true;
 			Console.WriteLine("> " + line.Trim());
-			switch (w[0])
+			string[] a = w.Length > 1 ? w[1].Split(' ', 2, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+			try
 			{
-				case "quit": return false;
-				case "frames": PlayerLoop.RunFrames(int.Parse(w[1], CultureInfo.InvariantCulture)); break;
-				case "fps": PlayerLoop.frameTime = 1f / float.Parse(w[1], CultureInfo.InvariantCulture); break;
-				case "tap": Find(w[1]).GetComponent<Button>().onClick.Invoke(); PlayerLoop.RunFrame(); break;
-				default: Console.WriteLine("unknown action: " + w[0]); break;
+				switch (w[0])
+				{
+					case "quit": return false;
+					case "frames": PlayerLoop.RunFrames(int.Parse(w[1], CultureInfo.InvariantCulture)); return true;
+					case "fps": PlayerLoop.frameTime = 1f / float.Parse(w[1], CultureInfo.InvariantCulture); return true;
+					case "tap": Tap(Find(w[1]).GetComponent<Button>()); break;
+					case "type": Find(a[0]).GetComponent<InputField>().text = a.Length > 1 ? a[1] : ""; break;
+					case "slide": Slide(Find(a[0]), float.Parse(a[1], CultureInfo.InvariantCulture)); break;
+					case "touch": Touch(w[1], TouchPhase.Began); break;
+					case "move": Touch(w[1], TouchPhase.Moved); break;
+					case "release": Touch(w.Length > 1 ? w[1] : null, TouchPhase.Ended); break;
+					default: Console.WriteLine("unknown action: " + w[0]); return true;
+				}
 			}
+			catch (ArgumentException e) { Console.WriteLine(e.Message); return true; }
+			PlayerLoop.RunFrame();
 			return true;
+		}
+
+		/// <summary>A click reaches a button only while it is interactable.</summary>
+		static void Tap(Button button)
+		{
+			if (button.interactable) button.onClick.Invoke();
+			else Console.WriteLine(button.name + " is not interactable");
+		}
+
+		/// <summary>Drags the slider to a value, then lifts the finger off it.</summary>
+		static void Slide(GameObject go, float value)
+		{
+			go.GetComponent<Slider>().value = value;
+			foreach (UnityEngine.EventSystems.IPointerUpHandler h in go.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>())
+				h.OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
+		}
+
+		static Vector2 _finger;
+
+		/// <summary>One finger at screen coordinates "x y"; release keeps the last place if none is given.</summary>
+		static void Touch(string xy, TouchPhase phase)
+		{
+			if (xy != null)
+			{
+				string[] p = xy.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				_finger = new Vector2(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture));
+			}
+			UnityEngine.Input.SetTouch(0, _finger, phase);
 		}
 
 		static GameObject Find(string name)
