@@ -1,12 +1,9 @@
-// Stand-in for the Unity engine's UI widgets (UnityEngine.UI) and the canvas and sprite they draw with:
+// Stand-in for the Unity engine's UI widgets (UnityEngine.UI) and the canvas they draw in:
 // widgets keep their values and run their listeners; nothing is drawn.
 using System;
 
 namespace UnityEngine
 {
-    /// <summary>An image asset: a name, nothing is drawn.</summary>
-    public class Sprite : Object { }
-
     /// <summary>The root a UI is drawn in; it only holds whether it is shown.</summary>
     public class Canvas : Behaviour { }
 }
