@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Ownion.Event;
 using Ownion.Model;
 
 namespace Prisaro.Model
@@ -7,5 +9,9 @@ namespace Prisaro.Model
 	/// </summary>
 	public class StartingApplicationModel : AbstractStateModel
 	{
+		/// <summary>
+		/// The events the application sends at start, each once the one before it is done.
+		/// </summary>
+		public Queue<IEvent> startEvents = new Queue<IEvent>();
 	}
 }

@@ -33,7 +33,9 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text = "";
+        string _text = "";
+        /// <summary>Null is kept as an empty text, as the engine does.</summary>
+        public string text { get { return _text; } set { _text = value ?? ""; } }
     }
 
     public class Selectable : MonoBehaviour
