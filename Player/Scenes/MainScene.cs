@@ -27,10 +27,13 @@ namespace Player.Scenes
 			GameObject perf = Scene.Object("PerformanceDebug");
 			perf.AddComponent<PerformanceDebugMediator>().t = perf.AddComponent<Text>();
 
+			MainScreens.Build();
+
 			context.SetActive(true);
 			terrain.SetActive(true);
 			camera.SetActive(true);
 			perf.SetActive(true);
+			MainScreens.Wake();
 			return main;
 		}
 	}
