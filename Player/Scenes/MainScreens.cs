@@ -165,7 +165,7 @@ namespace Player.Scenes
 			pack.bonusPanel = Child<Image>("BonusPanel", p).gameObject;
 			pack.powerUpText = Child<Text>("PowerUp", pack.bonusPanel.transform);
 			pack.superPowerText = Child<Text>("SuperPower", pack.bonusPanel.transform);
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < 6; i++)
 			{
 				PackItemUI item = Child<PackItemUI>("PackItem" + i, p);
 				item.thumbnail = item.gameObject.AddComponent<Image>();

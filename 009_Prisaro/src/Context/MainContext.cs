@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Json.Parser;
 using Ownion.Context;
+using OwnionLang.Model;
 using Ownion.Model;
 using OwnionMusic.Context;
 using ZalriRo.Context;
@@ -32,6 +33,7 @@ namespace Prisaro.Context
 		private static readonly string HORSES_REPLY = "ServerReplies/Horses";
 		private static readonly string INVENTORY_REPLY = "ServerReplies/Inventory";
 		private static readonly string USER_REPLY = "ServerReplies/User";
+		private static readonly string TIMED_PACKS_REPLY = "ServerReplies/TimedPacks";
 
 		public PerformanceParameterLibrary perfLibrary = null;
 
@@ -51,6 +53,7 @@ namespace Prisaro.Context
 			BindModel<InputModel>();
 			BindModel<CameraModel>();
 			BindModel<NavigationModel>();
+			BindModel<LangModel>();
 
 			BindController<SwitchPaddockHorseController>(PlayerEvent.SWITCH_PADDOCK_HORSE);
 			BindController<SwitchCurrentHorseController>(PlayerEvent.SWITCH_CURRENT_HORSE);
@@ -61,6 +64,8 @@ namespace Prisaro.Context
 			BindController<SetEnableNotificationController>(UserEvent.SET_ENABLE_NOTIFICATION);
 			BindController<UseMedikitController>(InventoryEvent.USE_MEDIKIT);
 			BindController<DebugLogController>(ApplicationEvent.DEBUG_LOG);
+			BindController<CheckTimedPackController>(TimedPackEvent.CHECK_TIMED_PACK);
+			BindController<DequeueStartEventController>(StartingApplicationEvent.DEQUEUE_START_EVENT);
 
 			PlugExtension(new PerfExtension(perfLibrary));
 			PlugExtension(new MusicContextExtension());
@@ -78,6 +83,7 @@ namespace Prisaro.Context
 			RegisterService(new ScenarioService(), ScenarioService.STORY_QUEST);
 			RegisterService(new ScenarioService(), ScenarioService.PS_QUEST);
 			RegisterService(new CompositingService());
+			RegisterService(new ChangeHorseNameService());
 			RegisterService(new CompleteSetsService());
 			RegisterService(new DebugLogOnServerService());
 			RegisterService(new AutoUseItemService());
@@ -107,7 +113,9 @@ namespace Prisaro.Context
 
 			models.GetModel<ApplicationModel>().state = ModelState.READY;
 			models.GetModel<SicknessModel>().state = ModelState.READY;
+			LoadTimedPacks(LoadReply(TIMED_PACKS_REPLY));
 			models.GetModel<TimedPackModel>().state = ModelState.READY;
+			models.GetModel<LangModel>().state = ModelState.READY;
 			models.GetModel<PassiveTrainingModel>().state = ModelState.READY;
 			models.GetModel<TrainersModel>().state = ModelState.READY;
 			models.GetModel<InputModel>().state = ModelState.READY;
@@ -115,6 +123,14 @@ namespace Prisaro.Context
 			models.GetModel<NavigationModel>().state = ModelState.READY;
 			models.GetModel<StartingApplicationModel>().state = ModelState.READY;
 			Debug.Log("MainContext - data in - " + horsesModel.GetPaddockHorses().Count + " paddock horses, " + horsesModel.GetStableHorses().Count + " stable horses.");
+
+			// The main scene opens on the paddock; the start events then go out one by one, each
+			// asking for the next once it is done.
+			dispatcher.Dispatch(new Ownion.Event.MVCEvent<ApplicationState>(ApplicationEvent.CHANGE_STATE, ApplicationState.PADDOCK));
+			StartingApplicationModel startingApplicationModel = models.GetModel<StartingApplicationModel>();
+			if (models.GetModel<TimedPackModel>().PeekPlayerTimedPack() != null)
+				startingApplicationModel.startEvents.Enqueue(new TimedPackEvent(TimedPackEvent.CHECK_TIMED_PACK, "start"));
+			dispatcher.Dispatch(new Ownion.Event.MVCEvent(StartingApplicationEvent.DEQUEUE_START_EVENT));
 		}
 
 		private JSON LoadReply(string path)
@@ -157,6 +173,60 @@ namespace Prisaro.Context
 
 			foreach (int setId in inventory.ToArray<int>("complete_sets"))
 				inventoryModel.AddCompleteSet(setId);
+		}
+
+		/// <summary>
+		/// The store's timed packs, what their item packs hold, the horses they may give, and the
+		/// packs offered to the player with the seconds left on each.
+		/// </summary>
+		private void LoadTimedPacks(JSON reply)
+		{
+			TimedPackModel timedPackModel = models.GetModel<TimedPackModel>();
+			InventoryModel inventoryModel = models.GetModel<InventoryModel>();
+
+			foreach (JSON packJSON in reply.ToArray<JSON>("timed_packs"))
+			{
+				TimedPack timedPack = new TimedPack();
+				timedPack.id = packJSON.ToUInt32("id");
+				timedPack.itemPackId = packJSON.ToUInt32("item_pack_id");
+				timedPack.identifier = packJSON.ToString("identifier");
+				timedPack.longTitleLocalizedFileName = packJSON.ToString("long_title_file");
+				timedPack.longTitleLocalizedNameKey = packJSON.ToString("long_title_key");
+				timedPack.showBonusPanel = StringBooleanParser.ParseField(packJSON, "show_bonus_panel");
+				timedPack.pourcent = packJSON.ToInt("pourcent");
+				timedPack.largePicture = packJSON.ToArray<string>("large_picture");
+				timedPackModel.timedPacks.Add(timedPack);
+			}
+
+			foreach (JSON packJSON in reply.ToArray<JSON>("item_packs"))
+			{
+				ItemPack itemPack = new ItemPack();
+				itemPack.id = packJSON.ToUInt32("id");
+				itemPack.softCurrency = packJSON.ToInt("soft_currency");
+				itemPack.hardCurrency = packJSON.ToInt("hard_currency");
+				itemPack.horseIdWrapper.isValid = packJSON.fields.ContainsKey("horse_id");
+				itemPack.horseIdWrapper.id = packJSON.ToUInt32("horse_id");
+				foreach (JSON itemJSON in packJSON.ToArray<JSON>("items"))
+					itemPack.itemIds.Add(new Fentanor.Type.Tuple<uint, uint>(itemJSON.ToUInt32("id"), itemJSON.ToUInt32("effect")));
+				inventoryModel.itemPacks[itemPack.id] = itemPack;
+			}
+
+			foreach (JSON horseJSON in reply.ToArray<JSON>("buyable_horses"))
+			{
+				BuyableHorse horse = new BuyableHorse();
+				horse.id = horseJSON.ToUInt32("id");
+				horse.thumbnailName = horseJSON.ToString("thumbnail_name");
+				horse.localizedNameKey = horseJSON.ToString("localized_name_key");
+				inventoryModel.buyableHorses[horse.id] = horse;
+			}
+
+			foreach (JSON packJSON in reply.ToArray<JSON>("player_timed_packs"))
+			{
+				PlayerTimedPack playerTimedPack = new PlayerTimedPack();
+				playerTimedPack.timedPackId = packJSON.ToUInt32("timed_pack_id");
+				playerTimedPack.serverEndDate = Timestamp.now + packJSON.ToInt("seconds_left");
+				timedPackModel.playerTimedPacks.Add(playerTimedPack);
+			}
 		}
 	}
 }
