@@ -42,7 +42,10 @@ namespace Player
 
 		public static void ShowScreen()
 		{
-			foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
+			Text[] shown = UnityEngine.Object.FindObjectsOfType<Text>();
+			// A text hidden since is shown again when it comes back.
+			foreach (Text t in new System.Collections.Generic.List<Text>(_shown.Keys)) if (Array.IndexOf(shown, t) < 0) _shown.Remove(t);
+			foreach (Text t in shown)
 			{
 				if (_shown.TryGetValue(t, out string old) && old == t.text) continue;
 				_shown[t] = t.text;

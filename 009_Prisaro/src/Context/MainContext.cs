@@ -4,6 +4,7 @@ using UnityEngine;
 using Json.Parser;
 using Ownion.Context;
 using OwnionLang.Model;
+using QuestTool.Type;
 using Ownion.Model;
 using OwnionMusic.Context;
 using ZalriRo.Context;
@@ -65,6 +66,7 @@ namespace Prisaro.Context
 			BindController<UseMedikitController>(InventoryEvent.USE_MEDIKIT);
 			BindController<DebugLogController>(ApplicationEvent.DEBUG_LOG);
 			BindController<CheckTimedPackController>(TimedPackEvent.CHECK_TIMED_PACK);
+			BindController<CancelActivitiesController>(ActivityEvent.CANCEL_ACTIVITIES);
 			BindController<DequeueStartEventController>(StartingApplicationEvent.DEQUEUE_START_EVENT);
 
 			PlugExtension(new PerfExtension(perfLibrary));
@@ -110,6 +112,8 @@ namespace Prisaro.Context
 			userModel.sicknessShield = user.ToInt("sickness_shield");
 			userModel.genderId = user.ToInt("gender_id");
 			userModel.state = ModelState.READY;
+			foreach (JSON objectiveJSON in user.ToArray<JSON>("objectives"))
+				models.GetModel<NavigationModel>().PushObjective(LoadObjective(objectiveJSON));
 
 			models.GetModel<ApplicationModel>().state = ModelState.READY;
 			models.GetModel<SicknessModel>().state = ModelState.READY;
@@ -173,6 +177,22 @@ namespace Prisaro.Context
 
 			foreach (int setId in inventory.ToArray<int>("complete_sets"))
 				inventoryModel.AddCompleteSet(setId);
+		}
+
+		/// <summary>
+		/// An objective of the player's; a story quest's activity tells whether it is mandatory.
+		/// </summary>
+		private Objective LoadObjective(JSON objectiveJSON)
+		{
+			Objective objective = new Objective();
+			objective.type = (ObjectiveType)Enum.Parse(typeof(ObjectiveType), objectiveJSON.ToString("type"));
+			if (objective.type == ObjectiveType.STORY_QUEST)
+			{
+				StoryQuest storyQuest = new StoryQuest();
+				storyQuest.mandatoryQuest = StringBooleanParser.ParseField(objectiveJSON, "mandatory");
+				objective.relatedActivity = storyQuest;
+			}
+			return objective;
 		}
 
 		/// <summary>

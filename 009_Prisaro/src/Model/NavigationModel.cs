@@ -19,6 +19,15 @@ namespace Prisaro.Model
 			objectiveChanged.Execute(objective);
 		}
 
+		/// <summary>
+		/// Drops every objective: the activities are left.
+		/// </summary>
+		public void CancelActivities()
+		{
+			_objectives.Clear();
+			objectiveChanged.Execute(null);
+		}
+
 		public bool StackContains(ObjectiveType type)
 		{
 			return _objectives.Exists(objective => objective.type == type);
