@@ -1,0 +1,66 @@
+using System.Runtime.InteropServices;
+using Ownion.Event;
+using Prisaro.Event;
+using Prisaro.Model;
+using Prisaro.Type;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.GameUi
+{
+	public class TimedPackTest : UiWorld
+	{
+		[DllImport("mobilesdk")] static extern void msdk_test_ListStoreItem(string identifier, float price, string formattedPrice);
+
+		void ThenChangeState()
+		{
+			Model<StartingApplicationModel>().startEvents.Enqueue(new MVCEvent<ApplicationState>(ApplicationEvent.CHANGE_STATE, ApplicationState.STORE));
+		}
+
+		[Fact]
+		public void TheHeldPackIsOfferedAtStartABuyIsAnsweredUnpaidAndCancelGoesOn()
+		{
+			msdk_test_ListStoreItem("prisaro.timedpack.spring", 3.99f, "3,99 EUR");
+			StartMain();
+			Assert.Equal("Spring pack", Text("TimedPackTitle"));
+			Assert.Equal("3,99 EUR", Text("TimedPackPrice"));
+			Assert.Equal("40%", Text("TimedPackPourcent"));
+			Assert.Equal(new[] { "Equus", "x500", "Gems", "x20", "Storm", "x1", "Consumable booster", "", "Consumable super power", "", "Helmet explorer", "" },
+				new[] { Text("PackItem0Name"), Text("PackItem0Quantity"), Text("PackItem1Name"), Text("PackItem1Quantity"), Text("PackItem2Name"), Text("PackItem2Quantity"),
+					Text("PackItem3Name"), Text("PackItem3Quantity"), Text("PackItem4Name"), Text("PackItem4Quantity"), Text("PackItem5Name"), Text("PackItem5Quantity") });
+			Assert.Equal("+2", Text("PowerUp"));
+			Assert.Equal("+1", Text("SuperPower"));
+			Assert.Equal("00:02:05", Text("TimedPackTimer"));
+			Play("frames 60");
+			Assert.Equal("00:02:04", Text("TimedPackTimer"));
+
+			Button buy = Widget<Button>("BuyButton");
+			buy.onClick.Invoke();
+			Assert.False(buy.interactable);
+			Play("tap TimedPackCancelButton");
+			Assert.True(buy.interactable);
+			Assert.Equal("Spring pack", Text("TimedPackTitle"));
+			Assert.NotNull(Model<TimedPackModel>().PeekPlayerTimedPack());
+
+			ThenChangeState();
+			Play("tap TimedPackCancelButton");
+			Assert.Null(Text("TimedPackTitle"));
+			Assert.Equal(ApplicationState.STORE, Model<ApplicationModel>().applicationState);
+			Play("fps 2", "frames 300");
+			Assert.NotNull(Model<TimedPackModel>().PeekPlayerTimedPack());
+		}
+
+		[Fact]
+		public void TheCountdownEndsTheOfferAndDropsThePack()
+		{
+			StartMain();
+			ThenChangeState();
+			Play("fps 2", "frames 240");
+			Assert.NotNull(Text("TimedPackTimer"));
+			Play("frames 20");
+			Assert.Null(Text("TimedPackTimer"));
+			Assert.Null(Model<TimedPackModel>().PeekPlayerTimedPack());
+			Assert.Equal(ApplicationState.STORE, Model<ApplicationModel>().applicationState);
+		}
+	}
+}
