@@ -46,17 +46,18 @@ namespace Tests.GameUi
 			Play("tap TimedPackCancelButton");
 			Assert.Null(Text("TimedPackTitle"));
 			Assert.Equal(ApplicationState.STORE, Model<ApplicationModel>().applicationState);
-			Play("fps 2", "frames 300");
-			Assert.NotNull(Model<TimedPackModel>().PeekPlayerTimedPack());
 		}
 
 		[Fact]
 		public void TheCountdownEndsTheOfferAndDropsThePack()
 		{
 			StartMain();
+			Play("tap TimedPackCancelButton");
+			Model<TimedPackModel>().PeekPlayerTimedPack().serverEndDate = Timestamp.now + 3;
 			ThenChangeState();
-			Play("fps 2", "frames 240");
-			Assert.NotNull(Text("TimedPackTimer"));
+			main.dispatcher.Dispatch(new TimedPackEvent(TimedPackEvent.CHECK_TIMED_PACK, "test"));
+			Play("frames 170");
+			Assert.Equal("00:00:01", Text("TimedPackTimer"));
 			Play("frames 20");
 			Assert.Null(Text("TimedPackTimer"));
 			Assert.Null(Model<TimedPackModel>().PeekPlayerTimedPack());

@@ -38,11 +38,5 @@ namespace Tests.GameUi
 		{
 			return GameObject.Find(name).GetComponent<T>();
 		}
-
-		public override void Dispose()
-		{
-			PlayerLoop.frameTime = 1f / 60f;
-			base.Dispose();
-		}
 	}
 }
