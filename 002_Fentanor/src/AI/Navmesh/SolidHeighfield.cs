@@ -65,7 +65,7 @@ namespace Fentanor.AI.Navmesh
 		/// <summary>
 		/// Fill this instance using the height values of a terrain
 		/// </summary>
-		public void FillFromTerrain(Terrain terrain) {
+		public void FillFromTerrain(UnityEngine.Terrain terrain) {
 			// i and j are world offsets from the origin and cpt_i, cpt_j are the matching matrix
 			// indices; both step together so each cell is sampled once, at its centre.
 			for (float i = 0f, cpt_i = 0f; i < _width; i += _cellSize, cpt_i++) {
@@ -372,7 +372,7 @@ namespace Fentanor.AI.Navmesh
 										, j		// y smin (floor)
 										, k				// z smin
 										, j	// y smax
-										, j + _cellSize	// y smax
+										, j + _cellheight	// y smax
 										, walkable ? Vector3.Dot(avgNormal, Vector3.up) : 0 // Avg normal
 										, _maxDot
 										, _minWalkableY
