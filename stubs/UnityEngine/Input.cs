@@ -1,14 +1,16 @@
-// Stand-in for the Unity engine (UnityEngine): touch and mouse input. The host (the Player's input
-// reader or a test) reports a finger with Touch before a frame; during that frame the finger is in
-// touches and, as the engine does by default, it also drives mouse button 0.
+// Stand-in for the Unity engine's input (UnityEngine.Input): the touches the player's device reports.
+// The Player sets them from its input lines; a touch begun, moved or ended is seen so in the next frame,
+// then stays still, and an ended touch is gone the frame after. As the engine does by default, finger 0
+// also drives the mouse: its position, and button 0 down when it begins and up when it ends.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Ended }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
+        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
@@ -16,23 +18,43 @@ namespace UnityEngine
     public static class Input
     {
         static readonly List<Touch> _touches = new List<Touch>();
-        static int _touchFrame = -1, _downFrame = -1, _upFrame = -1;
+        static readonly List<int> _frames = new List<int>();
+        static int _downFrame = -1, _upFrame = -1;
         static Vector3 _mousePosition;
 
-        /// <summary>Host side: a finger at a screen point, in the given phase, for the next frame.</summary>
-        public static void Touch(Vector2 position, TouchPhase phase)
+        /// <summary>Reports a finger at a screen position, from the next frame on.</summary>
+        public static void SetTouch(int fingerId, Vector2 position, TouchPhase phase)
         {
-            int frame = Time.frameCount + 1;
-            if (_touchFrame != frame) _touches.Clear();
-            _touchFrame = frame;
-            _touches.Add(new Touch { position = position, phase = phase });
+            int i = _touches.FindIndex(t => t.fingerId == fingerId);
+            if (i < 0) { i = _touches.Count; _touches.Add(new Touch()); _frames.Add(0); }
+            _touches[i] = new Touch { fingerId = fingerId, position = position, phase = phase };
+            _frames[i] = Time.frameCount + 1;
+            if (fingerId != 0) return;
             _mousePosition = position;
-            if (phase == TouchPhase.Began) _downFrame = frame;
-            if (phase == TouchPhase.Ended) _upFrame = frame;
+            if (phase == TouchPhase.Began) _downFrame = Time.frameCount + 1;
+            if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) _upFrame = Time.frameCount + 1;
         }
 
-        public static int touchCount { get { return _touchFrame == Time.frameCount ? _touches.Count : 0; } }
-        public static Touch[] touches { get { return _touchFrame == Time.frameCount ? _touches.ToArray() : new Touch[0]; } }
+        public static Touch[] touches
+        {
+            get
+            {
+                for (int i = _touches.Count - 1; i >= 0; i--)
+                {
+                    if (_frames[i] >= Time.frameCount) continue;
+                    Touch t = _touches[i];
+                    if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { _touches.RemoveAt(i); _frames.RemoveAt(i); continue; }
+                    t.phase = TouchPhase.Stationary;
+                    _touches[i] = t;
+                }
+                List<Touch> now = new List<Touch>();
+                for (int i = 0; i < _touches.Count; i++) if (_frames[i] <= Time.frameCount) now.Add(_touches[i]);
+                return now.ToArray();
+            }
+        }
+
+        public static int touchCount { get { return touches.Length; } }
+        public static Touch GetTouch(int index) { return touches[index]; }
         public static Vector3 mousePosition { get { return _mousePosition; } }
         public static bool GetMouseButtonDown(int button) { return button == 0 && _downFrame == Time.frameCount; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && _upFrame == Time.frameCount; }

@@ -127,11 +127,11 @@ namespace Tests.FentanorCore
 			touch.touchClick.Bind(x => log.Add("click"));
 
 			Frame();
-			Input.Touch(new Vector2(100f, 100f), TouchPhase.Began);
+			Input.SetTouch(0, new Vector2(100f, 100f), TouchPhase.Began);
 			Frame();
-			Input.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Began);
+			Input.SetTouch(0, new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Began);
 			Frame();
-			Input.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Ended);
+			Input.SetTouch(0, new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Ended);
 			Frame();
 
 			Assert.Equal(new[] { "enter", "down", "up", "click" }, log);
