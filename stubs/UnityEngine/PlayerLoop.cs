@@ -124,6 +124,8 @@ namespace UnityEngine
             liveObjects.Clear(); _behaviours.Clear(); _coroutines.Clear(); _destroyQueue.Clear();
             SceneManagement.SceneManager.Clear();
             QualitySettings.Reset();
+            Time.Reset();
+            _frameStart = 0.0; _phase = 0;
         }
 
         #region destroy

@@ -18,6 +18,8 @@ namespace UnityEngine
         /// <summary>Real seconds since start; it goes on within a frame too.</summary>
         public static float realtimeSinceStartup { get { return PlayerLoop.realtime; } }
 
+        internal static void Reset() { _time = _deltaTime = _unscaledTime = 0f; _frameCount = 0; timeScale = 1f; }
+
         internal static void BeginFrame(float dt)
         {
             _frameCount++;

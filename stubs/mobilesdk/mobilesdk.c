@@ -5,7 +5,10 @@
  * result MSDK_SUCCESS, ids 1..127); preferences and local notifications keep what they are given
  * while the process runs; device calls answer from this machine. The store answers unpaid: a
  * purchase ends cancelled, and only a test's own call to msdk_test_SetStorePaid changes that; the
- * store lists no item unless a test lists one with msdk_test_ListStoreItem. */
+ * store lists the products of its catalogue, store-products.txt beside this library, and those a test
+ * lists with msdk_test_ListStoreItem. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
 #include <malloc.h>
 #include <stdarg.h>
 #include <stddef.h>
@@ -65,7 +68,7 @@ NOOP(Ad_ReleaseInit, char id) CALLID(Ad_CallPreload, void* adInfo) STATUS(Ad_Sta
 RESULT(Ad_ResultPreload, char id) NOOP(Ad_Display, char id) NOOP(Ad_Delete, char id)
 STATUS(Ad_StatusVirtualCurrency, char id) NOOP(Ad_ReleaseVirtualCurrency, char id)
 
-/* --- store and billing: nothing is listed and nothing is paid --- */
+/* --- store and billing: the catalogue's products are listed and nothing is paid --- */
 typedef struct { int result; int status; } msdk_PrimaryPurchaseResult;
 typedef struct { float m_price; char* m_formattedPrice; } msdk_StorePack;
 typedef struct { char* identifier; msdk_StorePack storePack; } msdk_PrimaryItem;
@@ -74,8 +77,21 @@ static struct { uint32_t count; msdk_PrimaryItem* items; } primary_store = { 0, 
 static char paid;
 static msdk_PrimaryPurchaseResult purchase;
 void msdk_test_SetStorePaid(char p_paid) { paid = p_paid; } /* tests only */
-void msdk_test_ListStoreItem(const char* identifier, float price, const char* formattedPrice) { /* tests only */
+void msdk_test_ListStoreItem(const char* identifier, float price, const char* formattedPrice) {
     if (primary_store.count < 16) listed[primary_store.count++] = (msdk_PrimaryItem){ strdup(identifier), { price, strdup(formattedPrice) } };
+}
+/* The catalogue, read when the library loads: one product a line, "identifier price shown price". */
+__attribute__((constructor)) static void load_catalogue(void) {
+    Dl_info self;
+    char path[4096], id[256], shown[256];
+    float price;
+    FILE* catalogue;
+    if (!dladdr((void*)load_catalogue, &self)) return;
+    snprintf(path, sizeof path, "%s", self.dli_fname);
+    strcpy(strrchr(path, '/') ? strrchr(path, '/') + 1 : path, "store-products.txt");
+    if (!(catalogue = fopen(path, "r"))) return;
+    while (fscanf(catalogue, " %255s %f %255[^\n]", id, &price, shown) == 3) msdk_test_ListStoreItem(id, price, shown);
+    fclose(catalogue);
 }
 NOOP(Store_CallInit, void) STATUS(Store_StatusInit, void) RESULT(Store_ResultInit, void) NOOP(Store_Release, void)
 void* Store_GetPrimaryStore(void) { return &primary_store; }

@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using Ownion.Event;
 using Prisaro.Event;
 using Prisaro.Model;
@@ -10,8 +9,6 @@ namespace Tests.GameUi
 {
 	public class TimedPackTest : UiWorld
 	{
-		[DllImport("mobilesdk")] static extern void msdk_test_ListStoreItem(string identifier, float price, string formattedPrice);
-
 		void ThenChangeState()
 		{
 			Model<StartingApplicationModel>().startEvents.Enqueue(new MVCEvent<ApplicationState>(ApplicationEvent.CHANGE_STATE, ApplicationState.STORE));
@@ -20,7 +17,6 @@ namespace Tests.GameUi
 		[Fact]
 		public void TheHeldPackIsOfferedAtStartABuyIsAnsweredUnpaidAndCancelGoesOn()
 		{
-			msdk_test_ListStoreItem("prisaro.timedpack.spring", 3.99f, "3,99 EUR");
 			StartMain();
 			Assert.Equal("Spring pack", Text("TimedPackTitle"));
 			Assert.Equal("3,99 EUR", Text("TimedPackPrice"));
