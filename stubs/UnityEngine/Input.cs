@@ -55,6 +55,9 @@ namespace UnityEngine
 
         public static int touchCount { get { return touches.Length; } }
         public static Touch GetTouch(int index) { return touches[index]; }
+        /// <summary>A new run starts with no finger down.</summary>
+        internal static void Reset() { _touches.Clear(); _frames.Clear(); _downFrame = _upFrame = -1; }
+
         public static Vector3 mousePosition { get { return _mousePosition; } }
         public static bool GetMouseButtonDown(int button) { return button == 0 && _downFrame == Time.frameCount; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && _upFrame == Time.frameCount; }

@@ -125,6 +125,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.Clear();
             QualitySettings.Reset();
             Time.Reset();
+            Input.Reset();
             _frameStart = 0.0; _phase = 0;
         }
 

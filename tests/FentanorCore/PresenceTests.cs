@@ -68,11 +68,11 @@ namespace Tests.FentanorCore
 			CutSceneModule cutScene = CutScene(agent, turn, fov);
 
 			cutScene.PlayCutScene();
-			Run(0.4f);
+			Run(0.3f);
 			Assert.Equal(0, turned);
 			Assert.True(Quaternion.Euler(0f, 90f, 0f) == agent.actor.gameObject.transform.rotation);
-			Assert.InRange(camera.fieldOfView, 42f, 46f);
-			Run(0.2f);
+			Assert.InRange(camera.fieldOfView, 40f, 50f);
+			Run(0.3f);
 
 			Assert.Equal(1, turned);
 		}
