@@ -18,6 +18,8 @@ namespace UnityEngine
         /// <summary>Real seconds since start; it goes on within a frame too.</summary>
         public static float realtimeSinceStartup { get { return PlayerLoop.realtime; } }
 
+        internal static void Reset() { _time = _deltaTime = _unscaledTime = 0f; _frameCount = 0; timeScale = 1f; }
+
         internal static void BeginFrame(float dt)
         {
             _frameCount++;
@@ -25,8 +27,6 @@ namespace UnityEngine
             _time += _deltaTime;
             _unscaledTime += dt;
         }
-
-        internal static void Reset() { _time = _deltaTime = _unscaledTime = 0f; _frameCount = 0; }
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }

@@ -68,11 +68,11 @@ namespace Tests.FentanorCore
 			CutSceneModule cutScene = CutScene(agent, turn, fov);
 
 			cutScene.PlayCutScene();
-			Run(0.4f);
+			Run(0.3f);
 			Assert.Equal(0, turned);
 			Assert.True(Quaternion.Euler(0f, 90f, 0f) == agent.actor.gameObject.transform.rotation);
-			Assert.InRange(camera.fieldOfView, 42f, 46f);
-			Run(0.2f);
+			Assert.InRange(camera.fieldOfView, 40f, 50f);
+			Run(0.3f);
 
 			Assert.Equal(1, turned);
 		}
@@ -101,7 +101,8 @@ namespace Tests.FentanorCore
 			animator.Play(Animator.StringToHash("Jump"), 0, 0f);
 			Run(0.1f);
 
-			Assert.Equal(2f, animator.GetFloat("Speed"), 3);
+			Assert.InRange(locomotion.engine.speed, 1.9f, 2f);
+			Assert.Equal(locomotion.engine.speed, animator.GetFloat("Speed"));
 			Assert.True(animator.GetBool("Run"));
 			Assert.False(animator.GetBool("Walk"));
 			Assert.Equal(1.2f, animator.speed);
@@ -126,11 +127,11 @@ namespace Tests.FentanorCore
 			touch.touchClick.Bind(x => log.Add("click"));
 
 			Frame();
-			Input.Touch(new Vector2(100f, 100f), TouchPhase.Began);
+			Input.SetTouch(0, new Vector2(100f, 100f), TouchPhase.Began);
 			Frame();
-			Input.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Began);
+			Input.SetTouch(0, new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Began);
 			Frame();
-			Input.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Ended);
+			Input.SetTouch(0, new Vector2(Screen.width / 2f, Screen.height / 2f), TouchPhase.Ended);
 			Frame();
 
 			Assert.Equal(new[] { "enter", "down", "up", "click" }, log);

@@ -1,4 +1,5 @@
 using Ownion.Service;
+using QuestTool.Type;
 
 namespace Assets.Source.Service
 {
@@ -11,6 +12,11 @@ namespace Assets.Source.Service
 		public const int CHALLENGE = 0;
 		public const int STORY_QUEST = 1;
 		public const int PS_QUEST = 2;
+
+		/// <summary>
+		/// The quest being played; null when none is.
+		/// </summary>
+		public Quest currentQuest;
 
 		public override void Start()
 		{
