@@ -41,8 +41,18 @@ namespace Player
 	{
 		static readonly System.Collections.Generic.Dictionary<Text, string> _shown = new System.Collections.Generic.Dictionary<Text, string>();
 
+		static readonly System.Collections.Generic.Dictionary<Fentanor.AI.Controller.AbstractAgentController, string> _places = new System.Collections.Generic.Dictionary<Fentanor.AI.Controller.AbstractAgentController, string>();
+
+		/// <summary>Prints the texts that changed on screen, and where the agents that moved stand.</summary>
 		public static void ShowScreen()
 		{
+			foreach (Fentanor.AI.Controller.AbstractAgentController a in UnityEngine.Object.FindObjectsOfType<Fentanor.AI.Controller.AbstractAgentController>())
+			{
+				string place = a.transform.position.ToString();
+				if (_places.TryGetValue(a, out string old) && old == place) continue;
+				_places[a] = place;
+				Console.WriteLine("[" + a.name + "] at " + place);
+			}
 			Text[] shown = UnityEngine.Object.FindObjectsOfType<Text>();
 			// A text hidden since is shown again when it comes back.
 			foreach (Text t in new System.Collections.Generic.List<Text>(_shown.Keys)) if (Array.IndexOf(shown, t) < 0) _shown.Remove(t);
