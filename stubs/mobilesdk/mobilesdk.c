@@ -80,17 +80,19 @@ void msdk_test_SetStorePaid(char p_paid) { paid = p_paid; } /* tests only */
 void msdk_test_ListStoreItem(const char* identifier, float price, const char* formattedPrice) {
     if (primary_store.count < 16) listed[primary_store.count++] = (msdk_PrimaryItem){ strdup(identifier), { price, strdup(formattedPrice) } };
 }
-/* The catalogue, read when the library loads: one product a line, "identifier price shown price". */
+/* The catalogue, read when the library loads: one product a line, "identifier price shown price";
+ * a line starting with # is a comment. */
 __attribute__((constructor)) static void load_catalogue(void) {
     Dl_info self;
-    char path[4096], id[256], shown[256];
+    char path[4096], line[600], id[256], shown[256];
     float price;
     FILE* catalogue;
     if (!dladdr((void*)load_catalogue, &self)) return;
     snprintf(path, sizeof path, "%s", self.dli_fname);
     strcpy(strrchr(path, '/') ? strrchr(path, '/') + 1 : path, "store-products.txt");
     if (!(catalogue = fopen(path, "r"))) return;
-    while (fscanf(catalogue, " %255s %f %255[^\n]", id, &price, shown) == 3) msdk_test_ListStoreItem(id, price, shown);
+    while (fgets(line, sizeof line, catalogue))
+        if (line[0] != '#' && sscanf(line, "%255s %f %255[^\n]", id, &price, shown) == 3) msdk_test_ListStoreItem(id, price, shown);
     fclose(catalogue);
 }
 NOOP(Store_CallInit, void) STATUS(Store_StatusInit, void) RESULT(Store_ResultInit, void) NOOP(Store_Release, void)
