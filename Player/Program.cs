@@ -87,6 +87,7 @@ namespace Player
 				}
 			}
 			catch (ArgumentException e) { Console.WriteLine(e.Message); return true; }
+			catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException) { Console.WriteLine("not understood: " + line.Trim()); return true; }
 			PlayerLoop.RunFrame();
 			return true;
 		}

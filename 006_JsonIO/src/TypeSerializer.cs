@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 
 namespace JsonIO
 {
@@ -32,12 +35,11 @@ namespace JsonIO
                 bool isString = l[i] is string;
                 bool isBoolean = l[i] is bool;
 
-                // Strings are wrapped in quotes but their contents are not escaped.
-                if (isString) v += "\"";
-                // Booleans are lowered to true/false for JSON. Other non-strings are written with
-                // their default ToString, and null elements add nothing.
-                if (isBoolean) v += l[i].ToString().ToLower(); else v += l[i];
-                if (isString) v += "\"";
+                // Strings are wrapped in quotes with their contents escaped.
+                if (isString) v += "\"" + JsonEncodedText.Encode((string)(object)l[i], JavaScriptEncoder.UnsafeRelaxedJsonEscaping) + "\"";
+                // Booleans are lowered to true/false for JSON, null elements are written as null, and
+                // other values with their invariant-culture ToString.
+                else if (isBoolean) v += l[i].ToString().ToLower(); else v += l[i] == null ? "null" : Convert.ToString(l[i], CultureInfo.InvariantCulture);
                 if (i != l.Count - 1)
                     v += ",";
             }

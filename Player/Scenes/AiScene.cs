@@ -96,12 +96,12 @@ namespace Player.Scenes
 			pathNavigation.size = 8;
 			pathNavigation.obstaclesRoot = obstacles;
 
-			// The hand-made navmesh: two squares side by side, joined both ways.
+			// The hand-made navmesh: two squares side by side, joined once along their shared edge
+			// (the west area's arc 2, the east area's arc 0); the graph binds both directions.
 			GameObject handMesh = Root("HandMesh", roots);
 			handMesh.AddComponent<NavigationMeshController>();
 			NavigationAreaController west = Area(handMesh.transform, "West", 20f), east = Area(handMesh.transform, "East", 22f);
-			west.connections.Add(new AreaConnection { connectedArea = east, arcIdInput = 1, arcIdOutput = 3 });
-			east.connections.Add(new AreaConnection { connectedArea = west, arcIdInput = 3, arcIdOutput = 1 });
+			west.connections.Add(new AreaConnection { connectedArea = east, arcIdInput = 2, arcIdOutput = 0 });
 
 			GameObject terrainMesh = Root("TerrainNavMesh", roots);
 			terrainMesh.AddComponent<NavigationMeshController>().graphKey = "terrain";

@@ -6,7 +6,7 @@
  * while the process runs; device calls answer from this machine. The store answers unpaid: a
  * purchase ends cancelled, and only a test's own call to msdk_test_SetStorePaid changes that; the
  * store lists the products of its catalogue, store-products.txt beside this library, and those a test
- * lists with msdk_test_ListStoreItem. */
+ * lists with msdk_test_ListStoreItem; a product it does not list ends as an invalid product. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <malloc.h>
@@ -18,7 +18,8 @@
 #include <string.h>
 #include <time.h>
 
-enum { SUCCESS = 0, USER_CANCEL = 1, NOT_LIKED = 15, ENDED = 2, TS_COMPLETED = 0, TS_CANCELED = 3 };
+enum { SUCCESS = 0, USER_CANCEL = 1, BAD_PARAMETER = 8, NOT_LIKED = 15, ENDED = 2, TS_COMPLETED = 0, TS_CANCELED = 3,
+       TS_INVALID_PRODUCT_ID = 7 };
 
 #define STATUS(f, ...) int f(__VA_ARGS__) { return ENDED; }
 #define RESULT(f, ...) int f(__VA_ARGS__) { return SUCCESS; }
@@ -101,10 +102,19 @@ NOOP(Store_ReleaseResumedTransactions, void) NOOP(Store_CallRestoreItems, void)
 STATUS(Store_StatusRestoreItems, void) RESULT(Store_ResultRestoreItems, void) NOOP(Store_ReleaseRestoreItems, void)
 NOOP(IAPManager_CallInit, void* products) STATUS(IAPManager_StatusInit, void) RESULT(IAPManager_ResultInit, void)
 NOOP(IAPManager_ReleaseInit, void)
-CALLID(IAPManager_CallBuyUsingProductId, const char* productId) STATUS(IAPManager_StatusBuyUsingProductId, char id)
+static char unlisted[128]; /* by request id: the product asked for is not in the catalogue */
+char IAPManager_CallBuyUsingProductId(const char* productId) {
+    char id = next_id();
+    uint32_t i = 0;
+    while (i < primary_store.count && strcmp(listed[i].identifier, productId)) i++;
+    unlisted[(int)id] = i == primary_store.count;
+    return id;
+}
+STATUS(IAPManager_StatusBuyUsingProductId, char id)
 void* IAPManager_ResultBuyUsingProductId(char id) {
-    purchase.result = paid ? SUCCESS : USER_CANCEL;
-    purchase.status = paid ? TS_COMPLETED : TS_CANCELED;
+    char invalid = unlisted[id & 127];
+    purchase.result = invalid ? BAD_PARAMETER : paid ? SUCCESS : USER_CANCEL;
+    purchase.status = invalid ? TS_INVALID_PRODUCT_ID : paid ? TS_COMPLETED : TS_CANCELED;
     return &purchase;
 }
 NOOP(IAPManager_ReleaseBuyUsingProductId, char id) CALLID(IAPManager_CallConsumeProduct, const char* productId)
@@ -159,7 +169,7 @@ void Notification_ScheduleLocal(note* n) {
     if (i < MAX_SCHEDULED) scheduled[i] = n;
 }
 void* Notification_GetScheculed(void) { return scheduled; }
-void Notification_CancelAllLocals(void) { scheduled[0] = NULL; }
+void Notification_CancelAllLocals(void) { memset(scheduled, 0, sizeof scheduled); }
 void Notification_ReleaseLocal(note* n) {
     Notification_CancelLocal(n);
     for (pair* p = n->values, *next; p; p = next) { next = p->next; free(p->key); free(p->value); free(p); }

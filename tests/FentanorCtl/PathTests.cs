@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Fentanor.AI.Controller;
 using Fentanor.AI.Controller.Pathfinding;
+using Fentanor.AI.Navmesh;
 using Fentanor.AI.Core.Msa.Module;
 using Fentanor.Collections;
 using Fentanor.Type.Shape;
@@ -85,6 +86,7 @@ namespace Tests.FentanorCtl
 			Assert.Equal(0f, NavigationMeshController.NearPolygon(east, new Vector3(23f, 0f, 1f)));
 			GraphNode<Polygon> west = Assert.Single(east.Edges.Select(e => e.endNode).Distinct());
 			Assert.True(west.Content.PointInside(new Vector3(21f, 0f, 1f)));
+			Assert.Equal(new[] { new Vector3(23.5f, 0f, 0.5f) }, NavmeshUtils.FindPath(new Vector3(20.5f, 0f, 0.5f), new Vector3(23.5f, 0f, 0.5f), navmesh, 0.3f));
 			Assert.Null(GameObject.Find("West"));
 		}
 

@@ -35,6 +35,17 @@ namespace Tests.FentanorNav
 		}
 
 		[Fact]
+		public void ARouteTurningAtItsLastWaypointIsSmoothedWithoutNaN()
+		{
+			List<Vector3> points = new WaypointCollection(Route(0, 0, 1, 0, 2, 0, 2, 1)).InterpolateCubicSpline();
+
+			Assert.All(points, point => Assert.False(float.IsNaN(point.x) || float.IsNaN(point.z)));
+			Assert.Equal(21, points.Count);
+			Assert.All(points.Take(20), point => Assert.Equal(0f, point.z, 4));
+			Assert.Equal(new Vector3(2f, 0f, 1f), points.Last());
+		}
+
+		[Fact]
 		public void HermiteSplineFollowsItsEndsAndTangents()
 		{
 			CubicHermiteSpline spline = new CubicHermiteSpline(Vector3.zero, new Vector3(10f, 0f, 0f), new Vector3(0f, 0f, 10f), new Vector3(0f, 0f, -10f));

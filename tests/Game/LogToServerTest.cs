@@ -43,6 +43,17 @@ namespace Tests.Game
 		}
 
 		[Fact]
+		public void ABackslashAndATabReachTheServerAsValidJson()
+		{
+			StartMain();
+			Debug.Log("stable at C:\\horses\\comet\tnow");
+			PlayerLoop.RunFrame();
+			string request = Assert.Single(Received(1));
+			string log = System.Text.Json.JsonDocument.Parse(request.Substring(request.IndexOf('{'))).RootElement.GetProperty("log").GetString();
+			Assert.EndsWith(") stable at C:\\horses\\comet\tnow", log);
+		}
+
+		[Fact]
 		public void LinesGoOutOneEveryHalfSecondErrorsWithTheirStackAndAnimatorWarningsNever()
 		{
 			StartMain();

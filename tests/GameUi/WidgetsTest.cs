@@ -77,6 +77,20 @@ namespace Tests.GameUi
 		}
 
 		[Fact]
+		public void TheShopButtonsLeaveThePaddockForTheStoreOnce()
+		{
+			StartMain();
+			int changes = 0;
+			Model<ApplicationModel>().applicationStateChanged.Bind(state => changes++);
+			Play("tap AppleShopButton", "tap AppleShopButton");
+			Assert.Equal(ApplicationState.STORE, Model<ApplicationModel>().applicationState);
+			Assert.Equal(1, changes);
+			main.dispatcher.Dispatch(new MVCEvent<ApplicationState>(ApplicationEvent.CHANGE_STATE, ApplicationState.PADDOCK));
+			Play("tap MedikitShopButton");
+			Assert.Equal(ApplicationState.STORE, Model<ApplicationModel>().applicationState);
+		}
+
+		[Fact]
 		public void TheVolumeIsHeardAndSavedAndTheNotificationButtonToggles()
 		{
 			StartMain();

@@ -69,5 +69,22 @@ namespace Tests.Libraries
 			Assert.Equal("[1,2]", TypeSerializer.SerializeList(new List<int> { 1, 2 }));
 			Assert.Equal("[\"a\",true]", TypeSerializer.SerializeList(new List<object> { "a", true }));
 		}
+
+		[Fact]
+		public void ListTextEscapesStringsWritesNullAndIgnoresTheDeviceCulture()
+		{
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+			try
+			{
+				Assert.Equal("[1.5,2]", TypeSerializer.SerializeList(new List<float> { 1.5f, 2f }));
+				string text = TypeSerializer.SerializeList(new List<string> { "the \"fast\" one", "back\\slash", null });
+				Assert.Equal(new[] { "the \"fast\" one", "back\\slash", null }, System.Text.Json.JsonSerializer.Deserialize<string[]>(text));
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
 	}
 }

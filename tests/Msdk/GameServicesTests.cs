@@ -29,14 +29,22 @@ namespace Tests.Msdk
 		[Fact]
 		public void UnpaidPurchaseEndsCanceledAndIsNeverConsumed()
 		{
-			Assert.Equal(new[] { "canceled" }, Buy("pack_1"));
+			Assert.Equal(new[] { "canceled" }, Buy("prisaro.timedpack.spring"));
+		}
+
+		[Fact]
+		public void AProductTheStoreDoesNotListIsReleasedEvenWhenPaid()
+		{
+			msdk_test_SetStorePaid(1);
+			try { Assert.Equal(new[] { "released" }, Buy("pack_unlisted")); }
+			finally { msdk_test_SetStorePaid(0); }
 		}
 
 		[Fact]
 		public void PurchasePaidByTheTestIsConsumed()
 		{
 			msdk_test_SetStorePaid(1);
-			try { Assert.Equal(new[] { "consumed" }, Buy("pack_1")); }
+			try { Assert.Equal(new[] { "consumed" }, Buy("prisaro.timedpack.spring")); }
 			finally { msdk_test_SetStorePaid(0); }
 		}
 

@@ -39,7 +39,7 @@ namespace Fentanor.Collections
 			Tuple< int, int, OrderedListType > decreaseY	= new Tuple< int, int, OrderedListType >( 0, -1, OrderedListType.DECREASE_Y );
 			
 			// Each pass tracks four candidate runs starting at the same index; the first test that
-			// fails closes that candidate at i-1, or at i on the last waypoint.
+			// fails closes that candidate at i-1, and the last waypoint closes a run it continues at i.
 			for( int i = 1; i < _waypoints.Count; ++i )
 			{
 				Vector3 current = _waypoints[i].Content;
@@ -49,16 +49,16 @@ namespace Fentanor.Collections
 				// The "X" candidates compare x and the "Y" candidates compare z, despite the enum
 				// names; increaseY here actually closes when x stops decreasing.
 				if( increaseX.v1 == -1 && ( current.x <= prev.x || (i == _waypoints.Count-1) || breakSmoothness ) )
-					increaseX.v1 = i==(_waypoints.Count-1) ? i : i-1;
+					increaseX.v1 = current.x > prev.x && !breakSmoothness ? i : i-1;
 				
 				if( increaseY.v1 == -1 && ( current.x >= prev.x || (i == _waypoints.Count-1) || breakSmoothness ) )
-					increaseY.v1 = i==(_waypoints.Count-1) ? i : i-1;
+					increaseY.v1 = current.x < prev.x && !breakSmoothness ? i : i-1;
 					
 				if( decreaseX.v1 == -1 && ( current.z <= prev.z || (i == _waypoints.Count-1) || breakSmoothness ) )
-					decreaseX.v1 = i==(_waypoints.Count-1) ? i : i-1;
+					decreaseX.v1 = current.z > prev.z && !breakSmoothness ? i : i-1;
 				
 				if( decreaseY.v1 == -1 && ( current.z >= prev.z || (i == _waypoints.Count-1) || breakSmoothness ) )
-					decreaseY.v1 = i==(_waypoints.Count-1) ? i : i-1;				
+					decreaseY.v1 = current.z < prev.z && !breakSmoothness ? i : i-1;				
 					
 					// Only once all four candidates are closed is the longest one kept, so each
 					// run is the longest monotonic stretch from its start index.

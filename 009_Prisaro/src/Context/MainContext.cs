@@ -68,6 +68,7 @@ namespace Prisaro.Context
 			BindController<CheckTimedPackController>(TimedPackEvent.CHECK_TIMED_PACK);
 			BindController<CancelActivitiesController>(ActivityEvent.CANCEL_ACTIVITIES);
 			BindController<DequeueStartEventController>(StartingApplicationEvent.DEQUEUE_START_EVENT);
+			BindController<GoToStoreController>(InventoryUIEvent.CHANGE_STORE_MAIN_STATE);
 
 			PlugExtension(new PerfExtension(perfLibrary));
 			PlugExtension(new MusicContextExtension());

@@ -165,7 +165,7 @@ namespace Prisaro.Controller
                 TranslationTuple itemCategoryTranslation = null;
 
                 // Items without a sub-category are labelled with their main-category translation.
-                if(item.subCategory == ItemSubCategory.undefined)
+                if(item.subCategory == ItemSubCategoryType.undefined)
                 {
                     itemCategoryTranslation = _popup.itemMainCategoryTranslations.translationKeysByItemCategory[item.mainCategory];
                 }

@@ -64,10 +64,12 @@ namespace Prisaro.Service
             if (logType == LogType.Error || logType == LogType.Exception || logType == LogType.Assert || message.Contains("[UserModel]"))
                 message = message + " STACK " + stacktrace;
 
-            // Newlines are flattened and double quotes escaped, so each entry stays a single line
-            // that can be embedded in a quoted string.
+            // Newlines are flattened, then backslashes, double quotes and control characters
+            // escaped, so each entry stays a single line that can be embedded in a quoted string.
             message = message.Replace("\n", ". ");
+            message = message.Replace("\\", "\\\\");
             message = message.Replace("\"", "\\\"");
+            message = System.Text.RegularExpressions.Regex.Replace(message, "[\\x00-\\x1f]", c => "\\u" + ((int)c.Value[0]).ToString("x4"));
             
             string log = string.Format("[{0}]   {1}", logType.ToString(), message);
             _logs.Enqueue(log);
