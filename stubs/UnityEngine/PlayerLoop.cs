@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the player loop. Each frame: Start for new behaviours,
 // FixedUpdate, Update, coroutines, LateUpdate, OnRenderObject, end-of-frame coroutines, then the
-// destroyed objects go. Quit sends OnApplicationQuit, then OnDisable and OnDestroy to every live object.
+// destroyed objects go. Quit sends OnApplicationQuit, then OnDisable and OnDestroy to every live object,
+// and saves the player preferences.
 // The loop is the engine's part: the Player and the tests drive it.
 using System;
 using System.Collections;
@@ -21,10 +22,12 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
         internal static int _suspendWake = 0;
         static double _frameStart = 0.0;
+        static float _frameLength = 0f;
         static int _phase = 0;
 
-        /// <summary>Real time goes on within a frame: each phase of the loop starts a little later.</summary>
-        internal static float realtime { get { return (float)(_frameStart + _phase * frameTime / 8.0); } }
+        /// <summary>Real time goes on within a frame: each phase of the loop starts a little later, within
+        /// the frame's own length.</summary>
+        internal static float realtime { get { return (float)(_frameStart + _phase * _frameLength / 8.0); } }
 
         internal static void Register(GameObject go) { liveObjects.Add(go); }
 
@@ -98,7 +101,10 @@ namespace UnityEngine
         /// <summary>Runs one frame.</summary>
         public static void RunFrame()
         {
-            _frameStart += frameTime;
+            // A frame starts where the last one ended (the first one a frame in), whatever the frame
+            // time is now.
+            _frameStart += Time.frameCount == 0 ? frameTime : _frameLength;
+            _frameLength = frameTime;
             _phase = 0;
             Time.BeginFrame(frameTime);
             StartPhase();
@@ -114,19 +120,20 @@ namespace UnityEngine
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
 
         /// <summary>Quits the application: OnApplicationQuit, then OnDisable and OnDestroy on every live
-        /// object; the world is then empty, as in a new run.</summary>
+        /// object, then the player preferences are saved; the world is then empty, as in a new run.</summary>
         public static void Quit()
         {
             foreach (MonoBehaviour mb in _behaviours.ToArray())
                 if (!mb._destroyed && mb._awoken) Send(mb, "OnApplicationQuit");
             foreach (GameObject go in liveObjects.ToArray())
                 if (!go._destroyed && go.transform.parent == null) DestroyNow(go);
+            PlayerPrefs.Save();
             liveObjects.Clear(); _behaviours.Clear(); _coroutines.Clear(); _destroyQueue.Clear();
             SceneManagement.SceneManager.Clear();
             QualitySettings.Reset();
             Time.Reset();
             Input.Reset();
-            _frameStart = 0.0; _phase = 0;
+            _frameStart = 0.0; _frameLength = 0f; _phase = 0;
         }
 
         #region destroy

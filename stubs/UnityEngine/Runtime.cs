@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -75,9 +77,14 @@ namespace UnityEngine
         public static int targetFrameRate = -1;
     }
 
+    /// <summary>Kept in one plain file in the working directory, so that they last from run to run as on a
+    /// device: read at first use, written by Save and at quit. A line a key: its type (f, i or s), the key
+    /// and the value, tab-separated, the key and the text escaped.</summary>
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        const string FILE = "PlayerPrefs.txt";
+        static Dictionary<string, object> _stored;
+        static Dictionary<string, object> _values { get { if (_stored == null) Load(); return _stored; } }
         public static bool HasKey(string key) { return _values.ContainsKey(key); }
         public static void SetFloat(string key, float value) { _values[key] = value; }
         public static float GetFloat(string key) { return GetFloat(key, 0f); }
@@ -89,7 +96,26 @@ namespace UnityEngine
         public static string GetString(string key) { return _values.TryGetValue(key, out object v) && v is string s ? s : ""; }
         public static void DeleteKey(string key) { _values.Remove(key); }
         public static void DeleteAll() { _values.Clear(); }
-        public static void Save() { }
+
+        public static void Save()
+        {
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, object> kv in _values)
+                lines.Add((kv.Value is float ? "f" : kv.Value is int ? "i" : "s") + "\t" + Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture)));
+            File.WriteAllLines(FILE, lines);
+        }
+
+        static void Load()
+        {
+            _stored = new Dictionary<string, object>();
+            if (!File.Exists(FILE)) return;
+            foreach (string line in File.ReadAllLines(FILE))
+            {
+                string[] p = line.Split('\t');
+                string value = Uri.UnescapeDataString(p[2]);
+                _stored[Uri.UnescapeDataString(p[1])] = p[0] == "f" ? float.Parse(value, CultureInfo.InvariantCulture) : p[0] == "i" ? int.Parse(value, CultureInfo.InvariantCulture) : (object)value;
+            }
+        }
     }
 
     public struct Resolution

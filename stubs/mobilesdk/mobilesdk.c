@@ -2,8 +2,9 @@
  * sign-in service that 005_part/src/MSDK.cs binds with [DllImport("mobilesdk")]. It is not that
  * service: it exports the functions that MSDK's public externs and the game's MSDKGamePreferences
  * and MSDKPrimaryStoreService reach. Requests complete at once in memory (status MSDK_ENDED,
- * result MSDK_SUCCESS, ids 1..127); preferences and local notifications keep what they are given
- * while the process runs; device calls answer from this machine. The store answers unpaid: a
+ * result MSDK_SUCCESS, ids 1..127); local notifications keep what they are given while the process
+ * runs, and preferences from run to run in GamePreferences.txt in the working directory; device calls
+ * answer from this machine. The store answers unpaid: a
  * purchase ends cancelled, and only a test's own call to msdk_test_SetStorePaid changes that; the
  * store lists the products of its catalogue, store-products.txt beside this library, and those a test
  * lists with msdk_test_ListStoreItem; a product it does not list ends as an invalid product. */
@@ -246,20 +247,42 @@ STATUS(GameSession_StatusGetBuckets, void) RESULT(GameSession_ResultGetBuckets, 
 STATUS(GameSession_ReleaseGetBuckets, void) STATUS(GameSession_StatusJoinMatch, void)
 RESULT(GameSession_ResultJoinMatch, void) NOOP(GameSession_ReleaseJoinMatch, void)
 
-/* --- preferences (in memory) and device --- */
+/* --- preferences and device: the preferences last from run to run in one plain file in the working
+ * directory, a line a key ("key<TAB>value"), read at first use and written by GamePreferences_Flush --- */
+#define PREFERENCES_FILE "GamePreferences.txt"
 typedef struct pref { char* key; float value; struct pref* next; } pref;
 static pref* prefs;
+static char prefs_loaded;
+static void set_pref(const char* key, float value);
+static void load_prefs(void) {
+    char line[600], key[512];
+    float value;
+    FILE* file;
+    prefs_loaded = 1;
+    if (!(file = fopen(PREFERENCES_FILE, "r"))) return;
+    while (fgets(line, sizeof line, file))
+        if (sscanf(line, "%511[^\t]\t%f", key, &value) == 2) set_pref(key, value);
+    fclose(file);
+}
 static pref* find_pref(const char* key) {
+    if (!prefs_loaded) load_prefs();
     for (pref* p = prefs; p; p = p->next) if (!strcmp(p->key, key)) return p;
     return NULL;
 }
-float GamePreferences_GetFloat(const char* key, float fallback) { pref* p = find_pref(key); return p ? p->value : fallback; }
-void GamePreferences_UpdateFloat(const char* key, float value) {
+static void set_pref(const char* key, float value) {
     pref* p = find_pref(key);
     if (!p) { p = calloc(1, sizeof *p); p->key = strdup(key); p->next = prefs; prefs = p; }
     p->value = value;
 }
-NOOP(GamePreferences_Flush, void)
+float GamePreferences_GetFloat(const char* key, float fallback) { pref* p = find_pref(key); return p ? p->value : fallback; }
+void GamePreferences_UpdateFloat(const char* key, float value) { set_pref(key, value); }
+void GamePreferences_Flush(void) {
+    FILE* file;
+    if (!prefs_loaded) load_prefs();
+    if (!(file = fopen(PREFERENCES_FILE, "w"))) return;
+    for (pref* p = prefs; p; p = p->next) fprintf(file, "%s\t%.9g\n", p->key, p->value);
+    fclose(file);
+}
 typedef struct { double latitude, longitude; float accuracy; } msdk_LocationInfo;
 uint32_t DeviceTime(void) { return (uint32_t)time(NULL); }
 msdk_LocationInfo DeviceGPSLocation(void) { msdk_LocationInfo none = { 0, 0, -1 }; return none; } /* no GPS here */

@@ -54,6 +54,8 @@ namespace Tests.GameUi
 			Assert.Equal("01:00:00", Text("AppleShieldTime"));
 			Play("frames 61");
 			Assert.Equal("59:59", Text("AppleShieldTime"));
+			Play("frames 540", "tap NextHorseButton", "tap PreviousHorseButton");
+			Assert.Equal("59:50", Text("AppleShieldTime"));
 		}
 
 		[Fact]
@@ -109,6 +111,7 @@ namespace Tests.GameUi
 			PlayerLoop.Quit();
 			StartMain();
 			Assert.Equal(0.25f, Widget<Slider>("MusicSlider").value);
+			Assert.Equal(0.25f, ((MusicService)main.services.Find(s => s is MusicService)).musicVolume);
 			MSDKGamePreferences.SetFloat(MSDKGamePreferences.PREF_MUSIC_VOLUME, 1f);
 		}
 	}

@@ -127,6 +127,26 @@ namespace Tests.Ownion
 		}
 
 		[Fact]
+		public void TimersGoOnWhenTheFrameRateRises()
+		{
+			MainScene.Build();
+			PlayerLoop.RunFrame();
+			PlayerLoop.frameTime = 0.25f;
+			try
+			{
+				Timer timer = new Timer(10f, false);
+				timer.Start();
+				PlayerLoop.RunFrames(2);
+				float before = timer.totalTime;
+				PlayerLoop.frameTime = 0.05f;
+				PlayerLoop.RunFrame();
+				// From the middle of a 0.25 s frame to the middle of a 0.05 s one.
+				Assert.Equal(0.15f, timer.totalTime - before, 3);
+			}
+			finally { PlayerLoop.frameTime = 1f / 60f; }
+		}
+
+		[Fact]
 		public void TimerMediatorStartsItsTimerAFrameLaterAndStopsItOnDestroy()
 		{
 			MainScene.Build();

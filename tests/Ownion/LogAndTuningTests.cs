@@ -74,6 +74,31 @@ namespace Tests.Ownion
 		}
 
 		[Fact]
+		public void ASecondStartGoesOnFromTheSettingsTheFirstSaved()
+		{
+			NewRun();
+			MainScene.Build();
+			PlayerLoop.frameTime = 0.05f;
+			try
+			{
+				PlayerLoop.RunFrames(420);
+				PlayerLoop.Quit();
+
+				NewRun();
+				PlayerLoop.frameTime = 1f / 60f;
+				MainScene.Build();
+				Terrain terrain = Object.FindObjectOfType<Terrain>();
+				PlayerLoop.RunFrames(3);
+				Assert.Equal(0, QualitySettings.GetQualityLevel());
+				Assert.Equal(0.1f, terrain.detailObjectDensity, 3);
+				PlayerLoop.RunFrames(60);
+				Assert.True(terrain.detailObjectDensity < 0.5f);
+				Assert.True(terrain.heightmapPixelError > 32f);
+			}
+			finally { PlayerLoop.frameTime = 1f / 60f; }
+		}
+
+		[Fact]
 		public void TunerHoldsSettingsAtTheTargetFrameRate()
 		{
 			NewRun();

@@ -99,7 +99,7 @@ namespace ZalriRo.Type
                 {
                     // The one stored value goes to every terrain, clamped to the same range
                     // ApplyDelta uses.
-                    _terrains[i].detailObjectDensity = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_detailObjectDensity"), 0.1f, 1.0f);
+                    _currentDensity[i] = _terrains[i].detailObjectDensity = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_detailObjectDensity"), 0.1f, 1.0f);
                 }
             }
         }

@@ -95,7 +95,7 @@ namespace ZalriRo.Type
                 {
                     // The one stored value goes to every terrain, clamped to the same range
                     // ApplyDelta uses.
-                    _terrains[i].heightmapPixelError = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_pixelError"), 8.0f, 64.0f);
+                    _currentPixelError[i] = _terrains[i].heightmapPixelError = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_pixelError"), 8.0f, 64.0f);
                 }
             }
         }

@@ -192,7 +192,7 @@ namespace ZalriRo.Type
 				for (int i = 0; i < _camera.Count; i++)
 				{
 					List<float> l = new List<float>(_camera[i].layerCullDistances);
-					l[_layerId] = Mathf.Clamp(PlayerPrefs.GetFloat("camera_"+_layerId+"_zFar"),100f,250f);
+					l[_layerId] = _currentZFar[i] = Mathf.Clamp(PlayerPrefs.GetFloat("camera_"+_layerId+"_zFar"),100f,250f);
 					_camera[i].layerCullDistances = l.ToArray();
 				}
 			}
@@ -273,13 +273,12 @@ namespace ZalriRo.Type
 		}
 
 		/// <summary>
-		/// Loading sets only the model value; the quality level itself changes on the next applied
-		/// delta.
+		/// Loading sets the model value, the current level and the quality level itself.
 		/// </summary>
 		public override void Load()
 		{
 			if(PlayerPrefs.HasKey("GL_perf_lvl"))
-				_model.graphicMode = PlayerPrefs.GetInt ("GL_perf_lvl");
+				QualitySettings.SetQualityLevel(_currentLevel = _model.graphicMode = PlayerPrefs.GetInt ("GL_perf_lvl"));
 		}
 	}
 
@@ -369,7 +368,7 @@ namespace ZalriRo.Type
 			{
 				for (int i = 0; i < _terrains.Count; i++)
 				{
-					_terrains[i].basemapDistance = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_baseMapDist"),0f,150f);
+					_currentBaseMapDist[i] = _terrains[i].basemapDistance = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_baseMapDist"),0f,150f);
 				}
 			}
 		}

@@ -3,7 +3,8 @@ using Ownion.Service;
 namespace Prisaro.Service
 {
 	/// <summary>
-	/// The volumes, from 0 to 1, that the music and the sound effects play at.
+	/// The volumes, from 0 to 1, that the music and the sound effects play at, starting from the
+	/// saved ones.
 	/// </summary>
 	public class MusicService : AbstractService
 	{
@@ -15,6 +16,8 @@ namespace Prisaro.Service
 
 		public override void Start()
 		{
+			_sfxVolume = MSDKGamePreferences.GetFloat(MSDKGamePreferences.PREF_SFX_VOLUME, 1f);
+			_musicVolume = MSDKGamePreferences.GetFloat(MSDKGamePreferences.PREF_MUSIC_VOLUME, 1f);
 			ChangeUpdateMode(ServiceUpdateMode.NONE);
 		}
 
