@@ -16,7 +16,12 @@ namespace Player
 		public static int Main(string[] args)
 		{
 			string scene = args.Length > 0 ? args[0] : "main";
-			int frames = args.Length > 1 ? int.Parse(args[1]) : 120;
+			int frames = 120;
+			if (scene != "main" && scene != "ai" || args.Length > 1 && !int.TryParse(args[1], out frames))
+			{
+				Console.Error.WriteLine("usage: Player [scene] [frames]; the scenes are main and ai, the frames a whole number");
+				return 2;
+			}
 			SceneManager.AddBuilder("main", () => MainScene.Build());
 			SceneManager.AddBuilder("ai", () => AiScene.Build());
 			SceneManager.LoadScene(scene);
@@ -77,9 +82,9 @@ namespace Player
 					case "quit": return false;
 					case "frames": PlayerLoop.RunFrames(int.Parse(w[1], CultureInfo.InvariantCulture)); return true;
 					case "fps": PlayerLoop.frameTime = 1f / float.Parse(w[1], CultureInfo.InvariantCulture); return true;
-					case "tap": Tap(Find(w[1]).GetComponent<Button>()); break;
-					case "type": Find(a[0]).GetComponent<InputField>().text = a.Length > 1 ? a[1] : ""; break;
-					case "slide": Slide(Find(a[0]), float.Parse(a[1], CultureInfo.InvariantCulture)); break;
+					case "tap": Tap(Widget<Button>(w[1])); break;
+					case "type": Widget<InputField>(a[0]).text = a.Length > 1 ? a[1] : ""; break;
+					case "slide": Slide(Widget<Slider>(a[0]), float.Parse(a[1], CultureInfo.InvariantCulture)); break;
 					case "touch": Touch(w[1], TouchPhase.Began); break;
 					case "move": Touch(w[1], TouchPhase.Moved); break;
 					case "release": Touch(w.Length > 1 ? w[1] : null, TouchPhase.Ended); break;
@@ -100,10 +105,10 @@ namespace Player
 		}
 
 		/// <summary>Drags the slider to a value, then lifts the finger off it.</summary>
-		static void Slide(GameObject go, float value)
+		static void Slide(Slider slider, float value)
 		{
-			go.GetComponent<Slider>().value = value;
-			foreach (UnityEngine.EventSystems.IPointerUpHandler h in go.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>())
+			slider.value = value;
+			foreach (UnityEngine.EventSystems.IPointerUpHandler h in slider.gameObject.GetComponents<UnityEngine.EventSystems.IPointerUpHandler>())
 				h.OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
 		}
 
@@ -125,6 +130,14 @@ namespace Player
 			GameObject go = GameObject.Find(name);
 			if (go == null) throw new ArgumentException("no object named " + name);
 			return go;
+		}
+
+		/// <summary>The widget of the object named; an object without one is reported like one that is missing.</summary>
+		static T Widget<T>(string name) where T : Component
+		{
+			T widget = Find(name).GetComponent<T>();
+			if (widget == null) throw new ArgumentException(name + " has no " + typeof(T).Name);
+			return widget;
 		}
 	}
 }

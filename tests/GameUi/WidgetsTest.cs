@@ -114,5 +114,13 @@ namespace Tests.GameUi
 			Assert.Equal(0.25f, ((MusicService)main.services.Find(s => s is MusicService)).musicVolume);
 			MSDKGamePreferences.SetFloat(MSDKGamePreferences.PREF_MUSIC_VOLUME, 1f);
 		}
+
+		[Fact]
+		public void AnActionOnAnObjectWithoutItsWidgetIsReportedAndPlayGoesOn()
+		{
+			StartMain();
+			Play("tap AppleCount", "type AppleButton hi", "slide AppleButton 0.5", "tap PreviousHorseButton");
+			Assert.Equal("sick", Text("Sick"));
+		}
 	}
 }
