@@ -125,17 +125,12 @@ namespace Player
 			UnityEngine.Input.SetTouch(0, _finger, phase);
 		}
 
-		static GameObject Find(string name)
+		/// <summary>The widget of the object named; a missing object and one without that widget are reported.</summary>
+		static T Widget<T>(string name) where T : Component
 		{
 			GameObject go = GameObject.Find(name);
 			if (go == null) throw new ArgumentException("no object named " + name);
-			return go;
-		}
-
-		/// <summary>The widget of the object named; an object without one is reported like one that is missing.</summary>
-		static T Widget<T>(string name) where T : Component
-		{
-			T widget = Find(name).GetComponent<T>();
+			T widget = go.GetComponent<T>();
 			if (widget == null) throw new ArgumentException(name + " has no " + typeof(T).Name);
 			return widget;
 		}

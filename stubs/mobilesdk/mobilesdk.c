@@ -108,7 +108,7 @@ char IAPManager_CallBuyUsingProductId(const char* productId) {
     char id = next_id();
     uint32_t i = 0;
     while (i < primary_store.count && strcmp(listed[i].identifier, productId)) i++;
-    unlisted[(int)id] = i == primary_store.count;
+    unlisted[id & 127] = i == primary_store.count;
     return id;
 }
 STATUS(IAPManager_StatusBuyUsingProductId, char id)
@@ -253,7 +253,7 @@ RESULT(GameSession_ResultJoinMatch, void) NOOP(GameSession_ReleaseJoinMatch, voi
 typedef struct pref { char* key; float value; struct pref* next; } pref;
 static pref* prefs;
 static char prefs_loaded;
-static void set_pref(const char* key, float value);
+void GamePreferences_UpdateFloat(const char* key, float value);
 static void load_prefs(void) {
     char line[600], key[512];
     float value;
@@ -261,7 +261,7 @@ static void load_prefs(void) {
     prefs_loaded = 1;
     if (!(file = fopen(PREFERENCES_FILE, "r"))) return;
     while (fgets(line, sizeof line, file))
-        if (sscanf(line, "%511[^\t]\t%f", key, &value) == 2) set_pref(key, value);
+        if (sscanf(line, "%511[^\t]\t%f", key, &value) == 2) GamePreferences_UpdateFloat(key, value);
     fclose(file);
 }
 static pref* find_pref(const char* key) {
@@ -269,13 +269,12 @@ static pref* find_pref(const char* key) {
     for (pref* p = prefs; p; p = p->next) if (!strcmp(p->key, key)) return p;
     return NULL;
 }
-static void set_pref(const char* key, float value) {
+float GamePreferences_GetFloat(const char* key, float fallback) { pref* p = find_pref(key); return p ? p->value : fallback; }
+void GamePreferences_UpdateFloat(const char* key, float value) {
     pref* p = find_pref(key);
     if (!p) { p = calloc(1, sizeof *p); p->key = strdup(key); p->next = prefs; prefs = p; }
     p->value = value;
 }
-float GamePreferences_GetFloat(const char* key, float fallback) { pref* p = find_pref(key); return p ? p->value : fallback; }
-void GamePreferences_UpdateFloat(const char* key, float value) { set_pref(key, value); }
 void GamePreferences_Flush(void) {
     FILE* file;
     if (!prefs_loaded) load_prefs();
