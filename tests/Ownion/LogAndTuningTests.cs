@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using ZalriRo.Mediator;
+using ZalriRo.Model;
 using ZalriRo.Service;
 
 namespace Tests.Ownion
@@ -41,10 +42,19 @@ namespace Tests.Ownion
 			}
 		}
 
-		/// <summary>The first measuring period of a run lasts 20 s; later ones, in the same process, 2 s.</summary>
+		/// <summary>The first measuring period of a run lasts 20 s; later ones, in the same process, 2 s. A run
+		/// starts at the screen's full resolution.</summary>
 		static void NewRun()
 		{
 			typeof(PerformanceService).GetField("_performanceComputationDuration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 20f);
+			typeof(PerformanceModel).GetField("resolutionIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+			Screen.SetResolution(1920, 1080, true);
+		}
+
+		public override void Dispose()
+		{
+			base.Dispose();
+			NewRun();
 		}
 
 		[Fact]
@@ -64,6 +74,7 @@ namespace Tests.Ownion
 				Assert.Equal(0, QualitySettings.GetQualityLevel());
 				Assert.Equal(0.1f, PlayerPrefs.GetFloat("Terrain_perf_detailObjectDensity"), 3);
 				Assert.Equal(100f, Object.FindObjectOfType<Camera>().layerCullDistances[0], 3);
+				Assert.True(Screen.width < 1920);
 
 				PlayerLoop.frameTime = 1f / 60f;
 				PlayerLoop.RunFrames(3700);
@@ -88,10 +99,15 @@ namespace Tests.Ownion
 				PlayerLoop.frameTime = 1f / 60f;
 				MainScene.Build();
 				Terrain terrain = Object.FindObjectOfType<Terrain>();
+				Text panel = Object.FindObjectOfType<PerformanceDebugMediator>().t;
 				PlayerLoop.RunFrames(3);
 				Assert.Equal(0, QualitySettings.GetQualityLevel());
 				Assert.Equal(0.1f, terrain.detailObjectDensity, 3);
-				PlayerLoop.RunFrames(60);
+				PlayerLoop.RunFrames(30);
+				Assert.Contains("distance=50 density=0.1", panel.text);
+				Assert.Contains("pixelError=64 maxLOD=1", panel.text);
+				Assert.Contains("basemapDist=0", panel.text);
+				PlayerLoop.RunFrames(30);
 				Assert.True(terrain.detailObjectDensity < 0.5f);
 				Assert.True(terrain.heightmapPixelError > 32f);
 			}

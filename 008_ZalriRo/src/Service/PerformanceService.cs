@@ -232,8 +232,8 @@ namespace ZalriRo.Service
 				active[i].ApplyDelta();
 			}
 
-			// Resolution is only reconsidered when the session length is exactly 10 seconds.
-			if(_performanceComputationDuration == 10f)
+			// Resolution is only reconsidered during the first, 20-second session.
+			if(_performanceComputationDuration == 20f)
 				ComputeResolution();
 		}
 		#endregion

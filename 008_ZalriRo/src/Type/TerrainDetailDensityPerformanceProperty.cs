@@ -27,8 +27,8 @@ namespace ZalriRo.Type
 
         /// <summary>
         /// Rates only the first terrain's density, testing the highest limit first, so the limits
-        /// are expected in descending order. The rating is recomputed only after ApplyDelta sets
-        /// the dirty flag.
+        /// are expected in descending order. The rating is recomputed only after ApplyDelta or Load
+        /// sets the dirty flag.
         /// </summary>
         public override DiscretResultEnum Discretize()
         {
@@ -99,8 +99,9 @@ namespace ZalriRo.Type
                 {
                     // The one stored value goes to every terrain, clamped to the same range
                     // ApplyDelta uses.
-                    _currentDensity[i] = _terrains[i].detailObjectDensity = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_detailObjectDensity"), 0.1f, 1.0f);
+                    _model.detailDensity = _currentDensity[i] = _terrains[i].detailObjectDensity = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_detailObjectDensity"), 0.1f, 1.0f);
                 }
+                _dirty = true;
             }
         }
 

@@ -98,8 +98,9 @@ namespace ZalriRo.Type
                 {
                     // The one stored value goes to every terrain, clamped to the same range
                     // ApplyDelta uses.
-                    _currentDistance[i] = _terrains[i].detailObjectDistance = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_detailDistance"), 50.0f, 250.0f);
+                    _model.detailDistance = _currentDistance[i] = _terrains[i].detailObjectDistance = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_detailDistance"), 50.0f, 250.0f);
                 }
+                _dirty = true;
             }
         }
 

@@ -104,8 +104,9 @@ namespace ZalriRo.Type
                 for (int i = 0; i < _terrains.Count; i++)
                 {
                     // The one stored value goes to every terrain, clamped to 0 to 1.
-                    _currentLOD[i] = _terrains[i].heightmapMaximumLOD = Mathf.Clamp(PlayerPrefs.GetInt("Terrain_perf_heightmapLOD"), 0, 1);
+                    _model.heightmapMaximumLOD = _currentLOD[i] = _terrains[i].heightmapMaximumLOD = Mathf.Clamp(PlayerPrefs.GetInt("Terrain_perf_heightmapLOD"), 0, 1);
                 }
+                _dirty = true;
             }
         }
 

@@ -95,8 +95,9 @@ namespace ZalriRo.Type
                 {
                     // The one stored value goes to every terrain, clamped to the same range
                     // ApplyDelta uses.
-                    _currentPixelError[i] = _terrains[i].heightmapPixelError = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_pixelError"), 8.0f, 64.0f);
+                    _model.pixelError = _currentPixelError[i] = _terrains[i].heightmapPixelError = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_pixelError"), 8.0f, 64.0f);
                 }
+                _dirty = true;
             }
         }
 

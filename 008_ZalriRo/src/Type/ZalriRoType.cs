@@ -195,6 +195,7 @@ namespace ZalriRo.Type
 					l[_layerId] = _currentZFar[i] = Mathf.Clamp(PlayerPrefs.GetFloat("camera_"+_layerId+"_zFar"),100f,250f);
 					_camera[i].layerCullDistances = l.ToArray();
 				}
+				_dirty = true;
 			}
 		}
 	}
@@ -278,7 +279,10 @@ namespace ZalriRo.Type
 		public override void Load()
 		{
 			if(PlayerPrefs.HasKey("GL_perf_lvl"))
+			{
 				QualitySettings.SetQualityLevel(_currentLevel = _model.graphicMode = PlayerPrefs.GetInt ("GL_perf_lvl"));
+				_dirty = true;
+			}
 		}
 	}
 
@@ -368,8 +372,9 @@ namespace ZalriRo.Type
 			{
 				for (int i = 0; i < _terrains.Count; i++)
 				{
-					_currentBaseMapDist[i] = _terrains[i].basemapDistance = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_baseMapDist"),0f,150f);
+					_model.basemapDistance = _currentBaseMapDist[i] = _terrains[i].basemapDistance = Mathf.Clamp(PlayerPrefs.GetFloat("Terrain_perf_baseMapDist"),0f,150f);
 				}
+				_dirty = true;
 			}
 		}
 	}
