@@ -11,7 +11,7 @@ namespace Tests.FentanorCtl
 	{
 		const int LAYER = 9;
 
-		static T PathObject<T>(string name) where T : AbstractPathController
+		static T PathObject<T>(string name, System.Action<T> setUp = null) where T : AbstractPathController
 		{
 			GameObject go = Scene.Object(name);
 			go.layer = LAYER;
@@ -24,6 +24,7 @@ namespace Tests.FentanorCtl
 				point.AddComponent<WaypointController>().startNode = i == 0;
 			}
 			go.GetComponentsInChildren<WaypointController>(true)[0].AddConnexion(new Waypoint { waypointController = go.GetComponentsInChildren<WaypointController>(true)[1] }, false);
+			if (setUp != null) setUp(controller);
 			go.SetActive(true);
 			return controller;
 		}
@@ -54,6 +55,26 @@ namespace Tests.FentanorCtl
 			Assert.Same(grid.graph, env.pathManager.navMesh);
 			Assert.Equal(1, env.navmeshManager.GetWaypointsGraph("").NumNodes);
 			Assert.Null(EnvironmentManager.instance.GetEnvironment(AiScene.LAYER));
+		}
+
+		[Fact]
+		public void CleanedChildrenStayInTheGraphsOfAnEnvironmentThatComesAFrameLater()
+		{
+			// On a layer of their own, and disabled until the environment is there.
+			WaypointGraphController waypoints = PathObject<WaypointGraphController>("Waypoints", c => { c.gameObject.layer = LAYER + 1; c.cleanChildren = true; c.enabled = false; });
+			NavigationZoneController zone = PathObject<NavigationZoneController>("Zone", c => { c.gameObject.layer = LAYER + 1; c.cleanChildren = true; c.enabled = false; });
+			PlayerLoop.RunFrame();
+			Assert.Empty(zone.GetComponentsInChildren<WaypointController>());
+			GameObject later = Scene.Object("LaterEnvironment");
+			later.layer = LAYER + 1;
+			EnvironmentController controller = later.AddComponent<EnvironmentController>();
+			later.SetActive(true);
+			waypoints.enabled = zone.enabled = true;
+			PlayerLoop.RunFrame();
+
+			Environment env = controller.environment;
+			Assert.Equal(2, env.pathManager.GetWaypointsGraph(waypoints.graphKey).NumNodes);
+			Assert.Equal(1, env.navzoneManager.GetWaypointsGraph(zone.graphKey).NumNodes);
 		}
 
 		[Fact]

@@ -116,10 +116,14 @@ namespace Fentanor.AI.Controller
 				_environment.pathManager.AddWaypointsGraph(graphKey, _graph);
 			}
 
-			// Runs after registration so the graphs are already built before the children are
-			// cleaned.
+			// Runs after registration, and builds the graphs first where registration waits for an
+			// environment, so they are built before the children are cleaned.
 			if (cleanChildren)
+			{
+				if (_navgraph == null)
+					BuildGraph();
 				CleanChildren();
+			}
 		}
 
 		/// <summary>

@@ -48,8 +48,13 @@ namespace Fentanor.AI.Controller
 			if (displayOnGame)
 				gameObject.AddComponent<LineRenderer>();
 			
+			// Where registration waits for an environment, the graph is built before the children go.
 			if (cleanChildren)
+			{
+				if (_graph == null)
+					BuildGraph();
 				CleanChildren();
+			}
 		}
 		
 		public virtual void Start()
