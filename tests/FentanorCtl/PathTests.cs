@@ -75,6 +75,20 @@ namespace Tests.FentanorCtl
 			Assert.All(corner.Edges, e => Assert.Contains(e.endNode.Edges, back => back.endNode == corner));
 		}
 
+		// The editor's grid button again, with the controller away from the origin or a finer grid.
+		[Theory]
+		[InlineData(20f, 1f)]
+		[InlineData(0f, 0.5f)]
+		public void TheRegeneratedGridLeavesOutAllOfTheRock(float x, float scale)
+		{
+			StartAi(1);
+			PathNavigationController grid = GameObject.Find("Grid").GetComponent<PathNavigationController>();
+			grid.transform.position = new Vector3(x, 0f, 0f);
+			grid.scale = scale;
+			grid.GeneratePathGraph();
+			Assert.DoesNotContain(grid.GetComponentsInChildren<WaypointController>(), w => Vector3.Distance(w.transform.position, new Vector3(1f, 0f, 1f)) <= 1.5f);
+		}
+
 		[Fact]
 		public void TheHandMadeNavmeshJoinsItsAreas()
 		{

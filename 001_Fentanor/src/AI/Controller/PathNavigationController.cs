@@ -155,10 +155,11 @@ namespace Fentanor.AI.Controller
             foreach(AbstractAgentController abstractAgent in abstractAgentList)
             {
                 Transform obstaclesTransform = abstractAgent.gameObject.transform;
-                if (obstaclesTransform.position.x > this.transform.position.x - size * scale/2 
-                    && obstaclesTransform.position.x < this.transform.position.x + size * scale/2
-                    && obstaclesTransform.position.z > this.transform.position.z - size * scale/2
-                    && obstaclesTransform.position.z < this.transform.position.z + size * scale/2 )
+                // The grid is centred on world origin, as the waypoints are laid above.
+                if (obstaclesTransform.position.x > - size * scale/2 
+                    && obstaclesTransform.position.x < size * scale/2
+                    && obstaclesTransform.position.z > - size * scale/2
+                    && obstaclesTransform.position.z < size * scale/2 )
                 {
                     // Determine the position into the grid
                     int obstaclesOnMapX = Mathf.RoundToInt(obstaclesTransform.position.x / scale) + size / 2;
@@ -166,8 +167,8 @@ namespace Fentanor.AI.Controller
                     // above.
                     int obstaclesOnMapY = Mathf.RoundToInt(obstaclesTransform.position.z / scale) + size / 2;
 
-                    // Remove nodes in rectangle around obstacle 
-                    int boundOffset   = (int)abstractAgent.body.boundingSphereRadius;
+                    // Remove nodes in rectangle around obstacle; the radius is counted in grid cells
+                    int boundOffset   = Mathf.CeilToInt(abstractAgent.body.boundingSphereRadius / scale);
 
                     // Clamped into 0..size-1 so the scan window never leaves the grid.
                     int upperBoudIdX = Mathf.Max(obstaclesOnMapX - boundOffset, 0);
