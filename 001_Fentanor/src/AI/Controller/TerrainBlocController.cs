@@ -252,7 +252,9 @@ namespace Fentanor.AI.Controller {
                     GraphNode<Vector3> nearestNodeFromStart = navzoneGraph.GetNearestNodeFrom(spawn);
                     Graph<Capsule> navzone = environment.navzoneManager.GetWaypointsGraph(navZoneSelector.pathName);
 
-                    navzoneGraph.PushGraph(terrainNavzoneGraph, terrainNavzoneGraph.Nodes[0], terrainNavzoneGraph.Nodes[terrainNavzoneGraph.NumNodes -1 ], nearestNodeFromStart);
+                    // A layout whose tiles hold no zones has no chain to push.
+                    if (terrainNavzoneGraph.NumNodes > 0)
+                        navzoneGraph.PushGraph(terrainNavzoneGraph, terrainNavzoneGraph.Nodes[0], terrainNavzoneGraph.Nodes[terrainNavzoneGraph.NumNodes -1 ], nearestNodeFromStart);
                     // Radius and orientation scale come from the first existing zone node, so that
                     // graph must be non-empty.
                     Fentanor.AI.Pathfinding.NavigationZone.BuildGraphFrom(navzoneGraph,
@@ -266,7 +268,8 @@ namespace Fentanor.AI.Controller {
                 {
                     // Same attachment as for the navigation zones, on the waypoint graph.
                     GraphNode<Vector3> nearestNodeFromStart = pathGraph.GetNearestNodeFrom(spawn);
-                    pathGraph.PushGraph(terrainPathGraph, terrainPathGraph.Nodes[0], terrainPathGraph.Nodes[terrainPathGraph.NumNodes - 1], nearestNodeFromStart);
+                    if (terrainPathGraph.NumNodes > 0)
+                        pathGraph.PushGraph(terrainPathGraph, terrainPathGraph.Nodes[0], terrainPathGraph.Nodes[terrainPathGraph.NumNodes - 1], nearestNodeFromStart);
                 }
             }
 

@@ -191,6 +191,8 @@ namespace Fentanor.AI.Controller
 		{
 			List<Vector3> points = new List<Vector3>();
 
+			Gizmos.color = color;
+
 			// Gizmo size follows camera distance, clamped to 1 through 100, so the circle radius
 			// ranges from about 0.03 to 3.3.
 			float distanceFrom = Mathf.Max(1f, Mathf.Min(Vector3.Distance(Camera.current.transform.position, transform.position), 100f));
@@ -211,7 +213,6 @@ namespace Fentanor.AI.Controller
 			if (points.Count > 0)
 				Gizmos.DrawLine(points[points.Count - 1], points[0]);
 
-			Gizmos.color = color;
 			Gizmos.DrawCube(transform.position, Vector3.one * distanceFrom/40f);
 
 			foreach (Waypoint waypoint in connexion)

@@ -33,7 +33,7 @@ namespace Fentanor.AI.Controller.Pathfinding
             
             // Resets the shared gizmo matrix so later gizmo drawing is not transformed by the last
             // hole.
-            Gizmos.matrix = new Matrix4x4();
+            Gizmos.matrix = Matrix4x4.identity;
         }
         #endregion member function
     }

@@ -308,9 +308,8 @@ namespace Fentanor.AI.Controller.Pathfinding
                     computing = false;
 
                     _stopWatch.Stop();
-                    // Elapsed.Seconds is only the seconds part of the TimeSpan, so a run lasting
-                    // 75.2 s logs "15.200s"; minutes are not included.
-                    UnityEngine.Debug.Log("NavMesh generation : " + _stopWatch.Elapsed.Seconds + "." + _stopWatch.Elapsed.Milliseconds.ToString("000") + "s");
+                    // Whole seconds of the run, minutes included, e.g. 75.2 s logs "75.200s".
+                    UnityEngine.Debug.Log("NavMesh generation : " + (int)_stopWatch.Elapsed.TotalSeconds + "." + _stopWatch.Elapsed.Milliseconds.ToString("000") + "s");
                     // The polygons join the navmesh that the navmesh controller registered for its layer.
                     if (navmeshController != null)
                         Fentanor.AI.Core.Msa.EnvironmentManager.instance.GetEnvironment(navmeshController.gameObject.layer).navmeshManager.GetWaypointsGraph(navmeshController.graphKey).MergeGraph(ComputeNavMesh());
