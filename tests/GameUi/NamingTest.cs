@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Prisaro.Event;
 using Prisaro.Model;
 using Prisaro.Type;
 using UnityEngine.UI;
@@ -7,9 +9,9 @@ namespace Tests.GameUi
 {
 	public class NamingTest : UiWorld
 	{
-		Horse Obtain()
+		Horse Obtain(bool stable = true)
 		{
-			Horse horse = new Horse(9, "", new[] { 10, 10, 10 }, true, 0, 0, 0, false, 0, 0, 0, 1, false, 0);
+			Horse horse = new Horse(9, "", new[] { 10, 10, 10 }, stable, 0, 0, 0, false, 0, 0, 0, 1, false, 0);
 			Model<HorsesModel>().AddHorse(horse);
 			Play("frames 1");
 			return horse;
@@ -64,6 +66,45 @@ namespace Tests.GameUi
 		}
 
 		[Fact]
+		public void CustomizeWhenEveryHealthyPaddockHorseTrainsSwapsTheCurrentHorse()
+		{
+			StartMain();
+			HorsesModel horses = Model<HorsesModel>();
+			horses.GetHorseById(1).isInTraining = true;
+			Horse horse = Obtain();
+			Play("type HorseNameField Blaze", "tap CustomizeButton");
+			Assert.True(horse.isInPaddock);
+			Assert.Equal(3, horses.GetPaddockHorses().Count);
+			Assert.Equal(9u, horses.currentHorseId);
+		}
+
+		void UpdateStableUnderAPopup()
+		{
+			Play("tap CancelActivityButton");
+			main.dispatcher.Dispatch(new StableEvent(StableEvent.SWITCH_STABLE_HORSES, new List<uint> { 4, 3 }));
+			Assert.Equal("LEAVE THE CHALLENGE?", Text("Title"));
+			Assert.Equal(1u, Model<HorsesModel>().GetCurrentPaddockHorse().id);
+		}
+
+		[Fact]
+		public void AHorseRiddenFromThePaddockIsNoLongerPending()
+		{
+			StartMain();
+			Obtain(false);
+			Play("type HorseNameField Blaze", "tap RideButton");
+			UpdateStableUnderAPopup();
+		}
+
+		[Fact]
+		public void AHorseLeftUnnamedIsNoLongerPending()
+		{
+			StartMain();
+			Obtain();
+			Play("tap ChangeHorseNameCloseButton");
+			UpdateStableUnderAPopup();
+		}
+
+		[Fact]
 		public void WhenEveryPaddockHorseIsSickTheNewHorseWaitsBehindAnInformativePopup()
 		{
 			StartMain();
@@ -75,6 +116,7 @@ namespace Tests.GameUi
 			Play("tap InformativeOkButton");
 			Assert.Null(Text("Content"));
 			Assert.False(horse.isInPaddock);
+			UpdateStableUnderAPopup();
 		}
 	}
 }

@@ -165,6 +165,7 @@ namespace Prisaro.Service
             // PopupHiddenHandler is unbound first, so cancelling never triggers the state change.
             UIManager.PopupManager.instance.popupHidden.Unbind(PopupHiddenHandler);
             UIManager.PopupManager.instance.PopView();   
+            _newHorse = null;
         }
 
         /// <summary>
@@ -183,6 +184,7 @@ namespace Prisaro.Service
                 // A horse already in the paddock needs no swap, so the popup is closed here.
                 // Otherwise it is closed in NewHorsePlacedHandler after stableUpdated fires.
                 UIManager.PopupManager.instance.PopView();
+                _newHorse = null;
             }
         }
 
@@ -195,6 +197,9 @@ namespace Prisaro.Service
                 otherHorseId = _horsesModel.currentHorseId;
             else
                 otherHorseId = GetLowestPaddockHorseId();
+            // When every healthy paddock horse is training, the current horse makes room, as for Ride.
+            if (otherHorseId == 0)
+                otherHorseId = _horsesModel.currentHorseId;
 
             switchUintList.Add(_newHorse.id);
             switchUintList.Add(otherHorseId);
@@ -279,6 +284,7 @@ namespace Prisaro.Service
         private void CloseInformativePopup(int uiPopupValidationType)
         {
             UIManager.PopupManager.instance.PopView();
+            _newHorse = null;
         }
 
         /// <summary>
