@@ -1,3 +1,6 @@
+using Assets.Source.Service;
+using Player.Scenes;
+using Prisaro.Event;
 using Prisaro.Model;
 using QuestTool.Type;
 using UnityEngine.UI;
@@ -40,6 +43,26 @@ namespace Tests.GameUi
 			Assert.True(cancel.interactable);
 			Play("tap CancelActivityButton");
 			Assert.Equal("LEAVE THE CHALLENGE?", Text("Title"));
+		}
+
+		[Fact]
+		public void WithoutAStoryQuestServiceTheObjectiveDecides()
+		{
+			main = MainScene.Build();
+			main.UnregisterService(main.services.Find(s => s.serviceId == ScenarioService.STORY_QUEST));
+			UnityEngine.PlayerLoop.RunFrames(5);
+			Assert.True(Widget<Button>("CancelActivityButton").interactable);
+		}
+
+		[Fact]
+		public void ADestroyedButtonNoLongerFollowsTheObjective()
+		{
+			StartMain();
+			Button cancel = Widget<Button>("CancelActivityButton");
+			UnityEngine.Object.Destroy(cancel.gameObject);
+			Play("frames 1");
+			main.dispatcher.Dispatch(new ActivityEvent(ActivityEvent.CANCEL_ACTIVITIES));
+			Assert.True(cancel.interactable);
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace Prisaro.Mediator
             {
                 // && binds tighter than ||, so this is enabled for a running quest or for a
                 // challenge, personality stamps or story quest objective.
-                _cancelActivityButton.interactable = _questService.currentQuest != null && _questService.currentQuest.state == QuestTool.Enum.QuestState.RUNNING ||
+                _cancelActivityButton.interactable = _questService != null && _questService.currentQuest != null && _questService.currentQuest.state == QuestTool.Enum.QuestState.RUNNING ||
                                                         objective.type == ObjectiveType.CHALLENGE || objective.type == ObjectiveType.PERSONNALITY_STAMPS || objective.type == ObjectiveType.STORY_QUEST;
 
                 // A mandatory story quest can never be cancelled, whatever the rule above decided.
@@ -194,6 +194,15 @@ namespace Prisaro.Mediator
 		private	void	CancelPopupHandler(Int32 popupId)
 		{
 			PopupManager.instance.PopView();
+		}
+
+		public override void Destroy()
+		{
+			base.Destroy();
+
+			// Bound only in the main context, once ModelsReady ran.
+			if (_navigationModel != null)
+				_navigationModel.objectiveChanged.Unbind(ObjectiveChanged);
 		}
     }
 }
