@@ -1,5 +1,7 @@
 using Ownion.Event;
+using Player.Scenes;
 using Prisaro.Event;
+using Prisaro.Mediator;
 using Prisaro.Model;
 using Prisaro.Service;
 using Prisaro.Type;
@@ -38,6 +40,33 @@ namespace Tests.GameUi
 			Model<HorsesModel>().GetCurrentPaddockHorse().confidenceChanged.Execute(3);
 			Assert.Equal("confidence 3/5", Text("Confidence3"));
 			Assert.Null(Text("Confidence1"));
+		}
+
+		[Fact]
+		public void DestroyedHorseWidgetsNoLongerFollowThePaddockHorse()
+		{
+			StartMain();
+			Play("tap NextHorseButton");
+			GameObject training = GameObject.Find("TrainingFeedback");
+			Text jump = Widget<Text>("JumpStatValue");
+			Object.Destroy(GameObject.Find("TrainingIcon"));
+			Object.Destroy(GameObject.Find("JumpStat"));
+			Play("frames 1", "tap NextHorseButton");
+			Assert.True(training.activeSelf);
+			Assert.Equal("12", jump.text);
+		}
+
+		[Fact]
+		public void APreviewWidgetKeepsTheProgressAndFillsThePreviewToTheNextLevel()
+		{
+			main = MainScene.Build();
+			Scene.Set(Widget<HorseTrainingStatMediator>("JumpStat"), "_useSelectedTraining", true);
+			Scene.Set(Widget<HorseTrainingStatMediator>("JumpStat"), "_isTrainingPreview", true);
+			PlayerLoop.RunFrames(5);
+			main.dispatcher.Dispatch(new MVCEvent<ApplicationState>(ApplicationEvent.CHANGE_STATE, ApplicationState.TRAINING_LEVEL_CHOICE));
+			Assert.Equal("06", Text("JumpStatValue"));
+			Assert.Equal(0.2f, Widget<Image>("JumpStat_statProgressValueImage").fillAmount, 3);
+			Assert.Equal(1f, Widget<Image>("JumpStat_statTrainingPreviewImage").fillAmount);
 		}
 
 		[Fact]

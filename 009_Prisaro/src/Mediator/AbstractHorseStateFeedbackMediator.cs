@@ -48,5 +48,17 @@ namespace Prisaro.Mediator
         }
 
         protected abstract void SetFeedback();
+
+        public override void Destroy()
+        {
+            base.Destroy();
+
+            // Nothing was bound if Initialize never ran.
+            if (this._horsesModel != null)
+            {
+                this._horsesModel.UnbindPaddockHorseChangedCallback(new Action<Horse>(this.PaddockHorseChangedHandler));
+                this._applicationModel.applicationStateChanged.Unbind(new Action<ApplicationState>(this.ApplicationStateChangedHandler));
+            }
+        }
     }
 }

@@ -222,9 +222,9 @@ namespace Prisaro.Mediator
             }
 
             // Préparation des jauges de préview
-            _statProgressValueImage.fillAmount = 0f;
+            _statProgressValueImage.fillAmount = Horse.ComputeCurrentCompletion(horseCurrentStat, horseCurrentSkillPoint);
 
-            _statTrainingPreviewImage.fillAmount = 0f;
+            _statTrainingPreviewImage.fillAmount = Horse.ComputeCurrentCompletion(horseCurrentStat, trainingStat);
             _statTrainingPreviewImage.enabled = true;
 
             // The overflow gauges start hidden on each preview.
@@ -315,6 +315,20 @@ namespace Prisaro.Mediator
                 {
                     _passiveTrainingModel.trainingLevelChanged.Unbind(TrainingLevelChangedHandler);
                 }
+            }
+        }
+
+        public override void Destroy()
+        {
+            base.Destroy();
+
+            // Nothing was bound if Initialize never ran.
+            if (_horsesModel != null)
+            {
+                _horsesModel.UnbindPaddockHorseChangedCallback(CurrentPaddockHorseChangeHandler);
+                _applicationModel.applicationStateChanged.Unbind(ApplicationStateChangeHandler);
+                _passiveTrainingModel.trainingTypeChanged.Unbind(TrainingTypeChangedHandler);
+                _passiveTrainingModel.trainingLevelChanged.Unbind(TrainingLevelChangedHandler);
             }
         }
     }
