@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Ownion.Context;
 using Ownion.Controller;
 using Ownion.Event;
+using Ownion.EventDispatcher;
 using Ownion.Mediator;
 using Ownion.Model;
 using Ownion.Type;
@@ -21,9 +22,10 @@ namespace Tests.Ownion
 		class PingController : AbstractController
 		{
 			public static List<int> heard = new List<int>();
+			public static Dispatcher used;
 			public override void CreationComplete() { }
 			public override void Reset() { }
-			public override void Execute() { heard.Add(evt.id); }
+			public override void Execute() { heard.Add(evt.id); used = Dispatcher; }
 		}
 
 		/// <summary>A nested context of the test, as a level scene would add one.</summary>
@@ -82,6 +84,54 @@ namespace Tests.Ownion
 			main.dispatcher.BroadcastDown(new MVCEvent(PING));
 			Assert.Equal(new[] { PING }, callbacks);
 			Assert.Equal(2, PingController.heard.Count);
+		}
+
+		[Fact]
+		public void WhenTheMainContextGoesItsSlaveTakesOverWithItsControllersAndDispatcher()
+		{
+			MainContext main = MainScene.Build();
+			GameObject go = Scene.Object("Level");
+			LevelContext level = go.AddComponent<LevelContext>();
+			go.SetActive(true);
+			PlayerLoop.RunFrames(3);
+			PingController.heard.Clear();
+			main.dispatcher.Dispatch(new MVCEvent(PING));
+			Assert.Same(main.dispatcher, PingController.used);
+
+			Object.Destroy(main.gameObject);
+			PlayerLoop.RunFrame();
+			level.dispatcher.Dispatch(new MVCEvent(PING));
+			Assert.Equal(2, PingController.heard.Count);
+			Assert.Same(level.dispatcher, PingController.used);
+		}
+
+		[Fact]
+		public void QuitRemovesTwoNestedContextsWithoutError()
+		{
+			MainScene.Build();
+			for (int i = 0; i < 2; ++i)
+				Scene.Object("Level" + i).AddComponent<LevelContext>().gameObject.SetActive(true);
+			PlayerLoop.RunFrames(3);
+			List<LogType> logged = new List<LogType>();
+			Application.LogCallback seen = (c, s, t) => logged.Add(t);
+			Application.logMessageReceived += seen;
+			try { PlayerLoop.Quit(); }
+			finally { Application.logMessageReceived -= seen; }
+			Assert.DoesNotContain(LogType.Exception, logged);
+		}
+
+		[Fact]
+		public void AStateListenerThatBindsAgainHearsTheNextChange()
+		{
+			MainContext main = MainScene.Build();
+			PerformanceModel model = main.models.GetModel<PerformanceModel>();
+			List<ModelState> heard = new List<ModelState>();
+			System.Action<ModelState> follow = null;
+			follow = state => { heard.Add(state); model.stateChanged.Bind(follow); };
+			model.stateChanged.Bind(follow);
+			PlayerLoop.RunFrames(3);
+			model.state = ModelState.DESTROY;
+			Assert.Equal(new[] { ModelState.READY, ModelState.DESTROY }, heard);
 		}
 
 		[Fact]

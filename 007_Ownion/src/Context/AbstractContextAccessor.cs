@@ -15,8 +15,8 @@ namespace Ownion.Context
     public abstract class AbstractContextAccessor
     {
         /// <summary>
-        /// The dispatcher is cached on first use, so the accessor keeps using the dispatcher of the
-        /// context that was current at that moment, even after the current context changes.
+        /// The dispatcher is read again on each use, so the accessor follows the current context
+        /// when it changes.
         /// </summary>
         private Dispatcher _dispatcher = null;
 
@@ -27,7 +27,7 @@ namespace Ownion.Context
         {
             get
             {
-                if ( _dispatcher == null ) _dispatcher = ContextHandler.GetInstance().CurrentContext.dispatcher;
+                _dispatcher = ContextHandler.GetInstance().CurrentContext.dispatcher;
                 return _dispatcher;
             }
         }

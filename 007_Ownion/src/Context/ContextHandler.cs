@@ -66,15 +66,18 @@ namespace Ownion.Context
         public void RemoveContext( AbstractContext context )
         {
             _contexts.Remove( context );
-            // When the current context is removed, its first slave is promoted. The other slaves
-            // stay in the removed context's list.
+            // When the current context is removed, its first slave is promoted and leaves the removed
+            // context's list, so it keeps its dispatcher. The other slaves stay in that list.
             if( context == _currentContext )
             {
                 _currentContext = null;
                 if ( context.slaves.Count > 0 )
+                {
                     _currentContext = context.slaves[0];
+                    context.RemoveSlaveContext( _currentContext );
+                }
             }
-            else
+            else if ( _currentContext != null )
                 _currentContext.RemoveSlaveContext( context );
         }
 

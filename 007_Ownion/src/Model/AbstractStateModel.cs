@@ -18,10 +18,13 @@ namespace Ownion.Model
                 if(value != _state)
                 {
                     _state = value;
-                    _stateChanged.Execute(_state);
+                    Signal<ModelState> fired = _stateChanged;
+                    _stateChanged = new Signal<ModelState>();
+                    fired.Execute(_state);
                     // Listeners are cleared after each change, so any binding hears only the next
-                    // state change and must rebind for later ones.
-                    _stateChanged.Dispose();
+                    // state change and must rebind for later ones; a rebinding made while the
+                    // change is heard goes to the new signal and so hears the next one.
+                    fired.Dispose();
                 }
             }
         }
