@@ -77,11 +77,11 @@ namespace Fentanor.AI.Core.Msa
 
 		private void Initialize()
 		{
-			// Distances are filled only when none are set yet, with -1 meaning unknown; otherwise
-			// _matchAgents is left as it is.
-			if(_agentToDistance.Count == 0) for(int i=0;i<_agents.Count;i++)
+			// The matches are rebuilt for the new list; a distance not known yet is set to -1.
+			_matchAgents.Clear();
+			for(int i=0;i<_agents.Count;i++)
 			{
-				_agentToDistance[_agents[i]] = -1;
+				if(!_agentToDistance.ContainsKey(_agents[i])) _agentToDistance[_agents[i]] = -1;
 				_matchAgents.Add(i);
 			}
 
@@ -187,12 +187,11 @@ namespace Fentanor.AI.Core.Msa
 
 		public AgentSet Clone()
 		{
-			// The clone shares the agent list and distance map with this set, and starts with no
-			// filters and no matches.
-			return new AgentSet()
+			// The clone has its own copies of the agent list and distance map, and starts with no
+			// filters, so it matches every agent.
+			return new AgentSet(new List<Agent>(this._agents))
 			{
-				_agents = this._agents,
-				_agentToDistance = this._agentToDistance
+				_agentToDistance = new Dictionary<Agent, float>(this._agentToDistance)
 			};
 		}
 
