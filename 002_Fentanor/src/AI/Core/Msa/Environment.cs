@@ -389,7 +389,7 @@ namespace Fentanor.AI.Core.Msa
 		{
 			// Still inside the startup skip window: clocks are rebased to now and no resumed
 			// signal is sent.
-			if(_numFrame < _skippedFrames)
+			if(_numFrame <= _skippedFrames)
 			{
 				_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
 				_lastFrameTime			= Time.realtimeSinceStartup - 0.02f;
@@ -451,13 +451,13 @@ namespace Fentanor.AI.Core.Msa
 			}
 			else
 			{
-				// The fixed delta is measured on every call, even when no step is due, so it
-				// covers only the time since the previous Update call.
+				// The fixed delta is measured only when a step is due, so it covers the time since
+				// the previous step.
 				bool condition				= time >= _nextFixedUpdateTime;
-				_fixedDeltaTime				= (time - _fixedLastFrameTime) * _timeScale;
-				_fixedLastFrameTime			= time;
 			if(condition)
 			{
+				_fixedDeltaTime				= (time - _fixedLastFrameTime) * _timeScale;
+				_fixedLastFrameTime			= time;
 				// Unscaled real time since the last step; timers receive this value, so timeScale
 				// does not speed them up.
 				_envUdateDeltaTime 			= time - _lastEnvUpdateTime;
