@@ -78,9 +78,10 @@ namespace Fentanor.AI.Core
         private Dictionary<string, DataSourceEnum> _variablesSource = null;
 
         /// <summary>
-        /// To keep track of which agent this node current set variables are about.
+        /// To keep track of which agent this node current set variables are about: a tracked agent
+        /// id to, per agent that stores it, the variable name it is stored under.
         /// </summary>
-        private Dictionary<uint, string> _agentIdToKey = null;
+        private Dictionary<uint, Dictionary<uint, string>> _agentIdToKey = null;
 
         /// <summary>
         /// Maps a tracked agent id to the ids of agents that store it in a variable.
@@ -154,7 +155,7 @@ namespace Fentanor.AI.Core
             _variables = new HashSet<string>();
             _variablesSource = new Dictionary<string, DataSourceEnum>();
             _entries = new HashSet<string>();
-            _agentIdToKey = new Dictionary<uint, string>();
+            _agentIdToKey = new Dictionary<uint, Dictionary<uint, string>>();
             _agentVariableToAgents = new Dictionary<uint, HashSet<uint>>();
             _agentToAgentVariables = new Dictionary<uint, HashSet<uint>>();
 
@@ -317,7 +318,8 @@ namespace Fentanor.AI.Core
             if (agent == null)
                 return;
 
-            GetAgentKeyTable()[agent.id] = agentKey;
+            if (!GetAgentKeyTable().ContainsKey(agent.id))
+                GetAgentKeyTable()[agent.id] = new Dictionary<uint, string>();
             
             // Find the root of the tree.
             AbstractBehaviourNode node = this;
@@ -339,6 +341,7 @@ namespace Fentanor.AI.Core
 
                 _agentVariableToAgents[agent.id].Add(sourceAgent.id);
                 _agentToAgentVariables[sourceAgent.id].Add(agent.id);
+                GetAgentKeyTable()[agent.id][sourceAgent.id] = agentKey;
 
                 // An agent with a body but no locomotion only gets a static position.
                 if (body != null && locomotion == null)
@@ -408,7 +411,7 @@ namespace Fentanor.AI.Core
         private void LocomotionModuleChangedHandler(LocomotionModule locomotion)
         {
             Agent agentA = locomotion.Owner;
-            string agentAKey = GetAgentKeyTable()[agentA.id];
+            Dictionary<uint, string> agentAKeys = GetAgentKeyTable()[agentA.id];
 
             // UpdateData writes for currentAgent, so it is swapped per tracking agent and restored
             // afterwards.
@@ -431,6 +434,7 @@ namespace Fentanor.AI.Core
                     }
                     else
                     {
+                        string agentAKey = agentAKeys[agentBId];
                         UpdateData<UnityEngine.Vector3>(agentAKey + ".position", locomotion.Actor.position);
                         UpdateData<UnityEngine.Vector3>(agentAKey + ".direction", locomotion.Actor.direction);
                         UpdateData<float>(agentAKey + ".maxSpeed", locomotion.engine.maxSpeed);
@@ -454,7 +458,7 @@ namespace Fentanor.AI.Core
         {
             LocomotionModule locomotion = agent.GetModule<LocomotionModule>();
 
-            string agentKey = GetAgentKeyTable()[agent.id];
+            string agentKey = GetAgentKeyTable()[agent.id][agent.id];
             DataContainer container = GetAgentDatabase()[agent.id];
             
             if (locomotion != null && locomotion.moved.HasCallback(LocomotionModuleChangedHandler))
@@ -462,12 +466,12 @@ namespace Fentanor.AI.Core
 
             foreach (uint dependentAgentId in _agentToAgentVariables[agent.id])
             {
-                container.Remove<UnityEngine.Vector3>(GetAgentKeyTable()[dependentAgentId] + ".position");
-                container.Remove<UnityEngine.Vector3>(GetAgentKeyTable()[dependentAgentId] + ".direction");
-                container.Remove<float>(GetAgentKeyTable()[dependentAgentId] + ".speed");
-                container.Remove<float>(GetAgentKeyTable()[dependentAgentId] + ".targetSpeed");
-                container.Remove<float>(GetAgentKeyTable()[dependentAgentId] + ".maxSpeed");
-                container.Remove<float>(GetAgentKeyTable()[dependentAgentId] + ".angularSpeed");
+                container.Remove<UnityEngine.Vector3>(GetAgentKeyTable()[dependentAgentId][agent.id] + ".position");
+                container.Remove<UnityEngine.Vector3>(GetAgentKeyTable()[dependentAgentId][agent.id] + ".direction");
+                container.Remove<float>(GetAgentKeyTable()[dependentAgentId][agent.id] + ".speed");
+                container.Remove<float>(GetAgentKeyTable()[dependentAgentId][agent.id] + ".targetSpeed");
+                container.Remove<float>(GetAgentKeyTable()[dependentAgentId][agent.id] + ".maxSpeed");
+                container.Remove<float>(GetAgentKeyTable()[dependentAgentId][agent.id] + ".angularSpeed");
             }
 
             GetAgentDatabase().Remove(agent.id);
@@ -497,7 +501,7 @@ namespace Fentanor.AI.Core
             return _variables;
         }
 
-        private Dictionary<uint, string> GetAgentKeyTable()
+        private Dictionary<uint, Dictionary<uint, string>> GetAgentKeyTable()
         {
             if (_agentIdToKey == null)
             {
@@ -521,7 +525,8 @@ namespace Fentanor.AI.Core
         /// </summary>
         public T AccessData<T>(string key)
         {
-            // Keys not declared as variables fall back to the shared database.
+            // Keys not declared as variables, and node keys this node does not hold, fall back to
+            // the shared database.
             if (GetVariablesSet().Contains(key))
             {
                 if (_variablesSource[key] == DataSourceEnum.BEHAVIOUR)
@@ -530,7 +535,7 @@ namespace Fentanor.AI.Core
                     return GetAgentBlackBoard()[currentAgent.id].Get<T>(key);
                 else if (_variablesSource[key] == DataSourceEnum.GLOBAL)
                     return BehaviourTree.globalData.Get<T>(key);
-                else
+                else if (_nodeData != null && _nodeData.ContainKey<T>(key))
                     return _nodeData.Get<T>(key);
             }
 
@@ -579,8 +584,8 @@ namespace Fentanor.AI.Core
                     return GetAgentBlackBoard()[currentAgent.id].ContainKey<T>(key);
                 else if (_variablesSource[key] == DataSourceEnum.GLOBAL)
                     return BehaviourTree.globalData.ContainKey<T>(key);
-                else
-                    return _nodeData.ContainKey<T>(key);
+                else if (_nodeData != null && _nodeData.ContainKey<T>(key))
+                    return true;
             }
 
             return GetShareDatabase().ContainKey<T>(key);
