@@ -58,6 +58,7 @@ namespace Fentanor.Type
         public Body(Body body)
         {
             boundingSphereRadius = body.boundingSphereRadius;
+            boundingBoxRadius = body.boundingBoxRadius;
             _sqrBoundingSphereRadius = body._sqrBoundingSphereRadius;
             shape = body.shape;
             boxSize.Set(body.boxSize.x, body.boxSize.y, body.boxSize.z);
@@ -111,10 +112,13 @@ namespace Fentanor.Type
         /// </summary>
         public void Reset()
         {
+            shape = Fentanor.Enum.Shape.SPHERE;
             boundingSphereRadius = 1.0f;
+            boundingBoxRadius = 1.0f;
             _sqrBoundingSphereRadius = 1.0f;
             boxSize.Set(1,1,1);
             offset.Set(0,0,0);
+            _currentOffset.Set(0,0,0);
         }
     }
 }
