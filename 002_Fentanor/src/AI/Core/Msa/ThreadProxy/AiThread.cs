@@ -455,9 +455,11 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 Body targetBody = null;
                 Quaternion targetOrientation = default(Quaternion);
 
-                // These reads happen outside agentPropertyLock, unlike the reads above.
-                targetBody = _threadDecorator._agentIdToBody[collidings[i]];
-                targetOrientation = _threadDecorator._agentIdToOrientation[collidings[i]];
+                lock (_threadDecorator.agentPropertyLock)
+                {
+                    targetBody = _threadDecorator._agentIdToBody[collidings[i]];
+                    targetOrientation = _threadDecorator._agentIdToOrientation[collidings[i]];
+                }
 
                 // cas sphere
                 if (targetBody.shape == Shape.SPHERE)

@@ -55,8 +55,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
         internal readonly object messagesQueueLock = new object();
         internal readonly object answersQueueLock = new object();
         /// <summary>
-        /// Guards every dictionary in the shared block below. RegisterAudition writes
-        /// _agentIdToAudition without taking it.
+        /// Guards every dictionary in the shared block below.
         /// </summary>
         internal readonly object agentPropertyLock = new object();
 
@@ -285,10 +284,9 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     {
                         if (_agentIdToMsgCallback[id].ContainsKey(m.type))
                         {
-                            // A callback that registers or removes a callback for this same id and
-                            // type changes the list during foreach and throws
-                            // InvalidOperationException.
-                            foreach (Signal<uint> s in _agentIdToMsgCallback[id][m.type])
+                            // A copy is walked, so a callback may register or remove a callback for
+                            // this same id and type.
+                            foreach (Signal<uint> s in new List<Signal<uint>>(_agentIdToMsgCallback[id][m.type]))
                                 s.Execute(m.feedbackId);
                         }
                     }
@@ -483,7 +481,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
         public void RegisterAudition(Agent agent, Audition audition)
         {
-            _agentIdToAudition[agent.id] = new Audition(audition);
+            lock (agentPropertyLock)
+            {
+                _agentIdToAudition[agent.id] = new Audition(audition);
+            }
         }
 
         public void SyncAgent(Agent agent)
