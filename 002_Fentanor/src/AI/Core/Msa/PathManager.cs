@@ -143,6 +143,10 @@ namespace Fentanor.AI.Core.Msa
 				graph.Clear();
 			}
 			_pathIdToWaypointGraph.Clear();
+			_pathkeys.Clear();
+			_pathIdToSubGraph.Clear();
+			_subGraphKeys.Clear();
+			_subGraphKeyToGraph.Clear();
 			_navMesh = null;
 		}
 	}
