@@ -165,5 +165,47 @@ namespace Tests.FentanorCore
 			Assert.True(seen.z > 0.2f);
 			Assert.InRange(Vector3.Distance(seen, locomotion.Actor.position), 0f, 0.1f);
 		}
+
+		[Fact]
+		public void AnAgentHeldByAnotherUnderItsNameStillMirrorsItsOwnPosition()
+		{
+			Provider<ActionBehaviourNode>.instance.Register("Note", new Note());
+			string root = "{\"jobFilter\":[{\"jobName\":\"seeker\",\"searchAgent\":\"wanted\",\"parameters\":[\"target\"]},{\"jobName\":\"DEFAULT\",\"action\":\"Note\"}]}";
+			Agent hero = Behave(root, "{\"behaviour\":[\"target\"],\"blackboard\":[\"seenAt\"]}", "{\"wanted\":\"hero\"}");
+			env.SetTag("hero", hero);
+			Agent seeker = Body(Vector3.one);
+			seeker.AddModule(new BehaviourModule(Provider<BehaviourTree>.instance.Get("tree" + (_trees - 1))));
+			env.AddAgent(seeker);
+			env.AddJob(new Job("seeker")).Apply(seeker);
+			LocomotionModule locomotion = hero.GetModule<LocomotionModule>();
+			locomotion.Restore();
+			locomotion.MoveTo(new Vector3(0f, 0f, 10f));
+
+			Run(1f);
+
+			Vector3 seen = hero.GetModule<BlackboardModule>().data.Get<Vector3>("seenAt");
+			Assert.InRange(Vector3.Distance(seen, locomotion.Actor.position), 0f, 0.1f);
+		}
+
+		/// <summary>Records the mood that the tree's nodes read.</summary>
+		class Mood : ActionBehaviourNode
+		{
+			public static List<string> read = new List<string>();
+			public override void Start() { read.Add(AccessData<string>("mood")); }
+			public override void Step() { }
+			public override bool Complete() { return true; }
+			public override ActionBehaviourNode Clone() { return new Mood(); }
+		}
+
+		[Fact]
+		public void ANodeReadsTheTreesKnowledgeWhereAnotherNodeHoldsAFieldOfThatName()
+		{
+			Provider<ActionBehaviourNode>.instance.Register("Mood", new Mood());
+			Behave("{\"sequence\":[{\"action\":\"A\",\"nodeKnowledge\":{\"mood\":\"calm\"}},{\"action\":\"Mood\"}]}", "{}", "{\"mood\":\"angry\"}");
+
+			Run(0.2f);
+
+			Assert.Equal("angry", Mood.read[0]);
+		}
 	}
 }

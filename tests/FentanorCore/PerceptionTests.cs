@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Fentanor.AI.Core.Msa;
 using Fentanor.AI.Core.Msa.Module;
+using Fentanor.AI.Core.Msa.ThreadProxy;
 using Fentanor.Enum;
 using Fentanor.Type;
 using UnityEngine;
@@ -67,6 +68,36 @@ namespace Tests.FentanorCore
 			Assert.True(RunUntil(() => answers > 2));
 
 			Assert.Equal(seen, vision.IsOnSight(target) > 0f);
+		}
+
+		[Fact]
+		public void AWideBodyIsSeenOnceItsEdgeIsInRange()
+		{
+			VisionModule vision = Watcher(Vector3.zero, 10f, 90f);
+			Agent wide = Body(new Vector3(0f, 0f, 12f), 3f);
+			env.AddAgent(wide);
+			int answers = 0;
+			vision.synchronized.Bind(id => answers++);
+
+			Assert.True(RunUntil(() => answers > 2));
+
+			Assert.Equal(12f, vision.IsOnSight(wide), 3);
+		}
+
+		[Fact]
+		public void AnAnswerCallbackMayDropItselfWhileTheAnswersAreDispatched()
+		{
+			VisionModule vision = Watcher(Vector3.zero, 10f, 90f);
+			AiThreadDecorator proxy = (AiThreadDecorator)env.Proxy;
+			Signal.Signal<uint> once = new Signal.Signal<uint>();
+			int calls = 0, answers = 0;
+			once.Bind(id => { calls++; proxy.RemoveMessageCallback(vision.Owner, MessageType.COMPUTE_VISION, once); });
+			proxy.RegisterMessageCallback(vision.Owner, MessageType.COMPUTE_VISION, once);
+			vision.synchronized.Bind(id => answers++);
+
+			Assert.True(RunUntil(() => answers > 2));
+
+			Assert.Equal(1, calls);
 		}
 
 		[Fact]
