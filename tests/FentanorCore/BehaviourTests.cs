@@ -165,5 +165,21 @@ namespace Tests.FentanorCore
 			Assert.True(seen.z > 0.2f);
 			Assert.InRange(Vector3.Distance(seen, locomotion.Actor.position), 0f, 0.1f);
 		}
+
+		[Fact]
+		public void ABlackboardListenerThatWritesAValueHearsOfItAtTheNextFlush()
+		{
+			BlackboardModule blackboard = new BlackboardModule();
+			Agent agent = Body(Vector3.zero);
+			agent.AddModule(blackboard);
+			env.AddAgent(agent);
+			List<string> heard = new List<string>();
+			blackboard.changed.Bind(key => { heard.Add(key); if (key == "hp") blackboard.data.Set("alive", true); });
+
+			blackboard.data.Set("hp", 5f);
+			Run(0.2f);
+
+			Assert.Equal(new[] { "hp", "alive" }, heard);
+		}
 	}
 }

@@ -95,12 +95,14 @@ namespace Fentanor.AI.Core.Msa.Module
             // Unbinding first makes this a one-shot call, and the next change binds it again.
             _binded = false;
             _env.updated.Unbind(Update);
-            foreach (string key in _dataModified.Keys)
+            // The keys are taken and cleared before notifying, so a listener that writes to the
+            // blackboard queues its change for the next flush.
+            List<string> keys = new List<string>(_dataModified.Keys);
+            _dataModified.Clear();
+            foreach (string key in keys)
             {
                 _changed.Execute(key);
             }
-            // Clearing after notifying means each key is reported once per flush.
-            _dataModified.Clear();
         }
 
         public override void Pause()
