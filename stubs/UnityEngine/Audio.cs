@@ -12,9 +12,12 @@ namespace UnityEngine
         public float time;
         public float volume = 1f;
         public bool isPlaying { get; private set; }
+        bool _paused;
 
-        public void Play() { isPlaying = clip != null; }
-        public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; time = 0f; }
+        public void Play() { isPlaying = clip != null; _paused = false; }
+        public void Pause() { _paused = isPlaying; isPlaying = false; }
+        /// <summary>Plays on only a source that Pause stopped.</summary>
+        public void UnPause() { isPlaying |= _paused; _paused = false; }
+        public void Stop() { isPlaying = false; time = 0f; _paused = false; }
     }
 }

@@ -59,7 +59,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void ThePaceOfAWalkerPicksItsLoopingClipAtItsVolume()
+		public void ThePaceOfAWalkerPicksItsLoopingClipAtItsVolumeAndItPlaysOnAfterAPause()
 		{
 			Agent agent = Walker(Vector3.zero);
 			AudioSource source = agent.actor.gameObject.AddComponent<AudioSource>();
@@ -88,8 +88,12 @@ namespace Tests.FentanorCore
 			Assert.Equal(0.5f, source.volume);
 
 			audition.SetVolume(0.5f);
-
 			Assert.Equal(0.25f, source.volume);
+			env.Pause(Time.realtimeSinceStartup);
+			Assert.False(source.isPlaying);
+			env.Resume(Time.realtimeSinceStartup);
+
+			Assert.True(source.isPlaying);
 		}
 	}
 }

@@ -48,6 +48,8 @@ namespace Tests.FentanorCore
 			Assert.Equal(new List<Agent> { still }, seen);
 			Assert.Equal(5f, vision.IsOnSight(still), 3);
 			Assert.InRange(ears.NearAgents.Find(t => t.v0 == singer.id).v1, 3f, 7f);
+			env.Pause(Time.realtimeSinceStartup);
+			env.Resume(Time.realtimeSinceStartup);
 		}
 
 		[Theory]

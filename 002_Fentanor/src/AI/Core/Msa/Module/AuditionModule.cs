@@ -321,13 +321,18 @@ namespace Fentanor.AI.Core.Msa.Module
 
         private void EnvironmentPausedHandler(Environment env)
         {
-            _audioSource.Pause();
+            if (_audioSource != null)
+                _audioSource.Pause();
         }
 
         private void EnvironmentResumedHandler(Environment env)
         {
-            // Resuming calls PlayFX, which re-applies the clip and volume for the current pace and
-            // layer.
+            // An agent that only hears has no source to play.
+            if (_audioSource == null)
+                return;
+            // The paused source plays on, then PlayFX re-applies the clip and volume for the
+            // current pace and layer.
+            _audioSource.UnPause();
             PlayFX();
         }
         
