@@ -61,7 +61,7 @@ namespace Tests.FentanorCore
 			camera.transform.SetParent(agent.actor.gameObject.transform, false);
 			RotationFixedTimeline turn = new RotationFixedTimeline { rotation = Quaternion.Euler(0f, 90f, 0f), interpolatedTime = 0.5f };
 			turn.SetFixedData(0f);
-			CameraFovTimeline fov = new CameraFovTimeline { interpolatedTime = 1f };
+			CameraFovTimeline fov = new CameraFovTimeline();
 			fov.SetAnimationData(AnimationCurve.Linear(0f, 60f, 1f, 20f));
 			int turned = 0;
 			turn.terminated.Bind(x => turned++);
@@ -75,6 +75,54 @@ namespace Tests.FentanorCore
 			Run(0.3f);
 
 			Assert.Equal(1, turned);
+		}
+
+		[Fact]
+		public void ADelayedTimelineStartsOnceWhenItsDelayHasPassed()
+		{
+			RotationFixedTimeline turn = new RotationFixedTimeline { rotation = Quaternion.Euler(0f, 90f, 0f), interpolatedTime = 0.5f, delay = 0.5f };
+			turn.SetFixedData(0f);
+			int started = 0;
+			turn.started.Bind(x => started++);
+			CutSceneModule cutScene = CutScene(Walker(Vector3.zero), turn);
+
+			cutScene.PlayCutScene();
+			Run(0.3f);
+			Assert.Equal(0, started);
+			Run(0.4f);
+
+			Assert.Equal(1, started);
+		}
+
+		[Fact]
+		public void ACutsceneResetWhilePlayingPlaysAgainWhenItsModuleIsBack()
+		{
+			Agent agent = Walker(Vector3.zero);
+			CutSceneModule cutScene = CutScene(agent);
+			cutScene.PlayCutScene();
+			Run(0.5f);
+			agent.RemoveModule<CutSceneModule>();
+			agent.AddModule(cutScene);
+			int ends = 0;
+			cutScene.cutSceneTerminate.Bind(c => ends++);
+
+			cutScene.PlayCutScene();
+			Run(2.2f);
+
+			Assert.Equal(1, ends);
+		}
+
+		[Fact]
+		public void ACutscenePlayedFromAKeyHeadsForTheKeyAfterIt()
+		{
+			Agent agent = Walker(Vector3.zero);
+			CutSceneModule cutScene = CutScene(agent);
+
+			cutScene.PlayCutScene(1);
+			Run(0.5f);
+
+			Assert.Equal(1, cutScene.currentKey);
+			Assert.InRange(agent.actor.gameObject.transform.position.z, 4f, 6f);
 		}
 
 		[Fact]

@@ -162,8 +162,7 @@ namespace Fentanor.AI.Core.Msa.Module
         }
 
         /// <summary>
-        /// keyId is not read; playback always restarts at key 0. A cutscene needs at least two
-        /// keys, because key 1 is read as the first target.
+        /// Playback starts at keyId, which needs a key after it, read as the first target.
         /// </summary>
         public void PlayCutScene(int keyId)
         {
@@ -181,19 +180,19 @@ namespace Fentanor.AI.Core.Msa.Module
 
                 _cutSceneStarted.Execute(this);
 
-                _currentKey = 0;
+                _currentKey = keyId;
                 _currentTime = 0f;
 
                 // With interpolatePosition set, the path starts from the actor's current pose;
-                // otherwise it starts from key 0's stored pose.
+                // otherwise it starts from the starting key's stored pose.
                 _lastPosition = _cutScene.interpolatePosition ? _transform.position : _cutScene.cutSceneKeys[_currentKey].position;
                 _lastRotation = _cutScene.interpolatePosition ? _transform.rotation : _cutScene.cutSceneKeys[_currentKey].rotation;
 
                 _nextPosition = _cutScene.cutSceneKeys[_currentKey + 1].position;
                 _nextRotation = _cutScene.cutSceneKeys[_currentKey + 1].rotation;
 
-                // This is called directly instead of through _keyChanged, so key 0's timelines
-                // start without notifying outside listeners of a key change.
+                // This is called directly instead of through _keyChanged, so the starting key's
+                // timelines start without notifying outside listeners of a key change.
                 KeyChangedHandler(this);
 
                 // Tangents point along each key's forward axis and are scaled by the key's tangent
@@ -343,6 +342,7 @@ namespace Fentanor.AI.Core.Msa.Module
         {
             CleanTimelines();
 
+            _isPlaying = false;
             _currentKey = 0;
 
             if (_frameUpdate.HasCallback(Update))

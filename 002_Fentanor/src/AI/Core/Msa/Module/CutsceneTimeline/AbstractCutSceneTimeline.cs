@@ -133,12 +133,12 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
         float _currentDelay = 0f;
 
         /// <summary>
-        /// Resets the countdown and calls StartTimeline right away, before any delay has passed.
+        /// Resets the countdown; StartTimeline runs on the first update once the delay has passed.
         /// </summary>
         public void Start(float realTimeSinceStartup)
         {
            _currentDelay = _delay;
-           StartTimeline(realTimeSinceStartup);
+           _initialized = false;
         }
 
         /// <summary>
@@ -159,8 +159,7 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
             if (_currentDelay > 0f)
                 return;
 
-            // This runs only for the first update after the delay on this instance, so
-            // StartTimeline runs a second time with the actual clock time.
+            // This runs only for the first update after the delay since Start.
             if (!_initialized)
             {
                 StartTimeline(Time.realtimeSinceStartup);

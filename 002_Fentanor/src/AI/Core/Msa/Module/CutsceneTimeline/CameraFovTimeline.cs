@@ -65,7 +65,7 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
             {
                 _camera.fieldOfView = animationCurve.Evaluate(_time);
                 // The last key's time gives the curve's length. An empty curve throws here.
-                if (ratio >= animationCurve.keys[animationCurve.keys.Length - 1].time)
+                if (_time >= animationCurve.keys[animationCurve.keys.Length - 1].time)
                 {
                     terminated.Execute(this);
                 }

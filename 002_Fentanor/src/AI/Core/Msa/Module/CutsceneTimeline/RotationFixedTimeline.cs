@@ -33,8 +33,12 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
 
         public override void UpdateTimeline(float deltaTime, float currentKeyTime, Fentanor.Collections.CubicHermiteSpline spline)
         {
-            // Unlike the other timelines, there is no null check here, so a missing owner throws
-            // on the first update.
+            if (_transform == null)
+            {
+                terminated.Execute(this);
+                return;
+            }
+
             _time += deltaTime;
             float ratio = _time / interpolatedTime;
 
@@ -58,7 +62,7 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
             else
             {
                 _transform.rotation = Quaternion.Slerp(_startRotation, _rotation, animationCurve.Evaluate(_time));
-                if (ratio >= animationCurve.keys[animationCurve.keys.Length - 1].time)
+                if (_time >= animationCurve.keys[animationCurve.keys.Length - 1].time)
                 {
                     terminated.Execute(this);
                 }

@@ -64,7 +64,7 @@ namespace Fentanor.AI.Core.Msa.Module.CutsceneTimeline
             {
                 // The curve is sampled at raw elapsed seconds rather than at the ratio.
                 _transform.rotation = Quaternion.Slerp(_startRotation, Quaternion.LookRotation(Vector3.Normalize(spline.TangentAt(currentKeyTime / interpolatedTime))), animationCurve.Evaluate(_time));
-                if (ratio >= animationCurve.keys[animationCurve.keys.Length - 1].time)
+                if (_time >= animationCurve.keys[animationCurve.keys.Length - 1].time)
                 {
                     terminated.Execute(this);
                 }
