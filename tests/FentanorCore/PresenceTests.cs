@@ -158,6 +158,65 @@ namespace Tests.FentanorCore
 			Assert.Equal(1, jumps);
 		}
 
+		AnimationModule Animated(Agent agent, AnimationCollection animations, params Animator[] animators)
+		{
+			animations.animators.AddRange(animators);
+			AnimationModule animation = new AnimationModule(animations);
+			agent.AddModule(animation);
+			env.AddAgent(agent);
+			return animation;
+		}
+
+		[Fact]
+		public void ARandomizedAnimatorWithoutClipInformationStaysInItsState()
+		{
+			Animator animator = new GameObject("rider").AddComponent<Animator>();
+			animator.Play(Animator.StringToHash("Idle"), 0, 0f);
+
+			Animated(Body(Vector3.zero), new AnimationCollection { randomize = true }, animator);
+
+			Assert.Equal(Animator.StringToHash("Idle"), animator.GetCurrentAnimatorStateInfo(0).fullPathHash);
+		}
+
+		[Fact]
+		public void AnUnboundStepNoLongerFiresAtItsTopSpeed()
+		{
+			Agent agent = Walker(Vector3.zero, 3f);
+			Animator animator = agent.actor.gameObject.AddComponent<Animator>();
+			AnimationCollection animations = new AnimationCollection();
+			animations.steps.Add(new LocomotionStep("walk", "Walk", 0.5f, 1.5f, 1f));
+			animations.steps.Add(new LocomotionStep("run", "Run", 1.5f, 2.5f, 1.2f));
+			AnimationModule animation = Animated(agent, animations, animator);
+			LocomotionModule locomotion = agent.GetModule<LocomotionModule>();
+
+			animation.UnbindTriggerOnSpeed(1.5f);
+			locomotion.Restore();
+			locomotion.MoveTo(new Vector3(0f, 0f, 50f));
+			Run(1.5f);
+
+			Assert.True(locomotion.engine.speed > 2.5f);
+			Assert.True(animator.GetBool("Walk"));
+			Assert.False(animator.GetBool("Run"));
+		}
+
+		[Fact]
+		public void RemovingTheFirstAnimatorGivesItsIdToTheNextOneAndItsClips()
+		{
+			Animator first = new GameObject("a").AddComponent<Animator>(), second = new GameObject("b").AddComponent<Animator>();
+			AnimationCollection animations = new AnimationCollection();
+			animations.stateToClipInformation.Add(new ClipInformation { name = "Idle", duration = 1f });
+			animations.stateToClipInformation.Add(new ClipInformation { name = "Idle", duration = 2f });
+			animations.numStatesPerAnimators.AddRange(new[] { 1, 2 });
+			AnimationModule animation = Animated(Body(Vector3.zero), animations, first, second);
+
+			animation.RemoveAnimator(first);
+			animation.AddAnimator(new GameObject("c").AddComponent<Animator>());
+
+			Assert.Equal(2f, animation.GetClipInformation(0, "Idle").duration);
+			Assert.Equal(second, animation.GetClipInformation(0, "Idle").animator);
+			Assert.Single(animation.GetClipsInformation("Idle"));
+		}
+
 		[Fact]
 		public void F13_ATapOnTheAgentsContactBoxTouchesAndClicksIt()
 		{

@@ -177,8 +177,17 @@ namespace Fentanor.AI.Core.Msa.Module
 			
 			_animations.animators.RemoveAt(animatorId);
 			// The state list is removed by the same index so both lists stay aligned; the
-			// clip-information list is not rebuilt here, so its entries keep their old positions.
+			// animator's clip information leaves the collection and the clip maps are rebuilt.
 			_currentStates.RemoveAt(animatorId);
+			if (animatorId < _animations.numStatesPerAnimators.Count) {
+				int first = animatorId == 0 ? 0 : _animations.numStatesPerAnimators[animatorId - 1];
+				int count = _animations.numStatesPerAnimators[animatorId] - first;
+				_animations.stateToClipInformation.RemoveRange(first, count);
+				_animations.numStatesPerAnimators.RemoveAt(animatorId);
+				for (int i = animatorId; i < _animations.numStatesPerAnimators.Count; ++i)
+					_animations.numStatesPerAnimators[i] -= count;
+				ComputeStates();
+			}
 		}
 
 		/// <summary>
@@ -232,9 +241,9 @@ namespace Fentanor.AI.Core.Msa.Module
 			} else if (_animations.randomize) {
 				for ( int i = 0 ; i < _animations.animators.Count ; ++i) {
 	                // Without clip information, each layer restarts its current state at a random
-	                // time; the state is addressed by its tag hash.
+	                // time; the state is addressed by its full path hash.
 	                for ( int j = 0 ; j < _currentStates[i].Count ; ++j)
-	                    _animations.animators[i].Play(_currentStates[i][j].tagHash, j, UnityEngine.Random.Range(0f,1f));
+	                    _animations.animators[i].Play(_currentStates[i][j].fullPathHash, j, UnityEngine.Random.Range(0f,1f));
 	            }
 			}
 		}
@@ -340,7 +349,7 @@ namespace Fentanor.AI.Core.Msa.Module
         	for (int i = 0 ; i < _animations.animators.Count ; ++i) {
         		// Animators with no entry for the state are skipped, so the result can be shorter
         		// than the animator count or empty.
-        		if (_stateToClipInformation[i].ContainsKey(stateHash))
+        		if (i < _stateToClipInformation.Count && _stateToClipInformation[i].ContainsKey(stateHash))
         			clipInformations.Add(_stateToClipInformation[i][stateHash]);
         	}
 
@@ -728,6 +737,7 @@ namespace Fentanor.AI.Core.Msa.Module
 			// Throws KeyNotFoundException if no step was bound at this bottom speed.
 			_animations.steps.Remove(_speedToLocomotionStep[bottomSpeed]);
 			_locomotion.Unbind(bottomSpeed, _speedToLocomotionStep[bottomSpeed].Trigger);
+			_locomotion.Unbind(_speedToLocomotionStep[bottomSpeed].topSpeed, _speedToLocomotionStep[bottomSpeed].Trigger);
 			_speedToLocomotionStep.Remove(bottomSpeed);
 		}
 
