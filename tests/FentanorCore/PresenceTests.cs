@@ -248,6 +248,7 @@ namespace Tests.FentanorCore
 		public void F14_ParticlesPauseWithTheirAgentAndPlayWhenAnActiveAgentComesNear()
 		{
 			ParticleSystem emitter = new GameObject("fx").AddComponent<ParticleSystem>();
+			emitter.time = 2f;
 			Agent passive = Body(Vector3.zero);
 			passive.AddModule(new ActivationModule(new Activation { frustumSize = 10f }));
 			passive.AddModule(new ParticlesModule(new Particles { emitter = emitter }));
@@ -260,6 +261,7 @@ namespace Tests.FentanorCore
 			env.AddAgent(visitor);
 			Assert.True(RunUntil(() => !emitter.isPaused));
 			Assert.False(emitter.isStopped);
+			Assert.Equal(2f, emitter.time);
 
 			visitor.GetModule<LocomotionModule>().Restore();
 			visitor.GetModule<LocomotionModule>().MoveTo(new Vector3(30f, 0f, 0f));

@@ -91,13 +91,16 @@ namespace Fentanor.AI.Core.Msa.Module {
 			// Only a stopped or paused emitter is restarted, so calling Resume on a running one
 			// does nothing.
 			if( _particles.emitter.isStopped || _particles.emitter.isPaused ){
-				// Simulate brings the emitter to its current time before Play; with clearOnPause
-				// set the simulation restarts, which matches the particles removed on pause.
-				_particles.emitter.Simulate( _particles.emitter.time, true, _particles.clearOnPause /*true if you want to restart the simulation*/ );
+				// With clearOnPause set, Simulate restarts the emitter and brings it back to its time
+				// before Play, restoring the particles removed on pause; otherwise they are still there
+				// and play on from where they stopped.
+				if( _particles.clearOnPause )
+					_particles.emitter.Simulate( _particles.emitter.time, true, _particles.clearOnPause /*true if you want to restart the simulation*/ );
 				_particles.emitter.Play();
 				// Slave emitters are only resumed when the master was stopped or paused.
 				for( int i = 0; i < _particles.slaveEmitter.Count; i++ ){
-					_particles.slaveEmitter[i].Simulate( _particles.slaveEmitter[i].time, true, _particles.clearOnPause /*true if you want to restart the simulation*/ );
+					if( _particles.clearOnPause )
+						_particles.slaveEmitter[i].Simulate( _particles.slaveEmitter[i].time, true, _particles.clearOnPause /*true if you want to restart the simulation*/ );
 					_particles.slaveEmitter[i].Play();
 				}
 			}
