@@ -207,5 +207,21 @@ namespace Tests.FentanorCore
 
 			Assert.Equal("angry", Mood.read[0]);
 		}
+
+		[Fact]
+		public void ABlackboardListenerThatWritesAValueHearsOfItAtTheNextFlush()
+		{
+			BlackboardModule blackboard = new BlackboardModule();
+			Agent agent = Body(Vector3.zero);
+			agent.AddModule(blackboard);
+			env.AddAgent(agent);
+			List<string> heard = new List<string>();
+			blackboard.changed.Bind(key => { heard.Add(key); if (key == "hp") blackboard.data.Set("alive", true); });
+
+			blackboard.data.Set("hp", 5f);
+			Run(0.2f);
+
+			Assert.Equal(new[] { "hp", "alive" }, heard);
+		}
 	}
 }

@@ -61,7 +61,7 @@ namespace Tests.FentanorCore
 			camera.transform.SetParent(agent.actor.gameObject.transform, false);
 			RotationFixedTimeline turn = new RotationFixedTimeline { rotation = Quaternion.Euler(0f, 90f, 0f), interpolatedTime = 0.5f };
 			turn.SetFixedData(0f);
-			CameraFovTimeline fov = new CameraFovTimeline { interpolatedTime = 1f };
+			CameraFovTimeline fov = new CameraFovTimeline();
 			fov.SetAnimationData(AnimationCurve.Linear(0f, 60f, 1f, 20f));
 			int turned = 0;
 			turn.terminated.Bind(x => turned++);
@@ -75,6 +75,54 @@ namespace Tests.FentanorCore
 			Run(0.3f);
 
 			Assert.Equal(1, turned);
+		}
+
+		[Fact]
+		public void ADelayedTimelineStartsOnceWhenItsDelayHasPassed()
+		{
+			RotationFixedTimeline turn = new RotationFixedTimeline { rotation = Quaternion.Euler(0f, 90f, 0f), interpolatedTime = 0.5f, delay = 0.5f };
+			turn.SetFixedData(0f);
+			int started = 0;
+			turn.started.Bind(x => started++);
+			CutSceneModule cutScene = CutScene(Walker(Vector3.zero), turn);
+
+			cutScene.PlayCutScene();
+			Run(0.3f);
+			Assert.Equal(0, started);
+			Run(0.4f);
+
+			Assert.Equal(1, started);
+		}
+
+		[Fact]
+		public void ACutsceneResetWhilePlayingPlaysAgainWhenItsModuleIsBack()
+		{
+			Agent agent = Walker(Vector3.zero);
+			CutSceneModule cutScene = CutScene(agent);
+			cutScene.PlayCutScene();
+			Run(0.5f);
+			agent.RemoveModule<CutSceneModule>();
+			agent.AddModule(cutScene);
+			int ends = 0;
+			cutScene.cutSceneTerminate.Bind(c => ends++);
+
+			cutScene.PlayCutScene();
+			Run(2.2f);
+
+			Assert.Equal(1, ends);
+		}
+
+		[Fact]
+		public void ACutscenePlayedFromAKeyHeadsForTheKeyAfterIt()
+		{
+			Agent agent = Walker(Vector3.zero);
+			CutSceneModule cutScene = CutScene(agent);
+
+			cutScene.PlayCutScene(1);
+			Run(0.5f);
+
+			Assert.Equal(1, cutScene.currentKey);
+			Assert.InRange(agent.actor.gameObject.transform.position.z, 4f, 6f);
 		}
 
 		[Fact]
@@ -110,6 +158,65 @@ namespace Tests.FentanorCore
 			Assert.Equal(1, jumps);
 		}
 
+		AnimationModule Animated(Agent agent, AnimationCollection animations, params Animator[] animators)
+		{
+			animations.animators.AddRange(animators);
+			AnimationModule animation = new AnimationModule(animations);
+			agent.AddModule(animation);
+			env.AddAgent(agent);
+			return animation;
+		}
+
+		[Fact]
+		public void ARandomizedAnimatorWithoutClipInformationStaysInItsState()
+		{
+			Animator animator = new GameObject("rider").AddComponent<Animator>();
+			animator.Play(Animator.StringToHash("Idle"), 0, 0f);
+
+			Animated(Body(Vector3.zero), new AnimationCollection { randomize = true }, animator);
+
+			Assert.Equal(Animator.StringToHash("Idle"), animator.GetCurrentAnimatorStateInfo(0).fullPathHash);
+		}
+
+		[Fact]
+		public void AnUnboundStepNoLongerFiresAtItsTopSpeed()
+		{
+			Agent agent = Walker(Vector3.zero, 3f);
+			Animator animator = agent.actor.gameObject.AddComponent<Animator>();
+			AnimationCollection animations = new AnimationCollection();
+			animations.steps.Add(new LocomotionStep("walk", "Walk", 0.5f, 1.5f, 1f));
+			animations.steps.Add(new LocomotionStep("run", "Run", 1.5f, 2.5f, 1.2f));
+			AnimationModule animation = Animated(agent, animations, animator);
+			LocomotionModule locomotion = agent.GetModule<LocomotionModule>();
+
+			animation.UnbindTriggerOnSpeed(1.5f);
+			locomotion.Restore();
+			locomotion.MoveTo(new Vector3(0f, 0f, 50f));
+			Run(1.5f);
+
+			Assert.True(locomotion.engine.speed > 2.5f);
+			Assert.True(animator.GetBool("Walk"));
+			Assert.False(animator.GetBool("Run"));
+		}
+
+		[Fact]
+		public void RemovingTheFirstAnimatorGivesItsIdToTheNextOneAndItsClips()
+		{
+			Animator first = new GameObject("a").AddComponent<Animator>(), second = new GameObject("b").AddComponent<Animator>();
+			AnimationCollection animations = new AnimationCollection();
+			animations.stateToClipInformation.Add(new ClipInformation { name = "Idle", duration = 1f });
+			animations.stateToClipInformation.Add(new ClipInformation { name = "Idle", duration = 2f });
+			animations.numStatesPerAnimators.AddRange(new[] { 1, 2 });
+			AnimationModule animation = Animated(Body(Vector3.zero), animations, first, second);
+
+			animation.RemoveAnimator(first);
+			animation.AddAnimator(new GameObject("c").AddComponent<Animator>());
+
+			Assert.Equal(2f, animation.GetClipInformation(0, "Idle").duration);
+			Assert.Equal(second, animation.GetClipInformation(0, "Idle").animator);
+			Assert.Single(animation.GetClipsInformation("Idle"));
+		}
+
 		[Fact]
 		public void F13_ATapOnTheAgentsContactBoxTouchesAndClicksIt()
 		{
@@ -141,6 +248,7 @@ namespace Tests.FentanorCore
 		public void F14_ParticlesPauseWithTheirAgentAndPlayWhenAnActiveAgentComesNear()
 		{
 			ParticleSystem emitter = new GameObject("fx").AddComponent<ParticleSystem>();
+			emitter.time = 2f;
 			Agent passive = Body(Vector3.zero);
 			passive.AddModule(new ActivationModule(new Activation { frustumSize = 10f }));
 			passive.AddModule(new ParticlesModule(new Particles { emitter = emitter }));
@@ -153,6 +261,7 @@ namespace Tests.FentanorCore
 			env.AddAgent(visitor);
 			Assert.True(RunUntil(() => !emitter.isPaused));
 			Assert.False(emitter.isStopped);
+			Assert.Equal(2f, emitter.time);
 
 			visitor.GetModule<LocomotionModule>().Restore();
 			visitor.GetModule<LocomotionModule>().MoveTo(new Vector3(30f, 0f, 0f));
