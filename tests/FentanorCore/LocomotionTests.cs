@@ -36,6 +36,23 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
+		public void MovingForwardStopsWithinTheBodyRadiusOfTheFarPoint()
+		{
+			Agent agent = Walker(Vector3.zero, 100f);
+			agent.GetModule<BodyModule>().Body.SetBoundingSphereRadius(5f);
+			env.AddAgent(agent);
+			LocomotionModule locomotion = agent.GetModule<LocomotionModule>();
+			float reachedAt = 0f;
+			locomotion.Actor.destinationReached.Bind(a => { if (reachedAt == 0f) reachedAt = a.position.z; });
+
+			locomotion.Restore();
+			locomotion.MoveForward();
+			Run(12f);
+
+			Assert.InRange(reachedAt, 995f, 1000f);
+		}
+
+		[Fact]
 		public void AWalkerFeelsTheEffectsOfTheLogicLayerCellsItCrosses()
 		{
 			JSON header = new JSON();

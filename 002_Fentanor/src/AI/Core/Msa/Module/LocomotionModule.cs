@@ -351,7 +351,6 @@ namespace Fentanor.AI.Core.Msa.Module {
 			_locked=false;
 			// Because of the return above, the autoCorrect factor here is always 1.
 			_actor.MoveForward(_bodyModule.Body._sqrBoundingSphereRadius*
-			                   _bodyModule.Body._sqrBoundingSphereRadius*
 			                   (_autoCorrect ? 0f : 1f));
 		}
 
