@@ -36,6 +36,25 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
+		public void AStimulusInjectedOnAMoodChangeIsFeltAtTheNextStep()
+		{
+			PAD pad = new PAD(0f, 0f, 0f);
+			pad.RegisterMood("happy", new Vector3(1f, 1f, 0f));
+			pad.RegisterMood("sad", new Vector3(-1f, -1f, 0f));
+			MindSetModule mind = new MindSetModule(pad);
+			Agent agent = Body(Vector3.zero);
+			agent.AddModule(mind);
+			env.AddAgent(agent);
+			mind.moodChanged.Bind(m => { if (pad.nearestMoodName[0] == "happy") m.Inject("sad", 0.5f); });
+
+			mind.Inject("happy", 0.5f);
+			Run(0.1f);
+
+			Assert.Equal(0f, pad.p, 3);
+			Assert.Equal(0f, pad.a, 3);
+		}
+
+		[Fact]
 		public void F7_MailReachesTheTeamAtTheNextStepAndAnAnswerComesBack()
 		{
 			Team team = env.AddTeam(new Team("crew"));
@@ -65,7 +84,7 @@ namespace Tests.FentanorCore
 		/// <summary>A watcher as a game writes one: it tags an agent once it is beyond x = 5.</summary>
 		class FarWatcher : TagWatcher
 		{
-			public FarWatcher() : base(UpdateMethod.ON_UPDATE) { }
+			public FarWatcher(UpdateMethod method = UpdateMethod.ON_UPDATE) : base(method) { }
 			public override void Evaluate(Agent owner, TagModule tags)
 			{
 				if (owner.GetModule<BodyModule>().Origin.x > 5f) tags.AddTag(tags.GetTagId("far"));
@@ -95,6 +114,22 @@ namespace Tests.FentanorCore
 			Assert.Equal(1, added);
 		}
 
+		[Fact]
+		public void EvaluatingAllWatchersRunsTheMoveWatchersToo()
+		{
+			TagModule tags = new TagModule(new TagCard { tags = new List<string> { "far" } });
+			tags.AddTagWatcher(new FarWatcher(UpdateMethod.ON_MOVE));
+			Agent agent = Body(new Vector3(6f, 0f, 0f));
+			agent.AddModule(tags);
+			env.AddAgent(agent);
+			int far = tags.GetTagId("far");
+			tags.RemoveTag(far);
+
+			tags.EvaluateAllWatchers();
+
+			Assert.True(tags.HasTag(far));
+		}
+
 		/// <summary>A reactive behaviour that alternates between two actions, each naming the next.</summary>
 		class PingPong : AbstractReactiveBehaviour
 		{
@@ -117,6 +152,32 @@ namespace Tests.FentanorCore
 			Run(0.1f);
 
 			Assert.Equal(new[] { "ping", "pong", "ping" }, behaviour.log);
+		}
+
+		/// <summary>A reactive behaviour that brings a PingPong into its module when it starts.</summary>
+		class Recruiter : AbstractReactiveBehaviour
+		{
+			public PingPong recruit = new PingPong();
+			public override void Initialize(Agent owner)
+			{
+				owner.GetModule<ReactiveModule>().AddBehavior(recruit);
+				bindAction(a => { }, "wait");
+			}
+		}
+
+		[Fact]
+		public void ABehaviourAddedWhileTheModuleStartsRunsAndSoDoTheOthers()
+		{
+			Recruiter recruiter = new Recruiter();
+			PingPong later = new PingPong();
+			Agent agent = Body(Vector3.zero);
+			agent.AddModule(new ReactiveModule().AddBehavior(recruiter).AddBehavior(later));
+			env.AddAgent(agent);
+
+			Run(0.1f);
+
+			Assert.Equal(new[] { "ping", "pong", "ping" }, later.log);
+			Assert.Equal(later.log, recruiter.recruit.log);
 		}
 
 		[Fact]

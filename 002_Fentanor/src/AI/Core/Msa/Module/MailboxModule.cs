@@ -106,9 +106,10 @@ namespace Fentanor.AI.Core.Msa.Module {
 		}
 
 		public override void Update (Environment environment) {
-			_received.Execute (this);
-			// Unbinds itself after notifying, so the next Post rebinds it.
+			// Unbinds itself before notifying, so the next Post, even one from a received
+			// handler, rebinds it.
 			_updated.Unbind (Update);
+			_received.Execute (this);
 		}
 		public override void Pause() {
 		}

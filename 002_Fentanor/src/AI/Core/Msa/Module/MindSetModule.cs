@@ -94,6 +94,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 					_pad.d += stimulus.d.x;
 				}
 			}
+			_stimuli.Clear();
 			_pad.SortMood();
 
 			// moodChanged fires only when the nearest mood differs from the last one reported;
@@ -102,7 +103,6 @@ namespace Fentanor.AI.Core.Msa.Module {
 				_lastMood = _pad.nearestMoodName[0];
 				_moodChanged.Execute(this);
 			}
-			_stimuli.Clear();
 			_changed.Execute(this);
 		}
 

@@ -128,7 +128,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			// are initialised immediately.
 			environement.updated.Bind( Update );
 			_running = true;
-			foreach (AbstractReactiveBehaviour behavior in _behaviors) {
+			foreach (AbstractReactiveBehaviour behavior in _behaviors.ToArray()) {
 				behavior.Initialize( Owner );
 			} // foreach
 		} // Initialize

@@ -328,10 +328,10 @@ namespace Fentanor.AI.Core.Msa.Module.Tag {
 		/// Evaluates on update watchers.
 		/// </summary>
 		public void EvaluateAllWatchers() {
-			// ON_MOVE watchers are not included here.
 			EvaluateWatcher( _onActivateWatchers );
 			EvaluateWatcher( _onUpdateWatchers );
 			EvaluateWatcher( _onCallWatchers );
+			EvaluateWatcher( _onMovedWatchers );
 		}
 		
 		/// <summary>
