@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Fentanor.AI.Core.Msa;
 using Fentanor.AI.Core.Msa.Module;
+using Fentanor.AI.Core.Msa.ThreadProxy;
 using Fentanor.Enum;
 using Fentanor.Type;
 using UnityEngine;
@@ -84,6 +85,59 @@ namespace Tests.FentanorCore
 			Run(0.2f);
 
 			Assert.Equal(-1f, vision.IsOnSight(behind));
+		}
+
+		[Fact]
+		public void AWatcherThatLooksOnMovingPausesWithItsAgentBeforeItHasLegs()
+		{
+			Agent agent = Body(Vector3.zero);
+			ActivationModule activation = new ActivationModule(new Activation { frustumSize = 10f });
+			agent.AddModule(new VisionModule(new Vision { visionSphereRadius = 10f, visionFieldOfView = 90f, visionType = UpdateMethod.ON_MOVE }));
+			agent.AddModule(activation);
+			env.AddAgent(agent);
+
+			Run(0.1f);
+
+			Assert.False(activation.active);
+		}
+
+		[Fact]
+		public void AnAgentThatDropsItsOnMoveSightBeforeItHasLegsCanStillGetThem()
+		{
+			Agent agent = Walker(Vector3.zero);
+			LocomotionModule legs = agent.GetModule<LocomotionModule>();
+			agent.RemoveModule<LocomotionModule>();
+			agent.AddModule(new VisionModule(new Vision { visionSphereRadius = 10f, visionFieldOfView = 90f, visionType = UpdateMethod.ON_MOVE }));
+			env.AddAgent(agent);
+			Run(0.1f);
+
+			agent.RemoveModule<VisionModule>();
+			agent.AddModule(legs);
+			legs.Restore();
+			legs.MoveTo(new Vector3(0f, 0f, 2f));
+			Run(0.5f);
+
+			Assert.True(agent.actor.position.z > 0.1f);
+		}
+
+		[Fact]
+		public void AnAgentReportedActiveThenInactiveInOneFrameStaysPaused()
+		{
+			ParticleSystem emitter = new GameObject("fx").AddComponent<ParticleSystem>();
+			Agent passive = Body(Vector3.zero);
+			passive.AddModule(new ActivationModule(new Activation { frustumSize = 10f }));
+			passive.AddModule(new ParticlesModule(new Particles { emitter = emitter }));
+			env.AddAgent(passive);
+			Run(0.1f);
+			Assert.True(emitter.isPaused);
+
+			// The worker's answers of two passes of an active agent, in and out of reach.
+			Queue<Message> answers = ((AiThreadDecorator)env.Proxy).answersQueue;
+			answers.Enqueue(new Message(MessageType.COMPUTE_ACTIVATION, passive.id, 1));
+			answers.Enqueue(new Message(MessageType.COMPUTE_ACTIVATION, passive.id, 0));
+			Run(0.1f);
+
+			Assert.True(emitter.isPaused);
 		}
 
 		[Fact]

@@ -127,7 +127,8 @@ namespace Fentanor.AI.Core.Msa.Module {
 
 		/// <summary>
 		/// Zero means inactive, any other value active. Every module of the owner, including this
-		/// one, is queued; Pause and Resume are empty here.
+		/// one, is queued, or taken off the other queue if it still waits there; Pause and Resume
+		/// are empty here.
 		/// </summary>
 		private void ComputeActivationHandler(uint feedback){
 			if(feedback == 0)//inactive
@@ -136,7 +137,8 @@ namespace Fentanor.AI.Core.Msa.Module {
 				IModule module = null;
 				foreach(IModule m in _owner.modules){
 					module = m;
-					_toPauseModule.Add(module);
+					if(!_toResumeModule.Remove(module))
+						_toPauseModule.Add(module);
 				}
 				_paused.Execute(this);
 				_activation.active = false;
@@ -147,7 +149,8 @@ namespace Fentanor.AI.Core.Msa.Module {
 				IModule module = null;
 				foreach(IModule m in _owner.modules){
 					module = m;
-					_toResumeModule.Add(module);
+					if(!_toPauseModule.Remove(module))
+						_toResumeModule.Add(module);
 				}
 				_resumed.Execute(this);
 				_activation.active = true;

@@ -273,7 +273,7 @@ namespace Fentanor.AI.Core.Msa.Module
       else if(_vision.visionType == UpdateMethod.ON_MOVE)
       {
         // Checked first so pausing twice does not unbind a callback that is already gone.
-        if(_locomotionModule.changed.HasCallback(Update))
+        if(_locomotionModule != null && _locomotionModule.changed.HasCallback(Update))
           _locomotionModule.changed.Unbind(Update);
       }
 
@@ -306,9 +306,11 @@ namespace Fentanor.AI.Core.Msa.Module
       }
       else if(_vision.visionType == UpdateMethod.ON_MOVE)
       {
-        if(_locomotionModule.changed.HasCallback(Update))
+        if(_locomotionModule != null && _locomotionModule.changed.HasCallback(Update))
           _locomotionModule.changed.Unbind(Update);
       }
+      if(_owner.moduleAdded.HasCallback(OwnerModuleAddedHandler))
+        _owner.moduleAdded.Unbind(OwnerModuleAddedHandler);
 
       // After this the module cannot be used again: _owner and _vision are null and every signal
       // is disposed.
