@@ -99,5 +99,62 @@ namespace Tests.FentanorCore
 			Assert.True(RunUntil(() => left > 0));
 			Assert.InRange(agent.actor.position.z, 3.5f, 6f);
 		}
+
+		static Graph<Polygon> Square()
+		{
+			Graph<Polygon> navmesh = new Graph<Polygon>(false);
+			navmesh.AddNode(new GraphNode<Polygon>(new Polygon(new[] { new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 4f), new Vector3(4f, 0f, 4f), new Vector3(4f, 0f, 0f) })));
+			return navmesh;
+		}
+
+		[Fact]
+		public void AWaypointPathTakenOnANavmeshLeavesTheNavmeshBehind()
+		{
+			Agent agent = Walker(new Vector3(2f, 0f, 2f));
+			NavigationModule navigation = Navigator(agent);
+			int arrived = 0;
+			navigation.DestinationReached.Bind(n => arrived++);
+			navigation.NavMesh(Square());
+			Run(0.1f);
+
+			navigation.FollowPath(new List<Vector3> { new Vector3(2f, 0f, 7f) }, false);
+
+			Assert.True(RunUntil(() => arrived > 0, 10f));
+		}
+
+		[Fact]
+		public void AWalkerWhoseNavigationIsTurnedOffInAZoneWalksOn()
+		{
+			Agent agent = Walker(new Vector3(3f, 0f, 0f));
+			NavigationModule navigation = Navigator(agent);
+			Graph<Capsule> zone = new Graph<Capsule>(true);
+			zone.AddNode(new GraphNode<Capsule>(new Capsule(Vector3.zero, new Vector3(0f, 0f, 40f), 1f)));
+			zone.Nodes[0].DataContainer.Set<float>("orientationCorrectionScale", 3f);
+			navigation.NavigationZone(zone);
+			agent.GetModule<LocomotionModule>().MoveForward();
+			Assert.True(RunUntil(() => agent.actor.position.x < 2.5f));
+
+			navigation.Disable();
+			float z = agent.actor.position.z;
+
+			Assert.True(RunUntil(() => agent.actor.position.z > z + 1f));
+		}
+
+		[Fact]
+		public void ANavmeshChangedAfterItsWalkerLeftTheEnvironmentNoLongerReachesIt()
+		{
+			Agent agent = Walker(new Vector3(2f, 0f, 2f));
+			NavigationModule navigation = Navigator(agent);
+			Graph<Polygon> navmesh = Square();
+			navigation.NavMesh(navmesh);
+			Run(0.1f);
+
+			env.RemoveAgent(agent);
+			navmesh.SetAsDirty();
+			navmesh.CheckForUpdates();
+			Run(0.1f);
+
+			Assert.Empty(env.agents);
+		}
 	}
 }

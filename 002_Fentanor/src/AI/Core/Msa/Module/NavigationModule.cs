@@ -104,7 +104,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			if(autoCorrect) autoCorrect = false;
 			if(_enable){
 				_enable = false;
-				_navigationZone = null;
+				DisableNavigationZone();
 				_updateSignal.Unbind(FixedUpdate);
 			}
 		}
@@ -396,11 +396,13 @@ namespace Fentanor.AI.Core.Msa.Module {
 
 		// deactivate the navmesh
 		void DisableNavMesh() {
+			if(_navmesh != null) NavMesh(null);
 			_navmesh = null;
 		}
 
 		// deactivate the navzone
 		void DisableNavigationZone () {
+			if(_navigationZone != null) NavigationZone(null);
 			_navigationZone = null;
 		}
 		
@@ -837,6 +839,10 @@ namespace Fentanor.AI.Core.Msa.Module {
 			}
 			if(_locomotion != null && _locomotion.changed.HasCallback(LocomotionChangedWithNavZoneHandler)) _locomotion.changed.Unbind(LocomotionChangedWithNavZoneHandler);
 			if(_locomotion != null && _locomotion.changed.HasCallback(LocomotionChangedWithNavMeshHandler)) _locomotion.changed.Unbind(LocomotionChangedWithNavMeshHandler);
+			if(_navmesh != null && _navmesh.changed.HasCallback(NavMeshChangedHandler)) _navmesh.changed.Unbind(NavMeshChangedHandler);
+			if(_updatedStartedSignal != null && _updatedStartedSignal.HasCallback(Update)) _updatedStartedSignal.Unbind(Update);
+			if(_locomotion != null && _locomotion.stopped.HasCallback(MoveActorForward)) _locomotion.stopped.Unbind(MoveActorForward);
+			if(_owner.actor != null && _owner.actor.destinationReached.HasCallback(ActorStoppedOnPath)) _owner.actor.destinationReached.Unbind(ActorStoppedOnPath);
 			
 			_autoCorrectionChanged.Dispose();
 			_destinationReached.Dispose();
