@@ -92,6 +92,16 @@ namespace Tests.FentanorNav
 		}
 
 		[Fact]
+		public void PathTurningTwiceInTheDoorKeepsTheWalkersClearanceAtBothCorners()
+		{
+			Graph<Polygon> navmesh = BuildNavmesh();
+
+			List<Vector3> path = NavmeshUtils.FindPath(new Vector3(35f, 0f, 5f), new Vector3(5f, 0f, 0.5f), navmesh, 0.5f);
+
+			Assert.Equal(new[] { new Vector3(20.5f, 0f, 9f), new Vector3(18.5f, 0f, 8f), new Vector3(5f, 0f, 0.5f) }, path);
+		}
+
+		[Fact]
 		public void PathsBetweenNeighboursAndAcrossTheMeshStayOnIt()
 		{
 			Graph<Polygon> navmesh = BuildNavmesh();
@@ -119,6 +129,95 @@ namespace Tests.FentanorNav
 			Assert.Empty(left.Edges);
 			Assert.Empty(right.Edges);
 			Assert.Null(AStar<Polygon>.GetPath(left, right));
+		}
+
+		[Fact]
+		public void TenthOfAUnitCellsFillTheWholeGrid()
+		{
+			Terrain terrain = new GameObject("terrain").AddComponent<Terrain>();
+			terrain.terrainData.size = new Vector3(3f, 10f, 3f);
+			SolidHeighfield solid = new SolidHeighfield(3f, 3f, 10f, 0.1f, 0.5f, 0.8f, terrain.transform.position, 0.1f, float.MinValue);
+			solid.FillFromTerrain(terrain);
+			OpenHeighfield open = new OpenHeighfield(solid, 1.5f, 0.5f);
+			open.LinkNeighboursSpans();
+			open.BorderDetection();
+			open.ComputeDistanceField();
+
+			Assert.Equal(30, open.matrix.GetLength(0));
+			Assert.Equal(4, open.matrix[29, 29].spans[0].neighbours.Count(n => n == null) + 2);
+			Assert.Equal(28, open.maxBorderDist);
+		}
+
+		[Fact]
+		public void ARendererInTheUpperHalfOfTheGridRaisesItsCells()
+		{
+			Terrain terrain = new GameObject("terrain").AddComponent<Terrain>();
+			terrain.terrainData.size = new Vector3(20f, 10f, 20f);
+			SolidHeighfield solid = new SolidHeighfield(20f, 20f, 10f, 1f, 0.5f, 0.8f, terrain.transform.position, 0.1f, float.MinValue);
+			solid.FillFromTerrain(terrain);
+			Renderer box = new GameObject("box").AddComponent<Renderer>();
+			box.bounds = new Bounds(new Vector3(15f, 1f, 15f), new Vector3(2f, 2f, 2f));
+
+			solid.AddStaticFromBoundsMeshObject(box.gameObject);
+
+			Assert.Equal(2f, solid.matrix[15, 15].spans[0].ceil);
+			Assert.Equal(0f, solid.matrix[12, 15].spans[0].ceil);
+		}
+
+		[Fact]
+		public void HolesAndMeshesAcrossTheFarEdgeOfAGridAwayFromTheOriginStopAtTheEdge()
+		{
+			Terrain terrain = new GameObject("terrain").AddComponent<Terrain>();
+			terrain.transform.position = new Vector3(-10f, 0f, -10f);
+			terrain.terrainData.size = new Vector3(20f, 10f, 20f);
+			SolidHeighfield solid = new SolidHeighfield(20f, 20f, 10f, 1f, 0.5f, 0.8f, terrain.transform.position, 0.1f, float.MinValue);
+			solid.FillFromTerrain(terrain);
+			GameObject floor = new GameObject("floor");
+			MeshFilter filter = new GameObject("floor mesh").AddComponent<MeshFilter>();
+			filter.transform.SetParent(floor.transform);
+			filter.transform.position = new Vector3(10f, 0.2f, 6f);
+			filter.sharedMesh = new Mesh {
+				vertices = new[] { new Vector3(-5f, 0f, -3f), new Vector3(-5f, 0f, 3f), new Vector3(5f, 0f, 3f), new Vector3(5f, 0f, -3f) },
+				normals = new[] { Vector3.up, Vector3.up, Vector3.up, Vector3.up },
+				triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+
+			solid.AddStaticFromTrianglesMeshObject(floor, true);
+			solid.AddStaticFromHole(new List<Transform3D> { new Transform3D { position = new Vector3(9.5f, 0f, 0f), size = new Vector3(3f, 4f, 4f) } });
+
+			Assert.Equal(new[] { 0f, 0.25f }, new[] { solid.matrix[14, 16].spans[0].ceil, solid.matrix[19, 16].spans[0].ceil });
+			Assert.Equal(new[] { true, false }, new[] { solid.matrix[17, 10].spans[0].walkable, solid.matrix[19, 10].spans[0].walkable });
+		}
+
+		[Fact]
+		public void AnIslandSplitOffItsRegionLeavesTheRegionsBordersAndContoursWhole()
+		{
+			Terrain terrain = new GameObject("terrain").AddComponent<Terrain>();
+			terrain.terrainData.size = new Vector3(30f, 10f, 30f);
+			SolidHeighfield solid = new SolidHeighfield(30f, 30f, 10f, 1f, 0.5f, 0.8f, terrain.transform.position, 0.1f, float.MinValue);
+			solid.FillFromTerrain(terrain);
+			solid.AddStaticFromHole(new List<Transform3D> {
+				new Transform3D { position = new Vector3(25f, 0f, 27f), size = new Vector3(4f, 4f, 1f) },
+				new Transform3D { position = new Vector3(12f, 0f, 15f), size = new Vector3(8f, 4f, 4f) } });
+			OpenHeighfield open = new OpenHeighfield(solid, 1.5f, 0.5f);
+			open.LinkNeighboursSpans();
+			open.BorderDetection();
+			open.ComputeDistanceField();
+			open.OrderSpans();
+			open.FindRegions();
+			open.MergeSmallRegions(4);
+			open.FixOnePathSpans();
+			open.FixOrphansSpans();
+			open.ComputeRegionBorder();
+			open.ComputeRegionsContours();
+			Region region = Assert.Single(open.GetRegions(false));
+			Assert.Equal(3, region.contours.Count);
+
+			open.ComputeHolesAndIslands();
+
+			Assert.Equal(2, open.GetRegions(false).Count);
+			Assert.DoesNotContain(null, region.borders);
+			Assert.DoesNotContain(null, region.contours);
+			Assert.Equal(region.contours.Max(c => c.Count), region.contours[region.mainContourId].Count);
 		}
 	}
 }

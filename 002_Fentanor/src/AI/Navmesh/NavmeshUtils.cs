@@ -142,10 +142,9 @@ namespace Fentanor.AI.Navmesh
             connection = edge.content as PolygonEdgeConnection;
             id = connection.inputArcId;
 
-            // After a restart the portal ends are not shifted by walkerSize, unlike the first
-            // portal.
-            left = currentPolygon.points[id];
-            right = currentPolygon.points[(id+1) % currentPolygon.points.Count];
+            // After a restart the portal ends are shifted by walkerSize, as for the first portal.
+            left = currentPolygon.points[id] + currentPolygon.unitVectors[id] * walkerSize;
+            right = currentPolygon.points[(id+1) % currentPolygon.points.Count] - currentPolygon.unitVectors[id] * walkerSize;
 
             lfrom = left - from;
             rfrom = right - from;
@@ -191,8 +190,8 @@ namespace Fentanor.AI.Navmesh
             connection = edge.content as PolygonEdgeConnection;
             id = connection.inputArcId;
 
-            left = currentPolygon.points[id];
-            right = currentPolygon.points[(id+1) % currentPolygon.points.Count];
+            left = currentPolygon.points[id] + currentPolygon.unitVectors[id] * walkerSize;
+            right = currentPolygon.points[(id+1) % currentPolygon.points.Count] - currentPolygon.unitVectors[id] * walkerSize;
 
             lfrom = left - from;
             rfrom = right - from;

@@ -422,8 +422,8 @@ namespace Fentanor.AI.Navmesh
           }
         }
         island._contours.Add(contour);
-        // The island's contour slot is set to null, so contour indexes such as mainContourId still
-        // point at the same contours.
+        // The island's contour slot is set to null, so the indexes in _islandId still point at
+        // the same contours until the null slots are dropped below.
         this._contours[contourIndex] = (List<OpenSpan>) null;
         islands.Add(island);
       }
@@ -432,9 +432,11 @@ namespace Fentanor.AI.Navmesh
       {
         if (this._contours[index] == null)
         {
-          this._borders[index] = (OpenSpan) null;
-          this._contours[index] = (List<OpenSpan>) null;
-          index = 0;
+          // mainContourId moves down with the main contour when a slot before it is dropped.
+          this._contours.RemoveAt(index);
+          if (index < this._mainContourId)
+            --this._mainContourId;
+          --index;
           --contourCount;
         }
       }

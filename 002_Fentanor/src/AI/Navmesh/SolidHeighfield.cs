@@ -68,8 +68,8 @@ namespace Fentanor.AI.Navmesh
 		public void FillFromTerrain(UnityEngine.Terrain terrain) {
 			// i and j are world offsets from the origin and cpt_i, cpt_j are the matching matrix
 			// indices; both step together so each cell is sampled once, at its centre.
-			for (float i = 0f, cpt_i = 0f; i < _width; i += _cellSize, cpt_i++) {
-				for (float j = 0f, cpt_j = 0f; j < _depth; j += _cellSize, cpt_j++) {
+			for (float i = 0f, cpt_i = 0f; cpt_i < _matrix.GetLength(0); i += _cellSize, cpt_i++) {
+				for (float j = 0f, cpt_j = 0f; cpt_j < _matrix.GetLength(1); j += _cellSize, cpt_j++) {
 					Vector3 p 								= _origin + new Vector3(i + _cellSize / 2, 0f, j + _cellSize / 2);
 					float y 								= terrain.SampleHeight(p);
 					HeightfieldColumn<SolidSpan> column 	=  new HeightfieldColumn<SolidSpan>(_cellSize, _cellheight);
@@ -213,12 +213,11 @@ namespace Fentanor.AI.Navmesh
 				UnityEngine.Plane[] boxPlanes = new UnityEngine.Plane[6]{ plane1, plane2, plane3, plane4, plane5, plane6 };
 
 				// Test bounding box first
-				for(fI = xBegin, i = iMin; i <= iMax && fI < _width; fI += _cellSize, i++) {
-					// The loop bounds compare world centres with _width, _height and _depth, which
-					// are sizes rather than world limits, so the grid bound only matches when the
-					// origin is at zero.
+				for(fI = xBegin, i = iMin; i <= iMax && i < _matrix.GetLength(0); fI += _cellSize, i++) {
+					// The x and z bounds stop at the grid's last column and row; the y bound
+					// compares world centres with _height.
 					for(fJ = yBegin, j = jMin; j <= jMax && fJ < _height; fJ += _cellheight, j++) {
-						for(fK = zBegin, k = kMin; k <= kMax && fK < _depth; fK += _cellSize, k++) {
+						for(fK = zBegin, k = kMin; k <= kMax && k < _matrix.GetLength(1); fK += _cellSize, k++) {
 							// Indices below zero fall off the grid; the loop still advances so
 							// that fI, fJ, fK stay in step with i, j, k.
 							if (i < 0 || j < 0 || k < 0 ) continue;
@@ -262,8 +261,8 @@ namespace Fentanor.AI.Navmesh
 				int i = (int)((Mathf.Min(b.min.x, b.max.x) - _origin.x) / _cellSize),
 				j = (int)((Mathf.Min(b.min.z, b.max.z) - _origin.z) / _cellSize);
 				
-				for (float wX = Mathf.Min(b.min.x, b.max.x); wX <= Mathf.Max(b.min.x, b.max.x) && wX < _width / 2; wX += _cellSize, i++) {
-					for (float wZ = Mathf.Min(b.min.z, b.max.z), cellZ = j; wZ <= Mathf.Max(b.min.z, b.max.z) && wZ < _depth / 2; wZ += _cellSize, cellZ++) {
+				for (float wX = Mathf.Min(b.min.x, b.max.x); wX <= Mathf.Max(b.min.x, b.max.x) && i < _matrix.GetLength(0); wX += _cellSize, i++) {
+					for (float wZ = Mathf.Min(b.min.z, b.max.z), cellZ = j; wZ <= Mathf.Max(b.min.z, b.max.z) && cellZ < _matrix.GetLength(1); wZ += _cellSize, cellZ++) {
 						// Cells left of or below the grid are skipped, while i and cellZ keep
 						// advancing with the world coordinates.
 						if (i < 0 || cellZ < 0) continue;
@@ -350,9 +349,9 @@ namespace Fentanor.AI.Navmesh
 					
 					// i, j, k are world cell centres and fI, fJ, fK the matching indices, held as
 					// floats and cast when indexing.
-					for (float i = xBegin, fI = iMin; i <= xMax && i < _width; i+=_cellSize, fI++){ // X
+					for (float i = xBegin, fI = iMin; i <= xMax && fI < _matrix.GetLength(0); i+=_cellSize, fI++){ // X
 						for (float j = yBegin, fJ = jMin; j <= yMax && j < _height; j+=_cellheight, fJ++) { // Y
-							for (float k = zBegin, fK = kMin; k <= zMax  && k < _depth; k+=_cellSize, fK++) { // Z
+							for (float k = zBegin, fK = kMin; k <= zMax  && fK < _matrix.GetLength(1); k+=_cellSize, fK++) { // Z
 								// Only cells whose centre falls inside the triangle seen from
 								// above get a span; height is checked next.
 								if (fI < 0 || fK < 0 
