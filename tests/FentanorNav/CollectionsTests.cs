@@ -40,9 +40,34 @@ namespace Tests.FentanorNav
 			List<Vector3> points = new WaypointCollection(Route(0, 0, 1, 0, 2, 0, 2, 1)).InterpolateCubicSpline();
 
 			Assert.All(points, point => Assert.False(float.IsNaN(point.x) || float.IsNaN(point.z)));
-			Assert.Equal(21, points.Count);
+			Assert.Equal(22, points.Count);
 			Assert.All(points.Take(20), point => Assert.Equal(0f, point.z, 4));
+			Assert.Equal(new Vector3(2f, 0f, 0f), points[20]);
 			Assert.Equal(new Vector3(2f, 0f, 1f), points.Last());
+		}
+
+		[Fact]
+		public void ARepeatedWaypointEndsARunAndTheNextStartsOnIt()
+		{
+			List<Vector3> points = new WaypointCollection(Route(0, 0, 1, 0, 1, 0, 2, 0, 3, 0)).InterpolateCubicSpline();
+
+			Assert.Equal(24, points.Count);
+			Assert.All(points, point => Assert.Equal(0f, point.z, 4));
+			Assert.Equal(new[] { new Vector3(0f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(1f, 0f, 0f) }, points.Take(3));
+		}
+
+		[Fact]
+		public void AWaypointBreakingSmoothnessIsACornerOfTheRoute()
+		{
+			Graph<Vector3> route = Route(0, 0, 1, 0, 2, 0, 3, 1, 4, 0);
+			route.Nodes[2].DataContainer.Set("breakSmoothness", true);
+
+			List<Vector3> points = new WaypointCollection(route).InterpolateCubicSpline();
+
+			Assert.Equal(43, points.Count);
+			Assert.All(points.Take(20), point => Assert.Equal(0f, point.z, 4));
+			Assert.Equal(new Vector3(2f, 0f, 0f), points[20]);
+			Assert.Equal(new Vector3(4f, 0f, 0f), points.Last());
 		}
 
 		[Fact]

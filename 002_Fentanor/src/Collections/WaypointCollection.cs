@@ -40,11 +40,12 @@ namespace Fentanor.Collections
 			
 			// Each pass tracks four candidate runs starting at the same index; the first test that
 			// fails closes that candidate at i-1, and the last waypoint closes a run it continues at i.
+			// A breakSmoothness flag closes the runs at the flagged waypoint, unless a run starts there.
 			for( int i = 1; i < _waypoints.Count; ++i )
 			{
 				Vector3 current = _waypoints[i].Content;
 				Vector3 prev = _waypoints[i-1].Content;
-				bool breakSmoothness = _waypoints[i-1].DataContainer.Get<bool>("breakSmoothness");
+				bool breakSmoothness = i-1 > increaseX.v0 && _waypoints[i-1].DataContainer.Get<bool>("breakSmoothness");
 				
 				// The "X" candidates compare x and the "Y" candidates compare z, despite the enum
 				// names; increaseY here actually closes when x stops decreasing.
@@ -74,9 +75,9 @@ namespace Fentanor.Collections
 							_orderedList.Add( new Tuple<int, int, OrderedListType>( decreaseY.v0, decreaseY.v1, OrderedListType.DECREASE_Y  ) );
 						
 						// Stepping back one makes the next run start on this run's last waypoint,
-						// so consecutive runs share an endpoint; a breakSmoothness flag or the
-						// final waypoint skips the overlap.
-						if( i != _waypoints.Count - 1 && !breakSmoothness )
+						// so consecutive runs share an endpoint; a run that ends on the final
+						// waypoint, or on its own start (a repeated waypoint), skips the overlap.
+						if( Mathf.Max( increaseX.v1, increaseY.v1, decreaseX.v1, decreaseY.v1 ) == i - 1 && i - 1 > increaseX.v0 )
 							i -= 1;
 							
 						increaseX.Set(i, -1);
