@@ -92,11 +92,11 @@ namespace Fentanor.AI.Terrain
 			while(_currentNode != null && !solutionFound)
 			{
 				float totalTime = Time.realtimeSinceStartup - tstart;
-				// After 1.5 seconds of real time it gives up but still reports success, leaving a
-				// partial path.
+				// After 1.5 seconds of real time it gives up and reports failure, leaving a partial
+				// path.
 				if(totalTime > (1.5f))
 				{
-					return true;
+					return false;
 				}
 
 				if(!_currentNode._availableBlocSorted)
