@@ -78,6 +78,17 @@ namespace Tests.FentanorCtl
 		}
 
 		[Fact]
+		public void AnEnvironmentDestroyedBeforeItsFirstFrameLeavesItsLayer()
+		{
+			GameObject brief = Scene.Object("BriefEnvironment");
+			brief.layer = LAYER + 2;
+			brief.AddComponent<EnvironmentController>();
+			brief.SetActive(true);
+			Object.DestroyImmediate(brief);
+			Assert.Null(EnvironmentManager.instance.GetEnvironment(LAYER + 2));
+		}
+
+		[Fact]
 		public void APostCreationHookWaitsForTheAgent()
 		{
 			StartAi(1);

@@ -311,7 +311,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
         /// <summary>
         /// Clears _running, then pulses so a worker waiting on locker wakes up, sees the flag and
-        /// exits. Join blocks the caller until the thread ends.
+        /// exits. Join blocks the caller until the thread ends; a thread never started has none.
         /// </summary>
         public void Stop()
         {
@@ -320,7 +320,8 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
             {
                 Monitor.Pulse(locker);
             }
-            _thread.Join();
+            if (_thread.IsAlive)
+                _thread.Join();
         }
 
         /// <summary>
