@@ -16,6 +16,21 @@ namespace Tests.FentanorNav
 	/// </summary>
 	public class NavmeshTests : World
 	{
+		/// <summary>The stages up to the regions' contours, in the generator's order.</summary>
+		static void Contours(OpenHeighfield open)
+		{
+			open.LinkNeighboursSpans();
+			open.BorderDetection();
+			open.ComputeDistanceField();
+			open.OrderSpans();
+			open.FindRegions();
+			open.MergeSmallRegions(4);
+			open.FixOnePathSpans();
+			open.FixOrphansSpans();
+			open.ComputeRegionBorder();
+			open.ComputeRegionsContours();
+		}
+
 		static Graph<Polygon> BuildNavmesh()
 		{
 			Terrain terrain = new GameObject("terrain").AddComponent<Terrain>();
@@ -37,16 +52,7 @@ namespace Tests.FentanorNav
 				new Transform3D { position = new Vector3(20f, 0f, 4f), size = new Vector3(2f, 4f, 8f) },
 				new Transform3D { position = new Vector3(20f, 0f, 17f), size = new Vector3(2f, 4f, 6f) } });
 			OpenHeighfield open = new OpenHeighfield(solid, 1.5f, 0.5f);
-			open.LinkNeighboursSpans();
-			open.BorderDetection();
-			open.ComputeDistanceField();
-			open.OrderSpans();
-			open.FindRegions();
-			open.MergeSmallRegions(4);
-			open.FixOnePathSpans();
-			open.FixOrphansSpans();
-			open.ComputeRegionBorder();
-			open.ComputeRegionsContours();
+			Contours(open);
 			open.ComputeHolesAndIslands();
 			open.ComputeMandatoriesVertices(1.5f);
 			open.FindSubRegions();
@@ -199,16 +205,7 @@ namespace Tests.FentanorNav
 				new Transform3D { position = new Vector3(25f, 0f, 27f), size = new Vector3(4f, 4f, 1f) },
 				new Transform3D { position = new Vector3(12f, 0f, 15f), size = new Vector3(8f, 4f, 4f) } });
 			OpenHeighfield open = new OpenHeighfield(solid, 1.5f, 0.5f);
-			open.LinkNeighboursSpans();
-			open.BorderDetection();
-			open.ComputeDistanceField();
-			open.OrderSpans();
-			open.FindRegions();
-			open.MergeSmallRegions(4);
-			open.FixOnePathSpans();
-			open.FixOrphansSpans();
-			open.ComputeRegionBorder();
-			open.ComputeRegionsContours();
+			Contours(open);
 			Region region = Assert.Single(open.GetRegions(false));
 			Assert.Equal(3, region.contours.Count);
 

@@ -91,13 +91,13 @@ namespace Fentanor.AI.Navmesh
 		private void Initialize(SolidHeighfield solidHeightfield)
 		{
 			// The grid has one column per started cell, for example width 10 and cellSize 3 give 4
-			// columns at x = 0, 3, 6 and 9. The loops below count their i and j up to these bounds,
-			// since adding cellSize up in floats can overshoot or fall short of the width.
+			// columns at x = 0, 3, 6 and 9. The loops below count their i and j up to these bounds;
+			// stepping world coordinates by cellSize in floats can overshoot or fall short of them.
 			_matrix = new HeightfieldColumn<OpenSpan>[(int)Mathf.Ceil(_width / _cellSize), (int)Mathf.Ceil(_depth / _cellSize)];
 
-			for (float x = 0f, i = 0; i < _matrix.GetLength(0); x += _cellSize, i++)
+			for (float i = 0; i < _matrix.GetLength(0); i++)
 			{
-				for (float z = 0f, j = 0; j < _matrix.GetLength(1); z += _cellSize, j++)
+				for (float j = 0; j < _matrix.GetLength(1); j++)
 				{
 					HeightfieldColumn<OpenSpan> column = new HeightfieldColumn<OpenSpan>(_cellSize, _cellheight);
 
@@ -140,9 +140,9 @@ namespace Fentanor.AI.Navmesh
 
         public void LinkNeighboursSpans()
         {
-            for (float x = 0f, i = 0; i < _matrix.GetLength(0); x += _cellSize, i++)
+            for (float i = 0; i < _matrix.GetLength(0); i++)
             {
-                for (float z = 0f, j = 0; j < _matrix.GetLength(1); z += _cellSize, j++)
+                for (float j = 0; j < _matrix.GetLength(1); j++)
                 {
                     HeightfieldColumn<OpenSpan> column = _matrix[(int)i, (int)j];
                     // Neighbour slots are fixed by direction: 0 is j-1, 2 is j+1, 3 is i-1 and 1
@@ -248,9 +248,9 @@ namespace Fentanor.AI.Navmesh
             List<OpenSpan> toRemove = new List<OpenSpan>();
             List<HeightfieldColumn<OpenSpan>> columnToRemove = new List<HeightfieldColumn<OpenSpan>>();
 
-            for (float x = 0f, i = 0; i < _matrix.GetLength(0); x += _cellSize, i++)
+            for (float i = 0; i < _matrix.GetLength(0); i++)
             {
-                for (float z = 0f, j = 0; j < _matrix.GetLength(1); z += _cellSize, j++)
+                for (float j = 0; j < _matrix.GetLength(1); j++)
                 {
                     HeightfieldColumn<OpenSpan> column = _matrix[(int)i, (int)j];
 
@@ -284,9 +284,9 @@ namespace Fentanor.AI.Navmesh
         public void BorderDetection()
         {
             // Init the distance and detect border
-		    for (float x = 0f, i = 0; i < _matrix.GetLength(0); x += _cellSize, i++)
+		    for (float i = 0; i < _matrix.GetLength(0); i++)
 			{
-				for (float z = 0f, j = 0; j < _matrix.GetLength(1); z += _cellSize, j++)
+				for (float j = 0; j < _matrix.GetLength(1); j++)
 				{
 					HeightfieldColumn<OpenSpan> column = _matrix[(int)i, (int)j];
 					
@@ -330,9 +330,9 @@ namespace Fentanor.AI.Navmesh
             float x = 0f; float z = 0f;
 
             // Y+ propagation 
-            for (float j = 0f; j < _matrix.GetLength(1); z += _cellSize, j++, x = 0f)
+            for (float j = 0f; j < _matrix.GetLength(1); j++)
 		    {
-			    for (float i = 0f; i < _matrix.GetLength(0); x += _cellSize, i++)
+			    for (float i = 0f; i < _matrix.GetLength(0); i++)
 			    {
 				    HeightfieldColumn<OpenSpan> column = _matrix[(int)i, (int)j];
 
