@@ -1,5 +1,20 @@
-// Namespaces that the controllers import and that hold nothing of their own.
+// Namespaces that the controllers and the AI core import and that hold nothing of their own.
 namespace UI { }
 namespace UI.Component { }
 namespace Fentanor.Behaviour { }
 namespace Fentanor.Type.NodeData { }
+namespace Anomaly { }
+namespace Fentanor.FFI { }
+namespace Fentanor.Binding { }
+namespace Fentanor.Util { }
+namespace Fentanor.File.Json { }
+namespace Fentanor.Systems { }
+namespace Fentanor.Interface { }
+namespace Fentanor.Tween { }
+namespace Fentanor.AI.Core.Msa.Entity { }
+namespace Fentanor.AI.Core.Msa.Proxy { }
+namespace Fentanor.AI.Core.Msa.Data { }
+namespace Fentanor.AI.Core.Msa.Object { }
+namespace Fentanor.AI.Core.Msa.State.Input { }
+namespace Fentanor.AI.Core.Msa.State.Output { }
+namespace Fentanor.AI.Core.Msa.Module.Movements { }
