@@ -1,5 +1,5 @@
 /* Stand-in for the native "mobilesdk" library, the outside ad, billing, notification, social and
- * sign-in service that 005_part/src/MSDK.cs binds with [DllImport("mobilesdk")]. It is not that
+ * sign-in service that src/MSDK.cs binds with [DllImport("mobilesdk")]. It is not that
  * service: it exports the functions that MSDK's public externs and the game's MSDKGamePreferences
  * and MSDKPrimaryStoreService reach. Requests complete at once in memory (status MSDK_ENDED,
  * result MSDK_SUCCESS, ids 1..127); local notifications keep what they are given while the process
