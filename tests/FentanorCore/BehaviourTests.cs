@@ -42,7 +42,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F5_ATreeFromJsonWaitsThenRunsItsAction()
+		public void ATreeFromJsonWaitsThenRunsItsAction()
 		{
 			Behave("{\"sequence\":[{\"wait\":0.5},{\"action\":\"A\"}]}");
 

@@ -10,7 +10,7 @@ namespace Tests.FentanorCore
 	public class EnvironmentTests : Sim
 	{
 		[Fact]
-		public void F1_StepsAtItsFrequencyAndRunsTimers()
+		public void StepsAtItsFrequencyAndRunsTimers()
 		{
 			PlayerLoop.frameTime = 0.017f;
 			int steps = 0, stopped = 0;

@@ -12,7 +12,7 @@ namespace Tests.FentanorCore
 	public class LocomotionTests : Sim
 	{
 		[Fact]
-		public void F2_MovesToAPointAtItsTopSpeedAndStopsThere()
+		public void MovesToAPointAtItsTopSpeedAndStopsThere()
 		{
 			Agent agent = Walker(Vector3.zero);
 			env.AddAgent(agent);

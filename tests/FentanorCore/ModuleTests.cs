@@ -14,7 +14,7 @@ namespace Tests.FentanorCore
 	public class ModuleTests : Sim
 	{
 		[Fact]
-		public void F6_AStimulusMovesTheMoodTowardItsTarget()
+		public void AStimulusMovesTheMoodTowardItsTarget()
 		{
 			PAD pad = new PAD(0f, 0f, 0f);
 			pad.RegisterMood("happy", new Vector3(1f, 1f, 0f));
@@ -55,7 +55,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F7_MailReachesTheTeamAtTheNextStepAndAnAnswerComesBack()
+		public void MailReachesTheTeamAtTheNextStepAndAnAnswerComesBack()
 		{
 			Team team = env.AddTeam(new Team("crew"));
 			MailboxModule[] boxes = new MailboxModule[3];
@@ -92,7 +92,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F8_AWatcherTagsTheAgentAndTheTagSignalsFire()
+		public void AWatcherTagsTheAgentAndTheTagSignalsFire()
 		{
 			TagModule tags = new TagModule(new TagCard { tags = new List<string> { "prey", "far" } });
 			tags.AddTagWatcher(new FarWatcher());
@@ -142,7 +142,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F9_AReactiveBehaviourRunsOneActionAStepAndSwitches()
+		public void AReactiveBehaviourRunsOneActionAStepAndSwitches()
 		{
 			PingPong behaviour = new PingPong();
 			Agent agent = Body(Vector3.zero);
@@ -181,7 +181,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F10_APheromoneGrowsThenFadesAwayAndANearDropRestoresIt()
+		public void APheromoneGrowsThenFadesAwayAndANearDropRestoresIt()
 		{
 			PheromoneModule.drop(env, 10f, 1f, 3f, 1f, new Vector3(2f, 0f, 2f), "trail", 0.5f);
 			List<Agent> trail = env.GetJobByName("trail").Agents;

@@ -30,7 +30,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F3_FindsAPathOnAWaypointGraphAndFollowsItToTheEnd()
+		public void FindsAPathOnAWaypointGraphAndFollowsItToTheEnd()
 		{
 			Agent agent = Walker(Vector3.zero);
 			NavigationModule navigation = Navigator(agent);

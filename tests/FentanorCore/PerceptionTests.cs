@@ -31,7 +31,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F4_AnAgentSeesAndHearsOthersThroughTheWorkerThread()
+		public void AnAgentSeesAndHearsOthersThroughTheWorkerThread()
 		{
 			VisionModule vision = Watcher(Vector3.zero, 10f, 90f);
 			AuditionModule ears = Listener(Vector3.zero, 10f, 1f);

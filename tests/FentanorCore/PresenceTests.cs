@@ -25,7 +25,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F11_ACutsceneMovesAlongItsSplineKeyByKeyWithItsTimelines()
+		public void ACutsceneMovesAlongItsSplineKeyByKeyWithItsTimelines()
 		{
 			Agent agent = Walker(Vector3.zero);
 			Camera camera = new GameObject("eye").AddComponent<Camera>();
@@ -126,7 +126,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F12_TheAnimatorFollowsTheLocomotionSpeedStepsAndStates()
+		public void TheAnimatorFollowsTheLocomotionSpeedStepsAndStates()
 		{
 			Agent agent = Walker(Vector3.zero);
 			Animator animator = agent.actor.gameObject.AddComponent<Animator>();
@@ -218,7 +218,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F13_ATapOnTheAgentsContactBoxTouchesAndClicksIt()
+		public void ATapOnTheAgentsContactBoxTouchesAndClicksIt()
 		{
 			GameObject eye = new GameObject("eye") { tag = "MainCamera" };
 			eye.AddComponent<Camera>();
@@ -245,7 +245,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F14_ParticlesPauseWithTheirAgentAndPlayWhenAnActiveAgentComesNear()
+		public void ParticlesPauseWithTheirAgentAndPlayWhenAnActiveAgentComesNear()
 		{
 			ParticleSystem emitter = new GameObject("fx").AddComponent<ParticleSystem>();
 			emitter.time = 2f;
@@ -269,7 +269,7 @@ namespace Tests.FentanorCore
 		}
 
 		[Fact]
-		public void F15_TheStateWatcherRelaysTheAnimatorsStateChanges()
+		public void TheStateWatcherRelaysTheAnimatorsStateChanges()
 		{
 			Animator animator = new GameObject("rider").AddComponent<Animator>();
 			StateMachineWatcher watcher = ScriptableObject.CreateInstance<StateMachineWatcher>();
