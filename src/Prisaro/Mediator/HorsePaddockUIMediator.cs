@@ -326,22 +326,22 @@ namespace Prisaro.Mediator
 		{
 			if (!this._horsesModel.IsPaddockHorseEqualsCurrentHorse())
 			{
-				bool flag = false;
-				bool flag2 = false;
-				bool flag3 = false;
+				bool containsChallenge = false;
+				bool containsStoryQuest = false;
+				bool containsPersonnalityStamp = false;
 				if (this._navigationModel != null)
 				{
-					flag = this._navigationModel.StackContains(ObjectiveType.CHALLENGE);
-					flag2 = this._navigationModel.StackContains(ObjectiveType.STORY_QUEST);
-					flag3 = this._navigationModel.StackContains(ObjectiveType.PERSONNALITY_STAMPS);
+					containsChallenge = this._navigationModel.StackContains(ObjectiveType.CHALLENGE);
+					containsStoryQuest = this._navigationModel.StackContains(ObjectiveType.STORY_QUEST);
+					containsPersonnalityStamp = this._navigationModel.StackContains(ObjectiveType.PERSONNALITY_STAMPS);
 				}
 				// If a challenge, story quest or personality stamps activity is on the navigation
 				// stack, the player must confirm leaving it before the horse changes.
-				if (flag || flag2 || flag3)
+				if (containsChallenge || containsStoryQuest || containsPersonnalityStamp)
 				{
 					AbstractPopupView abstractPopupView = PopupManager.instance.PushView(27);
 					StringBuilder stringBuilder = new StringBuilder();
-					TranslationTuple translationTuple = LeaveActivitiesHelper.FindLastActivityOnStack(this._activityTranslations, flag, flag2, flag3);
+					TranslationTuple translationTuple = LeaveActivitiesHelper.FindLastActivityOnStack(this._activityTranslations, containsChallenge, containsStoryQuest, containsPersonnalityStamp);
 					stringBuilder.Append(this._langModel.GetText(this._langModel.LoadFileFromName(this._buyingConfirmationTranslations.LEAVE_ACTIVITY_TITLE_TUPLE.file), this._buyingConfirmationTranslations.LEAVE_ACTIVITY_TITLE_TUPLE.key));
 					// The activity name is put into the title template in place of the
 					// ACTIVITY_VAR placeholder.
