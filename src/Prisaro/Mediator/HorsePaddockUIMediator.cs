@@ -290,7 +290,7 @@ namespace Prisaro.Mediator
 		/// 50 pixels sideways; a left drag goes to the next horse and a right drag to the previous
 		/// one.
 		/// </summary>
-		private void InputReleasedHandler(bool a)
+		private void InputReleasedHandler(bool releasedInside)
 		{
 			if (Time.frameCount - this._frameId < 60)
 			{
@@ -366,12 +366,12 @@ namespace Prisaro.Mediator
 			base.Dispatcher.Dispatch(new MVCEvent<uint>(PlayerEvent.SWITCH_CURRENT_HORSE, this._horsesModel.GetCurrentPaddockHorse().id));
 		}
 
-		private void CancelLeavePopupHandler(int a)
+		private void CancelLeavePopupHandler(int popupId)
 		{
 			PopupManager.instance.PopView();
 		}
 
-		private void ValidatePopupHandler(int a)
+		private void ValidatePopupHandler(int popupId)
 		{
 			PopupManager.instance.PopView();
 			// Activities are cancelled before the switch is dispatched, so the switch does not run

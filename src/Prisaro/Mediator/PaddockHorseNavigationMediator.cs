@@ -94,7 +94,7 @@ namespace Prisaro.Mediator
             this._deltaX = newPosition.x - this._pressed;
         }
 
-        private void InputReleasedHandler(bool a)
+        private void InputReleasedHandler(bool releasedInside)
         {
             // Swipe rule: released within 60 frames of the press and more than 50 pixels sideways.
             // A left drag goes to the next horse and a right drag to the previous one.

@@ -78,7 +78,7 @@ namespace Prisaro.Service
             }
         }
 
-		private void DuplicatedItemRemovedHandler(int a)
+		private void DuplicatedItemRemovedHandler(int removedCount)
 		{
 			_duplicatedItemService.allDuplicateItemsRemoved.Unbind(DuplicatedItemRemovedHandler);
 			OpenPopup();
@@ -159,7 +159,7 @@ namespace Prisaro.Service
             ManageNewHorse(false);
         }
 
-        private void CancelSignalHandler(int a)
+        private void CancelSignalHandler(int popupId)
         {
             ManagePopupButtons(false);
             // PopupHiddenHandler is unbound first, so cancelling never triggers the state change.
