@@ -94,7 +94,7 @@ namespace Prisaro.Mediator
 
 		private InputZone _inputZone;
 
-		private float _pressed;
+		private float _pressedX;
 
 		private float _deltaX;
 
@@ -276,13 +276,13 @@ namespace Prisaro.Mediator
 
 		private void InputPressedHandler(Vector2 position)
 		{
-			this._pressed = position.x;
+			this._pressedX = position.x;
 			this._frameId = Time.frameCount;
 		}
 
 		private void InputMovedHandler(Vector2 newPosition)
 		{
-			this._deltaX = newPosition.x - this._pressed;
+			this._deltaX = newPosition.x - this._pressedX;
 		}
 
 		/// <summary>

@@ -30,7 +30,7 @@ namespace Prisaro.Mediator
         private ApplicationModel _applicationModel;
         private InputModel _inputModel;
         private InputZone _inputZone;
-        private float _pressed;
+        private float _pressedX;
         private float _deltaX;
         private int _frameId;
         private int _inputZoneId = -1;
@@ -85,13 +85,13 @@ namespace Prisaro.Mediator
 
         private void InputPressedHandler(Vector2 position)
         {
-            this._pressed = position.x;
+            this._pressedX = position.x;
             this._frameId = Time.frameCount;
         }
 
         private void InputMovedHandler(Vector2 newPosition)
         {
-            this._deltaX = newPosition.x - this._pressed;
+            this._deltaX = newPosition.x - this._pressedX;
         }
 
         private void InputReleasedHandler(bool releasedInside)
