@@ -143,7 +143,7 @@ namespace Prisaro.Mediator
                 // Ticks every second and repeats; each tick removes one second from the remaining
                 // time.
                 _sicknessShieldTimer = new Timer(1f, true);
-                _sicknessShieldTimer.ticked.Bind(SickessShieldTimerTickedHandler);
+                _sicknessShieldTimer.ticked.Bind(SicknessShieldTimerTickedHandler);
                 _sicknessShieldTimer.Start();
 
 
@@ -156,7 +156,7 @@ namespace Prisaro.Mediator
                 _sicknessShieldText.text = String.Empty;
         }
 
-        private void SickessShieldTimerTickedHandler(Timer timer)
+        private void SicknessShieldTimerTickedHandler(Timer timer)
         {
             // At zero the timer stops, leaving the last shown time.
             if (_timeStampRemaining > 0)

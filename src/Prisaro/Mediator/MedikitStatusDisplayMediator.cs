@@ -71,7 +71,7 @@ namespace Prisaro.Mediator
             if (_userModel.sicknessShield > timeStampReference)
             {
                 _sicknessShieldTimer = new Timer(1, true);
-                _sicknessShieldTimer.ticked.Bind(SickessShieldTimerTickedHandler);
+                _sicknessShieldTimer.ticked.Bind(SicknessShieldTimerTickedHandler);
                 _sicknessShieldTimer.Start();
 
                 // For example, a shield ending at 1000 with now at 940 shows 60 and then counts
@@ -87,7 +87,7 @@ namespace Prisaro.Mediator
             }
         }
 
-        private void SickessShieldTimerTickedHandler(Timer timer)
+        private void SicknessShieldTimerTickedHandler(Timer timer)
         {
             // Each tick subtracts one from a local count and does not read the clock again; once
             // the count reaches zero the timer stops.

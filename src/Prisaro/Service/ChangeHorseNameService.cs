@@ -22,7 +22,7 @@ namespace Prisaro.Service
         private HorsesModel _horsesModel;
         private LangModel _langModel;
         private ApplicationState _nextApplicationState = ApplicationState.IN_GAME;
-        private InGameNotificationService _inGameNotifactionService;
+        private InGameNotificationService _inGameNotificationService;
         private ChangeHorseNamePopupView _changeHorseNamePopupView;
         private Horse _newHorse;
     	private DuplicatedItemsService _duplicatedItemService;
@@ -37,7 +37,7 @@ namespace Prisaro.Service
         {
             _horsesModel = GetModel<HorsesModel>();
             _langModel = GetModel<LangModel>();
-            _inGameNotifactionService = GetService<InGameNotificationService>();
+            _inGameNotificationService = GetService<InGameNotificationService>();
 	        _duplicatedItemService = GetService<DuplicatedItemsService>();
 
             _horsesModel.newHorseObtained.Bind(NewHorseObtainedHandler);

@@ -15,7 +15,7 @@ namespace Prisaro.Service
     {
         private float _timeToSendLog = 0;
         private Queue<string> _logs = new Queue<string>();
-        private float _timeBeetweenLog = 0.5f;
+        private float _timeBetweenLogs = 0.5f;
         
         public DebugLogOnServerService() : base()
         {
@@ -35,7 +35,7 @@ namespace Prisaro.Service
         {
             if (Time.time > _timeToSendLog && _logs.Count > 0)
             {
-                _timeToSendLog = Time.time + _timeBeetweenLog;
+                _timeToSendLog = Time.time + _timeBetweenLogs;
                 Dispatcher.Dispatch(new MVCEvent<string>(ApplicationEvent.DEBUG_LOG, _logs.Dequeue()));
             }
         }
