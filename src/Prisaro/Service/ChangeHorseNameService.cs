@@ -266,19 +266,19 @@ namespace Prisaro.Service
 
         private void ShowAllPaddockHorsesAreSickPopup()
         {
-            UIManager.AbstractPopupView _informativePopupView = UIManager.PopupManager.instance.PushView(PopupType.INFORMATIVE);
+            UIManager.AbstractPopupView informativePopupView = UIManager.PopupManager.instance.PushView(PopupType.INFORMATIVE);
 
             // The translation asset is loaded only to read its keys, then unloaded once the text
             // is set.
             _horseSickInformativePopupTranslations = Resources.Load<HorseSickInformativePopupTranslations>(HORSE_SICK_INFORMATIVE_POPUP_TRANSLATIONS);
 
-            _informativePopupView.UpdateText(InformativePopupTranslations.TITLE, _langModel.GetText(_langModel.LoadFileFromName(_horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_TITLE_TUPLE.file), _horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_TITLE_TUPLE.key).ToUpper());
+            informativePopupView.UpdateText(InformativePopupTranslations.TITLE, _langModel.GetText(_langModel.LoadFileFromName(_horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_TITLE_TUPLE.file), _horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_TITLE_TUPLE.key).ToUpper());
 
-            _informativePopupView.UpdateText(InformativePopupTranslations.CONTENT, _langModel.GetText(_langModel.LoadFileFromName(_horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_CONTENT_TUPLE.file), _horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_CONTENT_TUPLE.key));
+            informativePopupView.UpdateText(InformativePopupTranslations.CONTENT, _langModel.GetText(_langModel.LoadFileFromName(_horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_CONTENT_TUPLE.file), _horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_CONTENT_TUPLE.key));
 
             Resources.UnloadAsset(_horseSickInformativePopupTranslations);
 
-            _informativePopupView.validateSignal.Bind(CloseInformativePopup);
+            informativePopupView.validateSignal.Bind(CloseInformativePopup);
         }
 
         private void CloseInformativePopup(int uiPopupValidationType)
