@@ -129,7 +129,7 @@ namespace Prisaro.Mediator
 			// The swipe area is given as fractions of the screen and then scaled to pixels, so on
 			// a 1000x2000 screen it starts at (190, 620) and is 675x920.
 			RectShape inputZoneShape = new RectShape(new Rect(0.19f, 0.31f, 0.675f, 0.46f));
-			inputZoneShape.Scale((float)Screen.width, (float)Screen.height);
+			inputZoneShape.Scale(Screen.width, Screen.height);
 			this._inputZoneId = InputZoneIdProvider.GetNextInputZoneId();
 			this._inputZone = InputEngine.instance.RegisterInputZone(this._inputZoneId, inputZoneShape, 6, true, 0);
 			this._inputModel.RegisterInputZone(Prisaro.Model.InputZoneEnum.PADDOCK, this._inputZoneId);

@@ -43,7 +43,7 @@ namespace Prisaro.Mediator
             // Uses the same screen fraction rectangle as the paddock screen: 19% and 31% from the
             // origin, 67.5% by 46% of the screen.
             RectShape inputZoneShape = new RectShape(new Rect(0.19f, 0.31f, 0.675f, 0.46f));
-            inputZoneShape.Scale((float)Screen.width, (float)Screen.height);
+            inputZoneShape.Scale(Screen.width, Screen.height);
             this._inputZoneId = InputZoneIdProvider.GetNextInputZoneId();
             this._inputZone = InputEngine.instance.RegisterInputZone(this._inputZoneId, inputZoneShape, 6, true, 0);
             this._inputModel.RegisterInputZone(_inputZoneEnumNavigation, this._inputZoneId);
