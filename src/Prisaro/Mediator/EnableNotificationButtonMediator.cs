@@ -54,8 +54,7 @@ namespace Prisaro.Mediator
 
 		private void UpdateUI()
 		{
-			bool active = true;
-			_yesOption.gameObject.SetActive(_userModel.enableNotification == active);
+			_yesOption.gameObject.SetActive(_userModel.enableNotification);
 			_noOption.gameObject.SetActive(!_userModel.enableNotification);
 		}
 
