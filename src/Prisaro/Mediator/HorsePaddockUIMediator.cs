@@ -94,7 +94,7 @@ namespace Prisaro.Mediator
 
 		private InputZone _inputZone;
 
-		private float _pressed;
+		private float _pressedX;
 
 		private float _deltaX;
 
@@ -129,7 +129,7 @@ namespace Prisaro.Mediator
 			// The swipe area is given as fractions of the screen and then scaled to pixels, so on
 			// a 1000x2000 screen it starts at (190, 620) and is 675x920.
 			RectShape inputZoneShape = new RectShape(new Rect(0.19f, 0.31f, 0.675f, 0.46f));
-			inputZoneShape.Scale((float)Screen.width, (float)Screen.height);
+			inputZoneShape.Scale(Screen.width, Screen.height);
 			this._inputZoneId = InputZoneIdProvider.GetNextInputZoneId();
 			this._inputZone = InputEngine.instance.RegisterInputZone(this._inputZoneId, inputZoneShape, 6, true, 0);
 			this._inputModel.RegisterInputZone(Prisaro.Model.InputZoneEnum.PADDOCK, this._inputZoneId);
@@ -276,13 +276,13 @@ namespace Prisaro.Mediator
 
 		private void InputPressedHandler(Vector2 position)
 		{
-			this._pressed = position.x;
+			this._pressedX = position.x;
 			this._frameId = Time.frameCount;
 		}
 
 		private void InputMovedHandler(Vector2 newPosition)
 		{
-			this._deltaX = newPosition.x - this._pressed;
+			this._deltaX = newPosition.x - this._pressedX;
 		}
 
 		/// <summary>
@@ -290,7 +290,7 @@ namespace Prisaro.Mediator
 		/// 50 pixels sideways; a left drag goes to the next horse and a right drag to the previous
 		/// one.
 		/// </summary>
-		private void InputReleasedHandler(bool a)
+		private void InputReleasedHandler(bool releasedInside)
 		{
 			if (Time.frameCount - this._frameId < 60)
 			{
@@ -326,22 +326,22 @@ namespace Prisaro.Mediator
 		{
 			if (!this._horsesModel.IsPaddockHorseEqualsCurrentHorse())
 			{
-				bool flag = false;
-				bool flag2 = false;
-				bool flag3 = false;
+				bool containsChallenge = false;
+				bool containsStoryQuest = false;
+				bool containsPersonnalityStamp = false;
 				if (this._navigationModel != null)
 				{
-					flag = this._navigationModel.StackContains(ObjectiveType.CHALLENGE);
-					flag2 = this._navigationModel.StackContains(ObjectiveType.STORY_QUEST);
-					flag3 = this._navigationModel.StackContains(ObjectiveType.PERSONNALITY_STAMPS);
+					containsChallenge = this._navigationModel.StackContains(ObjectiveType.CHALLENGE);
+					containsStoryQuest = this._navigationModel.StackContains(ObjectiveType.STORY_QUEST);
+					containsPersonnalityStamp = this._navigationModel.StackContains(ObjectiveType.PERSONNALITY_STAMPS);
 				}
 				// If a challenge, story quest or personality stamps activity is on the navigation
 				// stack, the player must confirm leaving it before the horse changes.
-				if (flag || flag2 || flag3)
+				if (containsChallenge || containsStoryQuest || containsPersonnalityStamp)
 				{
 					AbstractPopupView abstractPopupView = PopupManager.instance.PushView(27);
 					StringBuilder stringBuilder = new StringBuilder();
-					TranslationTuple translationTuple = LeaveActivitiesHelper.FindLastActivityOnStack(this._activityTranslations, flag, flag2, flag3);
+					TranslationTuple translationTuple = LeaveActivitiesHelper.FindLastActivityOnStack(this._activityTranslations, containsChallenge, containsStoryQuest, containsPersonnalityStamp);
 					stringBuilder.Append(this._langModel.GetText(this._langModel.LoadFileFromName(this._buyingConfirmationTranslations.LEAVE_ACTIVITY_TITLE_TUPLE.file), this._buyingConfirmationTranslations.LEAVE_ACTIVITY_TITLE_TUPLE.key));
 					// The activity name is put into the title template in place of the
 					// ACTIVITY_VAR placeholder.
@@ -366,12 +366,12 @@ namespace Prisaro.Mediator
 			base.Dispatcher.Dispatch(new MVCEvent<uint>(PlayerEvent.SWITCH_CURRENT_HORSE, this._horsesModel.GetCurrentPaddockHorse().id));
 		}
 
-		private void CancelLeavePopupHandler(int a)
+		private void CancelLeavePopupHandler(int popupId)
 		{
 			PopupManager.instance.PopView();
 		}
 
-		private void ValidatePopupHandler(int a)
+		private void ValidatePopupHandler(int popupId)
 		{
 			PopupManager.instance.PopView();
 			// Activities are cancelled before the switch is dispatched, so the switch does not run

@@ -30,7 +30,7 @@ namespace Prisaro.Mediator
         private ApplicationModel _applicationModel;
         private InputModel _inputModel;
         private InputZone _inputZone;
-        private float _pressed;
+        private float _pressedX;
         private float _deltaX;
         private int _frameId;
         private int _inputZoneId = -1;
@@ -43,7 +43,7 @@ namespace Prisaro.Mediator
             // Uses the same screen fraction rectangle as the paddock screen: 19% and 31% from the
             // origin, 67.5% by 46% of the screen.
             RectShape inputZoneShape = new RectShape(new Rect(0.19f, 0.31f, 0.675f, 0.46f));
-            inputZoneShape.Scale((float)Screen.width, (float)Screen.height);
+            inputZoneShape.Scale(Screen.width, Screen.height);
             this._inputZoneId = InputZoneIdProvider.GetNextInputZoneId();
             this._inputZone = InputEngine.instance.RegisterInputZone(this._inputZoneId, inputZoneShape, 6, true, 0);
             this._inputModel.RegisterInputZone(_inputZoneEnumNavigation, this._inputZoneId);
@@ -85,16 +85,16 @@ namespace Prisaro.Mediator
 
         private void InputPressedHandler(Vector2 position)
         {
-            this._pressed = position.x;
+            this._pressedX = position.x;
             this._frameId = Time.frameCount;
         }
 
         private void InputMovedHandler(Vector2 newPosition)
         {
-            this._deltaX = newPosition.x - this._pressed;
+            this._deltaX = newPosition.x - this._pressedX;
         }
 
-        private void InputReleasedHandler(bool a)
+        private void InputReleasedHandler(bool releasedInside)
         {
             // Swipe rule: released within 60 frames of the press and more than 50 pixels sideways.
             // A left drag goes to the next horse and a right drag to the previous one.

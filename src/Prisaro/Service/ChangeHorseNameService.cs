@@ -22,7 +22,7 @@ namespace Prisaro.Service
         private HorsesModel _horsesModel;
         private LangModel _langModel;
         private ApplicationState _nextApplicationState = ApplicationState.IN_GAME;
-        private InGameNotificationService _inGameNotifactionService;
+        private InGameNotificationService _inGameNotificationService;
         private ChangeHorseNamePopupView _changeHorseNamePopupView;
         private Horse _newHorse;
     	private DuplicatedItemsService _duplicatedItemService;
@@ -37,7 +37,7 @@ namespace Prisaro.Service
         {
             _horsesModel = GetModel<HorsesModel>();
             _langModel = GetModel<LangModel>();
-            _inGameNotifactionService = GetService<InGameNotificationService>();
+            _inGameNotificationService = GetService<InGameNotificationService>();
 	        _duplicatedItemService = GetService<DuplicatedItemsService>();
 
             _horsesModel.newHorseObtained.Bind(NewHorseObtainedHandler);
@@ -78,7 +78,7 @@ namespace Prisaro.Service
             }
         }
 
-		private void DuplicatedItemRemovedHandler(int a)
+		private void DuplicatedItemRemovedHandler(int removedCount)
 		{
 			_duplicatedItemService.allDuplicateItemsRemoved.Unbind(DuplicatedItemRemovedHandler);
 			OpenPopup();
@@ -159,7 +159,7 @@ namespace Prisaro.Service
             ManageNewHorse(false);
         }
 
-        private void CancelSignalHandler(int a)
+        private void CancelSignalHandler(int popupId)
         {
             ManagePopupButtons(false);
             // PopupHiddenHandler is unbound first, so cancelling never triggers the state change.
@@ -266,19 +266,19 @@ namespace Prisaro.Service
 
         private void ShowAllPaddockHorsesAreSickPopup()
         {
-            UIManager.AbstractPopupView _informativePopupView = UIManager.PopupManager.instance.PushView(PopupType.INFORMATIVE);
+            UIManager.AbstractPopupView informativePopupView = UIManager.PopupManager.instance.PushView(PopupType.INFORMATIVE);
 
             // The translation asset is loaded only to read its keys, then unloaded once the text
             // is set.
             _horseSickInformativePopupTranslations = Resources.Load<HorseSickInformativePopupTranslations>(HORSE_SICK_INFORMATIVE_POPUP_TRANSLATIONS);
 
-            _informativePopupView.UpdateText(InformativePopupTranslations.TITLE, _langModel.GetText(_langModel.LoadFileFromName(_horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_TITLE_TUPLE.file), _horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_TITLE_TUPLE.key).ToUpper());
+            informativePopupView.UpdateText(InformativePopupTranslations.TITLE, _langModel.GetText(_langModel.LoadFileFromName(_horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_TITLE_TUPLE.file), _horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_TITLE_TUPLE.key).ToUpper());
 
-            _informativePopupView.UpdateText(InformativePopupTranslations.CONTENT, _langModel.GetText(_langModel.LoadFileFromName(_horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_CONTENT_TUPLE.file), _horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_CONTENT_TUPLE.key));
+            informativePopupView.UpdateText(InformativePopupTranslations.CONTENT, _langModel.GetText(_langModel.LoadFileFromName(_horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_CONTENT_TUPLE.file), _horseSickInformativePopupTranslations.ALL_PADDOCK_HORSES_ARE_SICK_CONTENT_TUPLE.key));
 
             Resources.UnloadAsset(_horseSickInformativePopupTranslations);
 
-            _informativePopupView.validateSignal.Bind(CloseInformativePopup);
+            informativePopupView.validateSignal.Bind(CloseInformativePopup);
         }
 
         private void CloseInformativePopup(int uiPopupValidationType)
