@@ -690,7 +690,7 @@ public partial class MSDK{
 	/// <param name="network">Network.</param>
 	/// <param name="like_id">Like identifier.</param>
 	[DllImport ("mobilesdk", EntryPoint = "Wall_CallIsLiked")]
-	private static extern void Wall_CallIsLiked(msdk_NetworkId p_netowrkId, IntPtr p_wallId); 
+	private static extern void Wall_CallIsLiked(msdk_NetworkId p_networkId, IntPtr p_wallId); 
 
 	/// <summary>
 	/// Status of communication.
