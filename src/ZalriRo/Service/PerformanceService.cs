@@ -54,7 +54,7 @@ namespace ZalriRo.Service
 			_performanceModel = GetModel<PerformanceModel>();
 			// Terrains are captured once here; terrains loaded later are not tracked.
 			_performanceModel.terrains = new List<Terrain>(UnityEngine.Object.FindObjectsOfType<Terrain>());
-			_performanceModel.state = ModelState.Ok;
+			_performanceModel.state = ModelState.READY;
 
 			if (_library != null)
 			{
@@ -142,7 +142,7 @@ namespace ZalriRo.Service
 			_lastTime = Time.realtimeSinceStartup;
 			_timer.ticked.Bind(TimerTickedHandler);
 			_timer.Start();
-			ChangeUpdateMode(ServiceUpdateMode.UpdateOnly);
+			ChangeUpdateMode(ServiceUpdateMode.FRAME_UPDATE);
 		}
 
 		/// <summary>
@@ -191,7 +191,7 @@ namespace ZalriRo.Service
 					}
 					_timer.ticked.Unbind(TimerTickedHandler);
 					_timer.Stop();
-					ChangeUpdateMode(ServiceUpdateMode.None);
+					ChangeUpdateMode(ServiceUpdateMode.MONITORING);
 				}
 			}
 		}
