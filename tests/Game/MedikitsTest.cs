@@ -34,11 +34,11 @@ namespace Tests.Game
 			StartMain();
 			InventoryModel inventory = Model<InventoryModel>();
 			SicknessModel sickness = Model<SicknessModel>();
-			sickness.state = ModelState.INITIALIZING;
+			sickness.state = ModelState.INITALIZE;
 			inventory.AddItem(2, SourceType.ADD_ITEM);
 			PlayerLoop.RunFrames(3);
 			Assert.Equal(1, inventory.GetItemQuantity(2));
-			sickness.state = ModelState.NOT_BUSY;
+			sickness.state = ModelState.READY;
 			PlayerLoop.RunFrame();
 			Assert.Equal(0, inventory.GetItemQuantity(2));
 		}

@@ -14,7 +14,6 @@ namespace Ownion.Model
         INITALIZE,
         READY,
         DESTROY,
-        INITIALIZING = INITALIZE, NOT_BUSY = READY, Ok = READY
     }
 
     /// <summary>

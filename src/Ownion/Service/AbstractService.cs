@@ -69,7 +69,6 @@ namespace Ownion.Service
         {
             MONITORING,
             FRAME_UPDATE,
-            NONE = MONITORING, None = MONITORING, UpdateOnly = FRAME_UPDATE
         }
         /// <summary>
         /// オーバーライド可能な破棄処理

@@ -83,7 +83,7 @@ namespace Prisaro.Controller
             {
                 // The start-up queue is resumed here only once the application has left
                 // initialization.
-                if (_startingApplicationModel.state != ModelState.INITIALIZING)
+                if (_startingApplicationModel.state != ModelState.INITALIZE)
                 {
 	                Dispatcher.Dispatch(new MVCEvent(StartingApplicationEvent.DEQUEUE_START_EVENT));
                 }
@@ -105,7 +105,7 @@ namespace Prisaro.Controller
             if (second <= 0)
             {
                 _timedPackModel.RemovePlayerTimedPackByTimedPackId(timedPack.id);
-                if(_startingApplicationModel.state != ModelState.INITIALIZING)
+                if(_startingApplicationModel.state != ModelState.INITALIZE)
                 {
                 	Dispatcher.Dispatch(new MVCEvent(StartingApplicationEvent.DEQUEUE_START_EVENT));
                 }
@@ -243,7 +243,7 @@ namespace Prisaro.Controller
         void TimerPackStopedHandler(Timer timer)
         {
             _timedPackModel.RemovePlayerTimedPackByTimedPackId(_timedPack.id);
-            if (_startingApplicationModel.state != ModelState.INITIALIZING)
+            if (_startingApplicationModel.state != ModelState.INITALIZE)
             {
                 Dispatcher.Dispatch(new MVCEvent(StartingApplicationEvent.DEQUEUE_START_EVENT));
             }
@@ -310,7 +310,7 @@ namespace Prisaro.Controller
 
             PopupManager.instance.PopView();
             
-            if(_startingApplicationModel.state != ModelState.INITIALIZING)
+            if(_startingApplicationModel.state != ModelState.INITALIZE)
             {
                 Dispatcher.Dispatch(new MVCEvent(StartingApplicationEvent.DEQUEUE_START_EVENT));
             }

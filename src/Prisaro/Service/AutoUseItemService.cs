@@ -43,7 +43,7 @@ namespace Prisaro.Service
 
 		public override void Update()
 		{
-			if(_sicknessModel != null && _sicknessModel.state == ModelState.NOT_BUSY)
+			if(_sicknessModel != null && _sicknessModel.state == ModelState.READY)
 			{
 				// The queue is never empty here because the service pauses as soon as it empties
 				// and only resumes after an Add.

@@ -43,7 +43,7 @@ namespace Prisaro.Service
             _horsesModel.newHorseObtained.Bind(NewHorseObtainedHandler);
             _horsesModel.stableUpdated.Bind(NewHorsePlacedHandler);
 
-            ChangeUpdateMode(ServiceUpdateMode.NONE);
+            ChangeUpdateMode(ServiceUpdateMode.MONITORING);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Prisaro.Service
             // the first.
             _newHorse = horse;
 
-            if (_langModel.state == ModelState.NOT_BUSY)
+            if (_langModel.state == ModelState.READY)
             {
 	            if (_duplicatedItemService.isWorking)
 	            {
@@ -87,9 +87,9 @@ namespace Prisaro.Service
         private void LangModelStateChangedHandler(ModelState modelState)
         {
             // This is a one-shot listener that unbinds on the first state change, even if that
-            // change is not to NOT_BUSY.
+            // change is not to READY.
             _langModel.stateChanged.Unbind(LangModelStateChangedHandler);
-            if (modelState == ModelState.NOT_BUSY && _newHorse != null)
+            if (modelState == ModelState.READY && _newHorse != null)
                 NewHorseObtainedHandler(_newHorse);
         }
 

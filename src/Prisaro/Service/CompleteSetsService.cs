@@ -22,7 +22,7 @@ namespace Prisaro.Service
             _inventoryModel.itemAdded.Bind(ItemAddedHandler);
             _inventoryModel.itemRemoved.Bind(ItemRemovedHandler);
 
-            ChangeUpdateMode(ServiceUpdateMode.NONE);
+            ChangeUpdateMode(ServiceUpdateMode.MONITORING);
         }
 
         private void ItemAddedHandler(Fentanor.Type.Tuple<uint, Prisaro.Type.Enum.SourceType> itemTuple)

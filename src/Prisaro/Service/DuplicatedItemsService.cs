@@ -15,7 +15,7 @@ namespace Prisaro.Service
 
 		public override void Start()
 		{
-			ChangeUpdateMode(ServiceUpdateMode.NONE);
+			ChangeUpdateMode(ServiceUpdateMode.MONITORING);
 		}
 
 		public override void Update() {}

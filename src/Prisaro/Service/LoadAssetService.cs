@@ -10,7 +10,7 @@ namespace Prisaro.Service
 	{
 		public override void Start()
 		{
-			ChangeUpdateMode(ServiceUpdateMode.NONE);
+			ChangeUpdateMode(ServiceUpdateMode.MONITORING);
 		}
 
 		public Sprite LoadSpriteAsset(string path)

@@ -18,7 +18,7 @@ namespace Prisaro.Service
 		{
 			_sfxVolume = MSDKGamePreferences.GetFloat(MSDKGamePreferences.PREF_SFX_VOLUME, 1f);
 			_musicVolume = MSDKGamePreferences.GetFloat(MSDKGamePreferences.PREF_MUSIC_VOLUME, 1f);
-			ChangeUpdateMode(ServiceUpdateMode.NONE);
+			ChangeUpdateMode(ServiceUpdateMode.MONITORING);
 		}
 
 		public void SetSfxVolume(float volume)

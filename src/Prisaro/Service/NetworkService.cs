@@ -16,7 +16,7 @@ namespace Prisaro.Service
 		public override void Start()
 		{
 			_serverUrl = Environment.GetEnvironmentVariable(SERVER_URL_SETTING);
-			ChangeUpdateMode(ServiceUpdateMode.NONE);
+			ChangeUpdateMode(ServiceUpdateMode.MONITORING);
 		}
 
 		/// <summary>

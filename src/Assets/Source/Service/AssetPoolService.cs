@@ -33,7 +33,7 @@ namespace Assets.Source.Service
 
 		public override void Start()
 		{
-			ChangeUpdateMode(ServiceUpdateMode.NONE);
+			ChangeUpdateMode(ServiceUpdateMode.MONITORING);
 		}
 
 		public GameObject LoadGameObject(string path)

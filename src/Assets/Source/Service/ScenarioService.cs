@@ -20,7 +20,7 @@ namespace Assets.Source.Service
 
 		public override void Start()
 		{
-			ChangeUpdateMode(ServiceUpdateMode.NONE);
+			ChangeUpdateMode(ServiceUpdateMode.MONITORING);
 		}
 
 		public override void Update() {}
