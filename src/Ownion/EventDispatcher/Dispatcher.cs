@@ -176,11 +176,11 @@ namespace Ownion.EventDispatcher
                     AbstractController controller = loopable[A];
                     // Initialize runs once per controller, on its first dispatched event. Reset
                     // and execution follow on every event.
-                    if (!((AbstractController)controller).initialized)
-                        ((AbstractController)controller).Initialize();
-                    ((AbstractController)controller).Reset();
-                    ((AbstractController)controller).evt = evt;
-                    ((AbstractController)controller).Execute();
+                    if (!controller.initialized)
+                        controller.Initialize();
+                    controller.Reset();
+                    controller.evt = evt;
+                    controller.Execute();
                 }
             }
             foreach (int s in _keyToRemoveController.Keys)
