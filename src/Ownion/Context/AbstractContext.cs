@@ -417,8 +417,7 @@ namespace Ownion.Context
                 if ( ( ContextHandler.GetInstance()._singletonServices[i] as T ) != null )
                     return;
 
-            T service = new T();
-            ContextHandler.GetInstance()._singletonServices.Add( service );
+            ContextHandler.GetInstance()._singletonServices.Add( new T() );
         }
 
         public void RegisterService( AbstractService service, int serviceID )

@@ -58,8 +58,7 @@ namespace Ownion.Mediator
             // entries from this list.
             for(int A = _timers.Count-1; A >= 0; A --)
             {
-                Ownion.Type.Timer timer = _timers[A];
-                timer.Stop();
+                _timers[A].Stop();
             }
             _timers.Clear();
         }
