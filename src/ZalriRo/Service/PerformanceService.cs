@@ -130,7 +130,7 @@ namespace ZalriRo.Service
 		/// Starts a new measurement session: clears the accumulators and the window and rebinds the
 		/// sampler that Update unbound when the previous session ended.
 		/// </summary>
-		private void PerformanceComputationTimerTicked(Timer a)
+		private void PerformanceComputationTimerTicked(Timer timer)
 		{
 			_numFrame = 0;
 			_accu = 0;
@@ -202,7 +202,7 @@ namespace ZalriRo.Service
 		/// keeping it at exactly ten. With no frames counted, _numFrame is zero and the mean is not
 		/// a finite number.
 		/// </summary>
-		private void TimerTickedHandler(Timer a)
+		private void TimerTickedHandler(Timer timer)
 		{
 			_fps.Insert(0, _accu/_numFrame);
 			_fps.RemoveAt(10);
