@@ -155,9 +155,9 @@ namespace ZalriRo.Type
 			// one key.
 			fpsDeltaEsperance = Mathf.Min(fpsDeltaEsperance, _deltaEsperanceCurve.keys[_deltaEsperanceCurve.keys.Length-1].time);
 			fpsVariance = Mathf.Min(fpsVariance, _varianceCurve.keys[_varianceCurve.keys.Length-1].time);
-			float deltaDll = _deltaEsperanceCurve.Evaluate(fpsDeltaEsperance);
+			float deltaEsperance = _deltaEsperanceCurve.Evaluate(fpsDeltaEsperance);
 			float deltaVariance = _varianceCurve.Evaluate(fpsVariance);
-			float delta = deltaDll*deltaVariance;
+			float delta = deltaEsperance*deltaVariance;
 			_lastDelta = delta;
 			return delta;
 		}
@@ -244,9 +244,9 @@ namespace ZalriRo.Type
 		{
 			fpsDeltaEsperance = Mathf.Min(fpsDeltaEsperance, _deltaEsperanceCurve.keys[_deltaEsperanceCurve.keys.Length-1].time);
 			fpsVariance = Mathf.Min(fpsVariance, _varianceCurve.keys[_varianceCurve.keys.Length-1].time);
-			float deltaDll = _deltaEsperanceCurve.Evaluate(fpsDeltaEsperance);
+			float deltaEsperance = _deltaEsperanceCurve.Evaluate(fpsDeltaEsperance);
 			float deltaVariance = _varianceCurve.Evaluate(fpsVariance);
-			float delta = deltaDll*deltaVariance;
+			float delta = deltaEsperance*deltaVariance;
 			// The delta is truncated toward zero, so curve output between -1 and 1 means no
 			// change.
 			_lastDelta = Mathf.Clamp((int)delta, -1, 1);
@@ -336,9 +336,9 @@ namespace ZalriRo.Type
 		{
 			fpsDeltaEsperance = Mathf.Min(fpsDeltaEsperance, _deltaEsperanceCurve.keys[_deltaEsperanceCurve.keys.Length-1].time);
 			fpsVariance = Mathf.Min(fpsVariance, _varianceCurve.keys[_varianceCurve.keys.Length-1].time);
-			float deltaDll = _deltaEsperanceCurve.Evaluate(fpsDeltaEsperance);
+			float deltaEsperance = _deltaEsperanceCurve.Evaluate(fpsDeltaEsperance);
 			float deltaVariance = _varianceCurve.Evaluate(fpsVariance);
-			float delta = deltaDll*deltaVariance;
+			float delta = deltaEsperance*deltaVariance;
 			_lastDelta = delta;
 			return delta;
 		}
