@@ -54,7 +54,7 @@ namespace ZalriRo.Service
 			_performanceModel = GetModel<PerformanceModel>();
 			// Terrains are captured once here; terrains loaded later are not tracked.
 			_performanceModel.terrains = new List<Terrain>(UnityEngine.Object.FindObjectsOfType<Terrain>());
-			_performanceModel.state = ModelState.Ok;
+			_performanceModel.state = ModelState.READY;
 
 			if (_library != null)
 			{
@@ -130,7 +130,7 @@ namespace ZalriRo.Service
 		/// Starts a new measurement session: clears the accumulators and the window and rebinds the
 		/// sampler that Update unbound when the previous session ended.
 		/// </summary>
-		private void PerformanceComputationTimerTicked(Timer a)
+		private void PerformanceComputationTimerTicked(Timer timer)
 		{
 			_numFrame = 0;
 			_accu = 0;
@@ -142,7 +142,7 @@ namespace ZalriRo.Service
 			_lastTime = Time.realtimeSinceStartup;
 			_timer.ticked.Bind(TimerTickedHandler);
 			_timer.Start();
-			ChangeUpdateMode(ServiceUpdateMode.UpdateOnly);
+			ChangeUpdateMode(ServiceUpdateMode.FRAME_UPDATE);
 		}
 
 		/// <summary>
@@ -191,7 +191,7 @@ namespace ZalriRo.Service
 					}
 					_timer.ticked.Unbind(TimerTickedHandler);
 					_timer.Stop();
-					ChangeUpdateMode(ServiceUpdateMode.None);
+					ChangeUpdateMode(ServiceUpdateMode.MONITORING);
 				}
 			}
 		}
@@ -202,7 +202,7 @@ namespace ZalriRo.Service
 		/// keeping it at exactly ten. With no frames counted, _numFrame is zero and the mean is not
 		/// a finite number.
 		/// </summary>
-		private void TimerTickedHandler(Timer a)
+		private void TimerTickedHandler(Timer timer)
 		{
 			_fps.Insert(0, _accu/_numFrame);
 			_fps.RemoveAt(10);
