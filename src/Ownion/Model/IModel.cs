@@ -13,7 +13,7 @@ namespace Ownion.Model
         /// </summary>
         INITALIZE,
         READY,
-        DESTROY,
+        DESTROY
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ namespace Ownion.Service
         public enum ServiceUpdateMode
         {
             MONITORING,
-            FRAME_UPDATE,
+            FRAME_UPDATE
         }
         /// <summary>
         /// オーバーライド可能な破棄処理
