@@ -19,7 +19,7 @@ namespace Fentanor.NodalEditor
 		private int _groupId = -1;
 
 		private List<Tuple<int, int>> _inputs = new List<Tuple<int, int>>();
-		private List<Tuple<int, int>> _outpus = new List<Tuple<int, int>>();
+		private List<Tuple<int, int>> _outputs = new List<Tuple<int, int>>();
 
 		/// <summary>
 		/// Increments before returning, so the current value itself is skipped.
@@ -56,7 +56,7 @@ namespace Fentanor.NodalEditor
 		public Rect rect{ get{ return _rect; } set{ _rect = value; } }
 		public string title{ get{ return _title; } set{ _title = value; } }
 		public List<Tuple<int, int>> inputs{ get{ return _inputs; } }
-		public List<Tuple<int, int>> outputs{ get{ return _outpus; } }
+		public List<Tuple<int, int>> outputs{ get{ return _outputs; } }
 		public string comments{ get{ return _comments; } set{ _comments = value; } }
 	}
 }

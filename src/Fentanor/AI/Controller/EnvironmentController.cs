@@ -59,9 +59,9 @@ namespace Fentanor.AI.Controller
                     if (logicLayersData[count] != null) {
                         var json    = new JSON();
                         json.serialized = logicLayersHeader[count].text;
-                        var logiLayer = LogicLayerParser.Parse(json, new List<byte>(logicLayersData[count].bytes));
-                        logiLayer.ComputeLayerEffect();
-                        _environment.AddLogicLayer(logiLayer);
+                        var logicLayer = LogicLayerParser.Parse(json, new List<byte>(logicLayersData[count].bytes));
+                        logicLayer.ComputeLayerEffect();
+                        _environment.AddLogicLayer(logicLayer);
                     }
                     count++;
                 }

@@ -90,15 +90,15 @@ namespace Fentanor.AI.Controller
 		public void RemoveConnection(AreaConnection connection)
 		{
 			NavigationAreaController area = connection.connectedArea;
-			AreaConnection targetConnecttion = null;
+			AreaConnection targetConnection = null;
 			// If the other area holds several links back to this one, only the last found is
 			// removed.
 			foreach(var otherConnection in area.connections)
 				if( otherConnection.connectedArea == this )
-					targetConnecttion = otherConnection;
+					targetConnection = otherConnection;
 				
 			connections.Remove(connection);
-			area.connections.Remove(targetConnecttion);
+			area.connections.Remove(targetConnection);
 			
 			connectedAreas.Remove(connection.connectedArea);
 			connection.connectedArea.connectedAreas.Remove(this);
