@@ -171,15 +171,15 @@ namespace Fentanor.AI.Controller
                     int boundOffset   = Mathf.CeilToInt(abstractAgent.body.boundingSphereRadius / scale);
 
                     // Clamped into 0..size-1 so the scan window never leaves the grid.
-                    int upperBoudIdX = Mathf.Max(obstaclesOnMapX - boundOffset, 0);
-                    int upperBoudIdY = Mathf.Max(obstaclesOnMapY - boundOffset, 0);
+                    int lowerBoundIdX = Mathf.Max(obstaclesOnMapX - boundOffset, 0);
+                    int lowerBoundIdY = Mathf.Max(obstaclesOnMapY - boundOffset, 0);
 
-                    int lowerBoundIdX = Mathf.Min(obstaclesOnMapX + boundOffset, size - 1);
-                    int lowerBoundIdY = Mathf.Min(obstaclesOnMapY + boundOffset, size - 1);
+                    int upperBoundIdX = Mathf.Min(obstaclesOnMapX + boundOffset, size - 1);
+                    int upperBoundIdY = Mathf.Min(obstaclesOnMapY + boundOffset, size - 1);
 
-                    for (int i = upperBoudIdX; i <= lowerBoundIdX; ++i)
+                    for (int i = lowerBoundIdX; i <= upperBoundIdX; ++i)
                     {
-                        for (int j = upperBoudIdY; j <= lowerBoundIdY; ++j)
+                        for (int j = lowerBoundIdY; j <= upperBoundIdY; ++j)
                         {
                             // Only nodes inside the sphere radius are removed, so the square
                             // window is trimmed to a circle.
