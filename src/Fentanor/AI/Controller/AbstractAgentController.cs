@@ -93,14 +93,14 @@ namespace Fentanor.AI.Controller
                 foreach (var raw in blackboardData.rawList)
                 {
                     int typeId     = raw.typeId;
-                    var agentType  = BlackboardRawData.types[typeId];
+                    var dataType   = BlackboardRawData.types[typeId];
 
                     // Basic types read the field named after the type, such as SingleValue or
                     // Vector3Value; a missing field of that name makes GetField return null.
                     if (typeId <= BlackboardRawData.basicType)
-                        mi.MakeGenericMethod(agentType).Invoke(dataContainer, new object[] { raw.key, type.GetField(agentType.Name + "Value").GetValue(raw) });
+                        mi.MakeGenericMethod(dataType).Invoke(dataContainer, new object[] { raw.key, type.GetField(dataType.Name + "Value").GetValue(raw) });
                     else
-                        mi.MakeGenericMethod(agentType).Invoke(dataContainer, new object[] { raw.key, raw.customData[typeId - BlackboardRawData.basicType - 1] });
+                        mi.MakeGenericMethod(dataType).Invoke(dataContainer, new object[] { raw.key, raw.customData[typeId - BlackboardRawData.basicType - 1] });
                 }
             }
                 

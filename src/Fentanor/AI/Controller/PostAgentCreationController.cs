@@ -11,7 +11,7 @@ namespace Fentanor.AI.Controller
     public class PostAgentCreationController : MonoBehaviour
     {
         private AgentController _agentController    = null;
-        private bool            _signalTriggered    = false;
+        private bool            _signalBound        = false;
 
         public void Start()
         {
@@ -26,7 +26,7 @@ namespace Fentanor.AI.Controller
                 PostInitializationWrap(_agentController.agent);
             else
             {
-                _signalTriggered                    = true;
+                _signalBound                        = true;
                 _agentController.agentCreated.Bind(PostInitializationWrap);
             }
         }
@@ -35,7 +35,7 @@ namespace Fentanor.AI.Controller
         {
             // It unbinds only when it has bound, so the signal keeps no handler on a destroyed
             // component.
-            if (_signalTriggered)
+            if (_signalBound)
                 _agentController.agentCreated.Unbind(PostInitializationWrap);
             PostInitialization(agent);
             Terminate();

@@ -19,13 +19,13 @@ namespace Fentanor.AI.Controller.Pathfinding
         void OnDrawGizmos()
         {
             Gizmos.color = Color.yellow;
-            foreach (Transform3D transform in holes)
+            foreach (Transform3D hole in holes)
             {
                 // The gizmo matrix applies position, rotation and size, so unit shapes are drawn
                 // at the origin.
-                Matrix4x4 matrix = Matrix4x4.TRS(transform.position, Quaternion.Euler(transform.angles), transform.size);
+                Matrix4x4 matrix = Matrix4x4.TRS(hole.position, Quaternion.Euler(hole.angles), hole.size);
                 Gizmos.matrix = matrix;
-                if (transform.sphere)
+                if (hole.sphere)
                     Gizmos.DrawWireSphere(Vector3.zero, 0.5f);
                 else
                     Gizmos.DrawWireCube(Vector3.zero, Vector3.one);
