@@ -91,7 +91,7 @@ namespace Fentanor.AI.Controller
 
         private void CreateObject()
         {
-            GameObject              goToCreate = Instantiate(factoryItem) as GameObject;
+            GameObject              goToCreate = Instantiate(factoryItem);
 
             if (randomPosition)
                 goToCreate.transform.position   = gameObject.transform.position + new Vector3(Random.Range(-randomSize, randomSize), 0, Random.Range(-randomSize, randomSize)) + randomOffset;

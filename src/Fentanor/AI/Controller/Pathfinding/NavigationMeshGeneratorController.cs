@@ -443,7 +443,7 @@ namespace Fentanor.AI.Controller.Pathfinding
             // Used to normalise distances to 0..1 grey, so the farthest span from a border draws
             // white. If the maximum is 0, every span has distance 0 and takes the black branch, so
             // no division by zero is drawn.
-            float maxBorderDistance = (float) this._openHeighfield.maxBorderDist;
+            float maxBorderDistance = this._openHeighfield.maxBorderDist;
 
             for(int i = 0; i < w; i++) {
                 for(int j = 0; j < h; j++) {
@@ -491,7 +491,7 @@ namespace Fentanor.AI.Controller.Pathfinding
                 Region region = regions[i];
                 // A region's brightness is its connection count relative to the most connected
                 // region; 3 of a maximum of 6 gives 0.5 grey.
-                float color = (float) region.connectedRegions.Count() / (float) maxConnections;
+                float color = (float) region.connectedRegions.Count() / maxConnections;
 
                 Gizmos.color = new Color(color, color, color, 1);
 

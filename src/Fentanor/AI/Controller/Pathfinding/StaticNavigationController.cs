@@ -21,7 +21,7 @@ namespace Fentanor.AI.Controller.Pathfinding {
             Renderer[] renderers = this.GetComponentsInChildren<Renderer>();
             for (int i = 0; i < renderers.Length; ++i)
             {
-                renderer = renderers[i] as Renderer;
+                renderer = renderers[i];
                 // Grows the box to cover every child renderer.
                 bounds.min = new Vector3(Mathf.Min(bounds.min.x, renderer.bounds.min.x), Mathf.Min(bounds.min.y, renderer.bounds.min.y), Mathf.Min(bounds.min.z, renderer.bounds.min.z));
                 bounds.max = new Vector3(Mathf.Max(bounds.max.x, renderer.bounds.max.x), Mathf.Max(bounds.max.y, renderer.bounds.max.y), Mathf.Max(bounds.max.z, renderer.bounds.max.z));
