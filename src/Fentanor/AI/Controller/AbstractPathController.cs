@@ -68,7 +68,6 @@ namespace Fentanor.AI.Controller
             MethodInfo method;
             System.Type tpRaw;
             WaypointController origin;
-            BlackboardRawData raw;
             int typeId;
             System.Type realType;
 
@@ -106,9 +105,8 @@ namespace Fentanor.AI.Controller
                 _graph.AddNode(mapping[origin]);
                 if (origin.dataContainer.rawList.Count > 0)
                 {
-                    foreach (var raw1 in origin.dataContainer.rawList)
+                    foreach (var raw in origin.dataContainer.rawList)
                     {
-                        raw = raw1;
                         typeId = raw.typeId;
                         // typeId indexes BlackboardRawData.types; an id outside that table throws
                         // here.

@@ -39,8 +39,7 @@ namespace Fentanor.AI.Controller
             {
                 // With 30 frames summing to 1800 the readout is 60.00 FPS.
                 float fps                           = accum / frames;
-                string format                       = string.Format("{0:F2} FPS", fps);
-                _text.text                          = format;
+                _text.text                          = string.Format("{0:F2} FPS", fps);
             
                 timeLeft                            = updateInterval;
                 accum                               = 0.0f;

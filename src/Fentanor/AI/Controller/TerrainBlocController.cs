@@ -310,14 +310,10 @@ namespace Fentanor.AI.Controller {
             }
         }
         public float GetHeight(UnityEngine.Terrain terrain, float worldX, float worldZ) {
-            float height = 0;
-
             // get height of map for the wall is ok
             TerrainData terrainData = terrain.terrainData;
             Vector3 terrainPosition = terrain.transform.position;
-            height = GetHeightFromData(terrainData, terrainPosition, worldX, worldZ);
-
-            return height;
+            return GetHeightFromData(terrainData, terrainPosition, worldX, worldZ);
         }
 
         /// <summary>
@@ -325,9 +321,7 @@ namespace Fentanor.AI.Controller {
         /// heightmap maps x 50 to sample 256. The terrain's y offset is added back.
         /// </summary>
         private float GetHeightFromData(TerrainData terrainData, Vector3 terrainPosition, float worldX, float worldZ) {
-            float height = terrainData.GetHeight((int)(((worldX - terrainPosition.x) / terrainData.size.x) * terrainData.heightmapWidth), (int)(((worldZ - terrainPosition.z) / terrainData.size.z) * terrainData.heightmapHeight)) + terrainPosition.y;
-
-            return height;
+            return terrainData.GetHeight((int)(((worldX - terrainPosition.x) / terrainData.size.x) * terrainData.heightmapWidth), (int)(((worldZ - terrainPosition.z) / terrainData.size.z) * terrainData.heightmapHeight)) + terrainPosition.y;
         }
         #endregion member function
     }

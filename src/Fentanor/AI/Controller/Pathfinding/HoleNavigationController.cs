@@ -23,8 +23,7 @@ namespace Fentanor.AI.Controller.Pathfinding
             {
                 // The gizmo matrix applies position, rotation and size, so unit shapes are drawn
                 // at the origin.
-                Matrix4x4 matrix = Matrix4x4.TRS(hole.position, Quaternion.Euler(hole.angles), hole.size);
-                Gizmos.matrix = matrix;
+                Gizmos.matrix = Matrix4x4.TRS(hole.position, Quaternion.Euler(hole.angles), hole.size);
                 if (hole.sphere)
                     Gizmos.DrawWireSphere(Vector3.zero, 0.5f);
                 else
