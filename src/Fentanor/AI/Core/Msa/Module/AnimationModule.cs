@@ -289,12 +289,12 @@ namespace Fentanor.AI.Core.Msa.Module
 				SetFloat(_animations.angleKey, _locomotion.engine.angle);
 		}
 
-		private void UpdateSpeedKey(Environment environemnt) {
+		private void UpdateSpeedKey(Environment environment) {
 			if (_animations.animators[0].enabled)
 				SetFloat(_animations.speedKey, _locomotion.engine.speed);
 		}
 
-		private void UpdatePaceKey(Environment environemnt) {
+		private void UpdatePaceKey(Environment environment) {
 			// The pace id is nullable; no value is written until locomotion has one.
 			if (_locomotion.currentPaceId != null && _animations.animators[0].enabled)
 				SetInteger(_animations.paceKey, (int) _locomotion.currentPaceId.paceId);
@@ -795,7 +795,7 @@ namespace Fentanor.AI.Core.Msa.Module
 			}
 		}
 
-		private void ForceNextFrameUpate( Environment environment ) {
+		private void ForceNextFrameUpdate( Environment environment ) {
 			// Counts down five updates after Pause or Resume before acting; the post-decrement
 			// means the body runs on the sixth call.
 			if (_skippedFrame-- > 0)
@@ -819,8 +819,8 @@ namespace Fentanor.AI.Core.Msa.Module
 			for ( int i = 0 ; i < _animations.animators.Count ; ++i)
                 _animations.animators[i].cullingMode = AnimatorCullingMode.CullUpdateTransforms;
 
-			if (_updatedSignal.HasCallback(ForceNextFrameUpate))
-				_updatedSignal.Unbind(ForceNextFrameUpate);
+			if (_updatedSignal.HasCallback(ForceNextFrameUpdate))
+				_updatedSignal.Unbind(ForceNextFrameUpdate);
 		}
 
 		private void EnvironmentPaused( Environment environment ) {
@@ -887,8 +887,8 @@ namespace Fentanor.AI.Core.Msa.Module
 
 
 			// The HasCallback guard keeps repeated calls from binding the handler twice.
-			if (!_updatedSignal.HasCallback(ForceNextFrameUpate))
-				_updatedSignal.Bind(ForceNextFrameUpate);
+			if (!_updatedSignal.HasCallback(ForceNextFrameUpdate))
+				_updatedSignal.Bind(ForceNextFrameUpdate);
 		}
 
 		/// <summary>
@@ -912,8 +912,8 @@ namespace Fentanor.AI.Core.Msa.Module
 			_toResume = true;
 			_skippedFrame = 5;
 
-			if (!_updatedSignal.HasCallback(ForceNextFrameUpate))
-				_updatedSignal.Bind(ForceNextFrameUpate);
+			if (!_updatedSignal.HasCallback(ForceNextFrameUpdate))
+				_updatedSignal.Bind(ForceNextFrameUpdate);
 		}
 
 		/// <summary>
@@ -950,8 +950,8 @@ namespace Fentanor.AI.Core.Msa.Module
 			if (_updatedSignal.HasCallback(UpdateAngleKey))
 				_updatedSignal.Unbind(UpdateAngleKey);
 
-			if (_updatedSignal.HasCallback(ForceNextFrameUpate))
-				_updatedSignal.Unbind(ForceNextFrameUpate);
+			if (_updatedSignal.HasCallback(ForceNextFrameUpdate))
+				_updatedSignal.Unbind(ForceNextFrameUpdate);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Fentanor.AI.Core.Msa.Module
         /// <summary>
         /// Keeps Update bound at most once per frame.
         /// </summary>
-        private bool _binded = false;
+        private bool _bound = false;
         private Environment _env = null;
         /// <summary>
         /// Remembers a change made before Initialize, when there is no environment to bind to yet.
@@ -58,9 +58,9 @@ namespace Fentanor.AI.Core.Msa.Module
             _data.dataRemoved.Bind(DataRemovedHandler);
         }
 
-        public override void Initialize(Environment environement)
+        public override void Initialize(Environment environment)
         {
-            _env = environement;
+            _env = environment;
             // Flushes changes made before Initialize, on the first update after it.
             if(_changedBeforeInit) BindNextFrame();
         }
@@ -79,12 +79,12 @@ namespace Fentanor.AI.Core.Msa.Module
 
         private void BindNextFrame()
         {
-            if (!_binded)
+            if (!_bound)
             {
                 if (_env != null)
                 {
                     _env.updated.Bind(Update);
-                    _binded = true;
+                    _bound = true;
                 }
                 else _changedBeforeInit = true;
             }
@@ -93,7 +93,7 @@ namespace Fentanor.AI.Core.Msa.Module
         public override void Update(Environment environment)
         {
             // Unbinding first makes this a one-shot call, and the next change binds it again.
-            _binded = false;
+            _bound = false;
             _env.updated.Unbind(Update);
             // The keys are taken and cleared before notifying, so a listener that writes to the
             // blackboard queues its change for the next flush.

@@ -548,7 +548,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			}
 			
 			if (!_static) {
-				float factor = UptadeFuzzyError ();
+				float factor = UpdateFuzzyError ();
 				if(_engine.throttle) {
 					// _time is clamped to [0, fullSpeedTime] and mapped through the acceleration
 					// curve, so speed is curve(t / fullSpeedTime) * maxSpeed; Epsilon avoids
@@ -610,7 +610,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 		/// rest on target, and 0.3 otherwise, which softens acceleration when the error is
 		/// shrinking or changing sign.
 		/// </summary>
-		private float UptadeFuzzyError() {
+		private float UpdateFuzzyError() {
 			float factor = 1f;
 			_error = _engine.targetSpeed - _engine.speed;
 			

@@ -122,11 +122,11 @@ namespace Fentanor.AI.Core.Msa.Module {
 		/// <summary>
 		/// Initialize the specified environment.
 		/// </summary>
-		/// <param name="environement">Environement.</param>
-		public override void Initialize( Environment environement ) {
+		/// <param name="environment">Environment.</param>
+		public override void Initialize( Environment environment ) {
 			// The running flag is set before the loop so behaviours added during initialisation
 			// are initialised immediately.
-			environement.updated.Bind( Update );
+			environment.updated.Bind( Update );
 			_running = true;
 			foreach (AbstractReactiveBehaviour behavior in _behaviors.ToArray()) {
 				behavior.Initialize( Owner );
