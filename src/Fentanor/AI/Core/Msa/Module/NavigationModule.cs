@@ -30,7 +30,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 		public Gps gps{get{return _gps;}}
 		LocomotionModule _locomotion = null;
 		
-		Signal<Environment> _updatedStartedSignal = null;
+		Signal<Environment> _updateEndedSignal = null;
 		Signal<Environment> _updateSignal = null;
 
 		bool _enable = false;
@@ -143,7 +143,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 
 			_body = Owner.GetModule<BodyModule>();
 			_locomotion = _owner.GetModule<LocomotionModule>();
-			_updatedStartedSignal = environment.updateEnded;
+			_updateEndedSignal = environment.updateEnded;
 			_updateSignal = environment.updated;
 			environment.Proxy.RegisterGps(_owner, _gps);
 			environment.Proxy.RegisterMessageCallback(_owner, MessageType.COMPUTE_NAVMESH, _synchronized);
@@ -439,7 +439,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 				_enterNavMesh.Bind(EnterNavMeshHandler);
 				_exitNavMesh.Bind(ExitNavMeshHandler);
 				_locomotion.changed.Bind(LocomotionChangedWithNavMeshHandler);
-				_updatedStartedSignal.Bind(Update);
+				_updateEndedSignal.Bind(Update);
 			}
 			
 			_navmesh = navmesh;
@@ -457,7 +457,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 				_synchronized.Unbind(SynchronizedNavmeshNavigationHandler);
 				_enterNavMesh.Unbind(EnterNavMeshHandler);
 				_exitNavMesh.Unbind(ExitNavMeshHandler);
-				_updatedStartedSignal.Unbind(Update);
+				_updateEndedSignal.Unbind(Update);
 			}
 		}
 		
@@ -484,7 +484,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			else {
 				_synchronized.Bind(SynchronizedNavigationHandler);
 				_locomotion.changed.Bind(LocomotionChangedWithNavZoneHandler);
-				_updatedStartedSignal.Bind(Update);
+				_updateEndedSignal.Bind(Update);
 			}
 				
 			_navigationZone = navigationZone;
@@ -504,7 +504,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 				DisableNavigationZone();
 				_locomotion.changed.Unbind(LocomotionChangedWithNavZoneHandler);
 				_synchronized.Unbind(SynchronizedNavigationHandler);
-				_updatedStartedSignal.Unbind(Update);
+				_updateEndedSignal.Unbind(Update);
 			}
 		}
 
@@ -674,19 +674,19 @@ namespace Fentanor.AI.Core.Msa.Module {
 					
 					// Actor looking at P1
 					else {
-						GraphNode<Capsule> boundLockedNode = null;
+						GraphNode<Capsule> unlockedNode = null;
 						// Picks the first neighbouring capsule that is not locked; locked
 						// neighbours are treated as impassable.
-						for(int i=0 ; i<capsuleNode.Edges.Count && boundLockedNode == null ; i++){
-							if(!capsuleNode.Edges[i].endNode.locked) boundLockedNode = capsuleNode.Edges[i].endNode;
+						for(int i=0 ; i<capsuleNode.Edges.Count && unlockedNode == null ; i++){
+							if(!capsuleNode.Edges[i].endNode.locked) unlockedNode = capsuleNode.Edges[i].endNode;
 						}
 
 						// there are no other undisabled segment
-						if(boundLockedNode == null) _locomotion.MoveTo(capsule.p1 - capsule.u * _directionCorrectionScale, true);
+						if(unlockedNode == null) _locomotion.MoveTo(capsule.p1 - capsule.u * _directionCorrectionScale, true);
 						
 						// a next segment is available
 						else {
-							GraphNode<Capsule> nextSeg = boundLockedNode;
+							GraphNode<Capsule> nextSeg = unlockedNode;
 							_locomotion.MoveTo(nextSeg.Content.p0 + nextSeg.Content.u * _directionCorrectionScale, true);
 						}
 					}
@@ -840,7 +840,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			if(_locomotion != null && _locomotion.changed.HasCallback(LocomotionChangedWithNavZoneHandler)) _locomotion.changed.Unbind(LocomotionChangedWithNavZoneHandler);
 			if(_locomotion != null && _locomotion.changed.HasCallback(LocomotionChangedWithNavMeshHandler)) _locomotion.changed.Unbind(LocomotionChangedWithNavMeshHandler);
 			if(_navmesh != null && _navmesh.changed.HasCallback(NavMeshChangedHandler)) _navmesh.changed.Unbind(NavMeshChangedHandler);
-			if(_updatedStartedSignal != null && _updatedStartedSignal.HasCallback(Update)) _updatedStartedSignal.Unbind(Update);
+			if(_updateEndedSignal != null && _updateEndedSignal.HasCallback(Update)) _updateEndedSignal.Unbind(Update);
 			if(_locomotion != null && _locomotion.stopped.HasCallback(MoveActorForward)) _locomotion.stopped.Unbind(MoveActorForward);
 			if(_owner.actor != null && _owner.actor.destinationReached.HasCallback(ActorStoppedOnPath)) _owner.actor.destinationReached.Unbind(ActorStoppedOnPath);
 			
