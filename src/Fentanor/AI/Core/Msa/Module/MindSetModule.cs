@@ -72,11 +72,11 @@ namespace Fentanor.AI.Core.Msa.Module {
 				Stimulus emotion = new Stimulus();
 				// Points from the current PAD position to the named mood, normalized so that force
 				// alone sets the step length, scaled by stimuliScale.
-				Vector3 stimulus = _pad.moodToPosition[moodName] - _pad.pad;
-				stimulus.Normalize();
-				emotion.SetP(stimulus.x*force*_stimuliScale,0f,0f);
-				emotion.SetA(stimulus.y*force*_stimuliScale,0f,0f);
-				emotion.SetD(stimulus.z*force*_stimuliScale,0f,0f);
+				Vector3 direction = _pad.moodToPosition[moodName] - _pad.pad;
+				direction.Normalize();
+				emotion.SetP(direction.x*force*_stimuliScale,0f,0f);
+				emotion.SetA(direction.y*force*_stimuliScale,0f,0f);
+				emotion.SetD(direction.z*force*_stimuliScale,0f,0f);
 				Inject(emotion);
 			}
 		}

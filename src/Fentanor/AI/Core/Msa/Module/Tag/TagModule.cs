@@ -16,7 +16,7 @@ namespace Fentanor.AI.Core.Msa.Module.Tag {
 		/// This section is responsible of the object's tag data storage and accessor
 		/// The static key dictionary associate int to string
 		/// </summary>
-		private static int _tagIds = 0;
+		private static int _nextTagId = 0;
 		/// <summary>
 		/// Tag to name allow us to found the name from the id, usefull for serialization
 		/// </summary>
@@ -257,7 +257,7 @@ namespace Fentanor.AI.Core.Msa.Module.Tag {
 				if( !_tagNameToTagId.ContainsKey( _tagCard.tags[i] ) ) {
 					// The post-increment gives the current counter as the id and then advances it;
 					// ids are never reused.
-					tagId = _tagIds++;
+					tagId = _nextTagId++;
 					_tagIdToTagName[ tagId ] = _tagCard.tags[i];
 					_tagNameToTagId[ _tagCard.tags[i] ] = tagId;
 				} // if
