@@ -559,12 +559,12 @@ namespace Fentanor.AI.Core.Msa.Module {
 			_currentPolygon = _navmesh.GetNodeById((int)polygonID);
 			_currentSegmentId = segmentID;
 			
-			Polygon pt = _currentPolygon.Content;
-			Vector3 p0 = pt.points[(int)segmentID];
+			Polygon poly = _currentPolygon.Content;
+			Vector3 p0 = poly.points[(int)segmentID];
 			// The modulo wraps the last segment back to the first point, so segment i always runs
 			// from point i to point i+1 of a closed polygon.
-			Vector3 p1 = pt.points[((int)segmentID+1)%pt.points.Count];
-			Vector3 normal = pt.normals[(int)segmentID];
+			Vector3 p1 = poly.points[((int)segmentID+1)%poly.points.Count];
+			Vector3 normal = poly.normals[(int)segmentID];
 			
 			_navmeshLeft.Execute(this);
 			

@@ -124,19 +124,19 @@ namespace Fentanor.AI.Core.Msa.Module
             _nearestMoodDistance.Clear();
             _nearestMoodName.Clear();
 
-            float f;
+            float sqrDistance;
             int i;
             foreach (string name in _moodToPADPosition.Keys)
             {
                 // Squared distance keeps the same order as true distance without a square root;
                 // from (0,0,0), a mood at (1,0,0) scores 1 and one at (1,1,0) scores 2.
-                f = Vector3.SqrMagnitude(_moodToPADPosition[name] - _pad);
+                sqrDistance = Vector3.SqrMagnitude(_moodToPADPosition[name] - _pad);
                 i = 0;
-                while (i < _nearestMoodDistance.Count && _nearestMoodDistance[i] < f) ++i;
+                while (i < _nearestMoodDistance.Count && _nearestMoodDistance[i] < sqrDistance) ++i;
                 // Entries are overwritten, not cleared, so a mood keeps its last distance until it
                 // is sorted again.
-                _moodToDistance[name] = f;
-                _nearestMoodDistance.Insert(i, f);
+                _moodToDistance[name] = sqrDistance;
+                _nearestMoodDistance.Insert(i, sqrDistance);
                 _nearestMoodName.Insert(i, name);
             }
         }

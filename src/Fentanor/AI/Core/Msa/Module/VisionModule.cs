@@ -188,7 +188,7 @@ namespace Fentanor.AI.Core.Msa.Module
       _changed.Execute(this);
 
       // compute hashset differences
-      HashSet<uint> temp = new HashSet<uint>(_onSightAgents);
+      HashSet<uint> offSightAgents = new HashSet<uint>(_onSightAgents);
 
       // loop on near agents
       for(int i = 0; i < _nearAgentsId.Count; i++)
@@ -217,13 +217,13 @@ namespace Fentanor.AI.Core.Msa.Module
           }
         }
         else
-          temp.Remove(nearAgent);
+          offSightAgents.Remove(nearAgent);
       }
 
       // loop on the remaining agents that does not satisfy the constraint "isnear" anymore
-      foreach(uint offsighters in temp)
+      foreach(uint offsighters in offSightAgents)
       {
-        // Whatever is left in temp was in sight before but is absent from the near list now, so it
+        // Whatever is left in offSightAgents was in sight before but is absent from the near list now, so it
         // leaves sight.
         _onSightAgents.Remove(offsighters);
         // run the specialized callbacks
