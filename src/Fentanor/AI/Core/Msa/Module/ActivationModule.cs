@@ -134,9 +134,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			if(feedback == 0)//inactive
 			{
 				//Stoping modules
-				IModule module = null;
-				foreach(IModule m in _owner.modules){
-					module = m;
+				foreach(IModule module in _owner.modules){
 					if(!_toResumeModule.Remove(module))
 						_toPauseModule.Add(module);
 				}
@@ -146,9 +144,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 			else//active
 			{
 				//resuming modules
-				IModule module = null;
-				foreach(IModule m in _owner.modules){
-					module = m;
+				foreach(IModule module in _owner.modules){
 					if(!_toPauseModule.Remove(module))
 						_toResumeModule.Add(module);
 				}

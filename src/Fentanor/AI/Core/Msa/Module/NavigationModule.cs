@@ -263,11 +263,9 @@ namespace Fentanor.AI.Core.Msa.Module {
 			_hermiteLastNode = startNode;
 			_hermiteNextNode = null;
 			
-			Vector3 path = startNode.Content;
-			
 			// MoveTo is issued before binding so the arrival handler responds only to arrivals on
 			// this path; unbinding first prevents duplicate bindings.
-			_locomotion.MoveTo(path, true);
+			_locomotion.MoveTo(startNode.Content, true);
 			if(_locomotion.Actor.destinationReached.HasCallback(ActorStoppedOnPath)) _locomotion.Actor.destinationReached.Unbind(ActorStoppedOnPath);
 			_locomotion.Actor.destinationReached.Bind(ActorStoppedOnPath);
 		}

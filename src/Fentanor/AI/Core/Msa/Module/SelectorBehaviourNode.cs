@@ -35,8 +35,7 @@ namespace Fentanor.AI.Core.Msa.Module
             {
                 AbstractBehaviourNode node = children[_agentIdToBehaviourNodeIndex[_currentAgent.id]];
                 node.currentAgent = _currentAgent;
-                BehaviourState s = node.state;
-                if (s == BehaviourState.SUCCESS)
+                if (node.state == BehaviourState.SUCCESS)
                 {
                     state = BehaviourState.SUCCESS;
                     return state;

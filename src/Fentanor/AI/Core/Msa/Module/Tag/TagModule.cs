@@ -355,16 +355,13 @@ namespace Fentanor.AI.Core.Msa.Module.Tag {
 			if( _updated != null && _updated.HasCallback( Update ) )
 				_updated.Unbind( Update );
 			// dispose all signals
-			int id;
 			// The keys are only read while iterating; the dictionaries are cleared after the loop
 			// to avoid changing them mid-enumeration.
 			foreach( int key in _tagIdAddedToSignal.Keys ) {
-				id = key;
-				_tagIdAddedToSignal[id].Dispose();
+				_tagIdAddedToSignal[key].Dispose();
 			}
 			foreach( int key in _tagIdRemovedToSignal.Keys ) {
-				id = key;
-				_tagIdRemovedToSignal[id].Dispose();
+				_tagIdRemovedToSignal[key].Dispose();
 			}
 			_tagIdAddedToSignal.Clear();
 			_tagIdRemovedToSignal.Clear();
