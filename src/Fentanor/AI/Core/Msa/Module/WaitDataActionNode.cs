@@ -39,7 +39,7 @@ namespace Fentanor.AI.Core.Msa.Module
                 _waitingActionKey = string.Empty;
                 
                 //Instantiate the action
-                ActionBehaviourNode action = Provider<ActionBehaviourNode>.instance.Get(key).Clone() as ActionBehaviourNode;
+                ActionBehaviourNode action = Provider<ActionBehaviourNode>.instance.Get(key).Clone();
                 action.SetParamerters(_parameters, _arguments);
                 // The parent then holds a fresh clone with the stored parameters, and this node
                 // drops out of the tree.
