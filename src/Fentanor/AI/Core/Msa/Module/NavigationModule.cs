@@ -99,7 +99,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 		/// <summary>
 		/// This method disabled all smooth path following and path correction. The module will stop applying path correction on the locomotion.
 		/// </summary>
-		new public void Disable() {
+		public void Disable() {
 			// Auto-correction is switched off before the update callback is unbound.
 			if(autoCorrect) autoCorrect = false;
 			if(_enable){
@@ -113,7 +113,7 @@ namespace Fentanor.AI.Core.Msa.Module {
 		/// Use this method to enable path correction and smooth path finding for a given path.
 		/// It will nonetheless not compute the path correction if the auto-correct property is set to false.
 		/// </summary>
-		new public void Enable() {
+		public void Enable() {
 			if(!_enable){
 				_enable = true;
 				_updateSignal.Bind(FixedUpdate);
