@@ -97,7 +97,7 @@ namespace Fentanor.AI.Core.Msa.Module
         /// Starts every timeline of the key that is now current and adds it to the running list, so
         /// it is updated each frame until it reports termination.
         /// </summary>
-        private void KeyChangedHandler(CutSceneModule obj)
+        private void KeyChangedHandler(CutSceneModule module)
         {
             for (int j = 0; j < cutScene.cutSceneKeys[_currentKey].timelines.Count; ++j)
             {
