@@ -16,7 +16,7 @@ namespace Fentanor.AI.Core.Msa.Module.Tag {
 		/// This section is responsible of the object's tag data storage and accessor
 		/// The static key dictionary associate int to string
 		/// </summary>
-		private static int _tagIds = 0;
+		private static int _nextTagId = 0;
 		/// <summary>
 		/// Tag to name allow us to found the name from the id, usefull for serialization
 		/// </summary>
@@ -257,7 +257,7 @@ namespace Fentanor.AI.Core.Msa.Module.Tag {
 				if( !_tagNameToTagId.ContainsKey( _tagCard.tags[i] ) ) {
 					// The post-increment gives the current counter as the id and then advances it;
 					// ids are never reused.
-					tagId = _tagIds++;
+					tagId = _nextTagId++;
 					_tagIdToTagName[ tagId ] = _tagCard.tags[i];
 					_tagNameToTagId[ _tagCard.tags[i] ] = tagId;
 				} // if
@@ -355,16 +355,13 @@ namespace Fentanor.AI.Core.Msa.Module.Tag {
 			if( _updated != null && _updated.HasCallback( Update ) )
 				_updated.Unbind( Update );
 			// dispose all signals
-			int id;
 			// The keys are only read while iterating; the dictionaries are cleared after the loop
 			// to avoid changing them mid-enumeration.
 			foreach( int key in _tagIdAddedToSignal.Keys ) {
-				id = key;
-				_tagIdAddedToSignal[id].Dispose();
+				_tagIdAddedToSignal[key].Dispose();
 			}
 			foreach( int key in _tagIdRemovedToSignal.Keys ) {
-				id = key;
-				_tagIdRemovedToSignal[id].Dispose();
+				_tagIdRemovedToSignal[key].Dispose();
 			}
 			_tagIdAddedToSignal.Clear();
 			_tagIdRemovedToSignal.Clear();
