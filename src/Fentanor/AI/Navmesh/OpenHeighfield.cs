@@ -633,10 +633,8 @@ namespace Fentanor.AI.Navmesh
                 {
                     HeightfieldColumn<OpenSpan> column = _matrix[x, z];
 
-                    foreach (OpenSpan spanI in column.spans)
+                    foreach (OpenSpan span in column.spans)
                     {
-                        OpenSpan span = spanI;
-
                         if ((span.neighbours[1] == null && span.neighbours[3] == null) || 
                             (span.neighbours[0] == null && span.neighbours[2] == null))
                             queue.Enqueue(span);
@@ -677,10 +675,8 @@ namespace Fentanor.AI.Navmesh
                 {
                     HeightfieldColumn<OpenSpan> column = _matrix[x, z];
 
-                    foreach (OpenSpan spanI in column.spans)
+                    foreach (OpenSpan span in column.spans)
                     {
-                        OpenSpan span = spanI;
-
                         // A span whose four neighbours are all in its own region can never be
                         // reassigned below, so it is not queued.
                         if (span.numNeighbours == 4)
@@ -791,18 +787,16 @@ namespace Fentanor.AI.Navmesh
         public void ComputeHolesAndIslands()
         {
             // Compute the holes and islands
-            foreach (Region regionI in _regions)
+            foreach (Region region in _regions)
             {
-                Region region = regionI;
                 region.SearchHolesAndIslands();
             }
 
             // Compute the splitted island regions
             List<Region> newIslandRegions = new List<Region>();
 
-            foreach (Region regionI in _regions)
+            foreach (Region region in _regions)
             {
-                Region region = regionI;
                 List<Region> newIslands = region.SplitIsland();
 
                 foreach (Region island in newIslands)
@@ -1026,10 +1020,8 @@ namespace Fentanor.AI.Navmesh
         private void FitRegionGraphBorders()
         {
             // Destroy useless nodes
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 if (!_regionIdToGraphNode.ContainsKey(region.id)) continue;
 
                 GraphNode<Polygon> node = _regionIdToGraphNode[region.id];
@@ -1053,10 +1045,8 @@ namespace Fentanor.AI.Navmesh
             }
 
             // Synchronise the borders
-            foreach (Region regionI in _regions)
+            foreach (Region region in _regions)
             {
-                Region region = regionI;
-
                 if (!_regionIdToGraphNode.ContainsKey(region.id)) continue;
 
                 GraphNode<Polygon> node = _regionIdToGraphNode[region.id];
@@ -1101,10 +1091,8 @@ namespace Fentanor.AI.Navmesh
 
             List<Region> toRemove = new List<Region>();
             
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 if (region.connectedRegions.Count == 0)
                     toRemove.Add(region);
             }
@@ -1114,10 +1102,8 @@ namespace Fentanor.AI.Navmesh
                 _regions.Remove(remove);
             }
 
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 region.FindConvexSubRegions();
                 region.ComputeSubRegionGraph();
                 region.MergeConvexSubRegions();
@@ -1138,10 +1124,8 @@ namespace Fentanor.AI.Navmesh
             Dictionary<int, Graph<Polygon>> regionIdToSubGraph = new Dictionary<int, Graph<Polygon>>();
             Graph<Polygon> newGraph = new Graph<Polygon>(false);
 
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 if (region.mandatoryVertices[0].Count > 2)
                 {
                     regionIdToSubGraph[region.id] = region.subRegionGraph;
@@ -1149,10 +1133,8 @@ namespace Fentanor.AI.Navmesh
                 }
             }
 
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 if (region.mandatoryVertices[0].Count <= 2 && _regionIdToGraphNode.ContainsKey(region.id)) continue;
 
                 GraphNode<Polygon> node = _regionIdToGraphNode[region.id];

@@ -771,11 +771,10 @@ namespace Fentanor.AI.Navmesh
               GraphNode<Polygon> neighbourNode = edge.endNode;
               for (int i = 0; i < startNode.Content.points.Count; ++i)
               {
-                int pointIndex = i;
-                if ((double) Vector3.Distance(startNode.Content.points[pointIndex], neighbourNode.Content.points[(connection.outputArcId + 1) % neighbourNode.Content.points.Count]) <= (double) Mathf.Epsilon && (double) Vector3.Distance(startNode.Content.points[(pointIndex + 1) % startNode.Content.points.Count], neighbourNode.Content.points[connection.outputArcId]) <= (double) Mathf.Epsilon)
+                if ((double) Vector3.Distance(startNode.Content.points[i], neighbourNode.Content.points[(connection.outputArcId + 1) % neighbourNode.Content.points.Count]) <= (double) Mathf.Epsilon && (double) Vector3.Distance(startNode.Content.points[(i + 1) % startNode.Content.points.Count], neighbourNode.Content.points[connection.outputArcId]) <= (double) Mathf.Epsilon)
                 {
-                  connection.Set(pointIndex, connection.outputArcId);
-                  mirror.Set(mirror.inputArcId, pointIndex);
+                  connection.Set(i, connection.outputArcId);
+                  mirror.Set(mirror.inputArcId, i);
                 }
               }
             }

@@ -168,9 +168,8 @@ namespace Fentanor.AI.Terrain
 								{
 									unValid = true;
 								}
-								foreach(BlocAtom atom in newBloc.midAtoms)
+								foreach(BlocAtom a in newBloc.midAtoms)
 								{
-									BlocAtom a = atom;
 									if(	_currentNode.endX + a.positionX < 0 
 									   || _currentNode.endX + a.positionX >= _width 
 									   ||  _currentNode.endY + a.positionY < 0
@@ -280,10 +279,8 @@ namespace Fentanor.AI.Terrain
 
 					// Middle cells mark all four neighbours, keeping a one-cell gap around the
 					// corridor.
-					foreach(BlocAtom midAtom in selectedBloc.midAtoms)
+					foreach(BlocAtom a in selectedBloc.midAtoms)
 					{
-						BlocAtom a = midAtom;
-						
 						if(	_currentNode.endX + a.positionX >= 0 && 
 						   _currentNode.endX + a.positionX < _width && 
 						   _currentNode.endY + a.positionY >= 0 &&

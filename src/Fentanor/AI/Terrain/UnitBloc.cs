@@ -95,11 +95,10 @@ namespace Fentanor.AI.Terrain
 			
 			foreach(BlocAtom atom in _midAtoms)
 			{
-				BlocAtom tmp = atom;
-				currentMaxX = (tmp.positionX > currentMaxX) ? tmp.positionX : currentMaxX;
-				currentMinX = (tmp.positionX < currentMinX) ? tmp.positionX : currentMinX;
-				currentMaxY = (tmp.positionY > currentMaxY) ? tmp.positionY : currentMaxY;
-				currentMinY = (tmp.positionY < currentMinY) ? tmp.positionY : currentMinY;
+				currentMaxX = (atom.positionX > currentMaxX) ? atom.positionX : currentMaxX;
+				currentMinX = (atom.positionX < currentMinX) ? atom.positionX : currentMinX;
+				currentMaxY = (atom.positionY > currentMaxY) ? atom.positionY : currentMaxY;
+				currentMinY = (atom.positionY < currentMinY) ? atom.positionY : currentMinY;
 
 			}
 
@@ -123,11 +122,10 @@ namespace Fentanor.AI.Terrain
 
 			foreach(BlocAtom atom in _midAtoms)
 			{
-				BlocAtom tmp = atom;
-				if(matrix[tmp.positionX - currentMinX][tmp.positionY - currentMinY])
+				if(matrix[atom.positionX - currentMinX][atom.positionY - currentMinY])
 					return false;
 				else
-					matrix[tmp.positionX - currentMinX][tmp.positionY - currentMinY] = true;
+					matrix[atom.positionX - currentMinX][atom.positionY - currentMinY] = true;
 			}
 
 			for( int j = 0 ; j < matrix.Count; j++)
@@ -165,11 +163,10 @@ namespace Fentanor.AI.Terrain
 			
 			foreach(BlocAtom atom in _midAtoms)
 			{
-				BlocAtom tmp = atom;
-				currentMaxX = (tmp.positionX > currentMaxX) ? tmp.positionX : currentMaxX;
-				currentMinX = (tmp.positionX < currentMinX) ? tmp.positionX : currentMinX;
-				currentMaxY = (tmp.positionY > currentMaxY) ? tmp.positionY : currentMaxY;
-				currentMinY = (tmp.positionY < currentMinY) ? tmp.positionY : currentMinY;
+				currentMaxX = (atom.positionX > currentMaxX) ? atom.positionX : currentMaxX;
+				currentMinX = (atom.positionX < currentMinX) ? atom.positionX : currentMinX;
+				currentMaxY = (atom.positionY > currentMaxY) ? atom.positionY : currentMaxY;
+				currentMinY = (atom.positionY < currentMinY) ? atom.positionY : currentMinY;
 
 			}
 
@@ -189,8 +186,7 @@ namespace Fentanor.AI.Terrain
 			
 			foreach(BlocAtom atom in _midAtoms)
 			{
-				BlocAtom tmp = atom;
-				matrix[tmp.positionX - currentMinX][tmp.positionY - currentMinY] = 9;
+				matrix[atom.positionX - currentMinX][atom.positionY - currentMinY] = 9;
 			}
 
 			string s = "UnitBloc " + name + "\n";
