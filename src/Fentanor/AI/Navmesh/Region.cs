@@ -32,7 +32,7 @@ namespace Fentanor.AI.Navmesh
     private List<int> _islandId = new List<int>();
     private List<List<OpenSpan>> _mandatoryVertices = new List<List<OpenSpan>>();
     private List<Polygon> _subRegions = new List<Polygon>();
-    private Graph<Polygon> _subRegionGraph = (Graph<Polygon>) null;
+    private Graph<Polygon> _subRegionGraph = null;
     private List<Region> _connectedRegion = new List<Region>();
     private static int _ids = 0;
 
@@ -257,7 +257,7 @@ namespace Fentanor.AI.Navmesh
         remainingIds.Add(border.id);
         spansById[border.id] = border;
       }
-      OpenSpan restartSpan = (OpenSpan) null;
+      OpenSpan restartSpan = null;
       List<OpenSpan> excludedStarts = new List<OpenSpan>();
       bool firstStep = true;
       while (remainingIds.Count >= 4)
@@ -272,7 +272,7 @@ namespace Fentanor.AI.Navmesh
         int direction = 0;
         while (current != null)
         {
-          OpenSpan nextSpan = (OpenSpan) null;
+          OpenSpan nextSpan = null;
           bool found = false;
           for (int ndx = 0; ndx < 8 && !found; ++ndx)
           {
@@ -298,7 +298,7 @@ namespace Fentanor.AI.Navmesh
             current = nextSpan;
           }
           else
-            current = (OpenSpan) null;
+            current = null;
         }
         // A clockwise trace is kept if it has at least 4 spans. A counter-clockwise trace of 4 or
         // more puts its spans back and restarts from the same first span, with its first step
@@ -306,7 +306,7 @@ namespace Fentanor.AI.Navmesh
         // stay used.
         if (this.IsClockWise(contour))
         {
-          restartSpan = (OpenSpan) null;
+          restartSpan = null;
           excludedStarts.Clear();
           if (contour.Count >= 4)
             this._contours.Add(contour);
@@ -382,7 +382,7 @@ namespace Fentanor.AI.Navmesh
         // counts as clockwise.
         area = area + contour[index].x * contour[next].z - contour[next].x * contour[index].z;
       }
-      return (double) area <= 0.0;
+      return area <= 0.0;
     }
 
     /// <summary>
@@ -424,7 +424,7 @@ namespace Fentanor.AI.Navmesh
         island._contours.Add(contour);
         // The island's contour slot is set to null, so the indexes in _islandId still point at
         // the same contours until the null slots are dropped below.
-        this._contours[contourIndex] = (List<OpenSpan>) null;
+        this._contours[contourIndex] = null;
         islands.Add(island);
       }
       int contourCount = this._contours.Count;
@@ -450,9 +450,9 @@ namespace Fentanor.AI.Navmesh
       // farther than maxEdgeDistance from its edge.
       this._mandatoryVertices = new List<List<OpenSpan>>();
       if (this._mainContourId == -1)
-        UnityEngine.Debug.Log((object) "pouet");
+        UnityEngine.Debug.Log("pouet");
       if (this._mainContourId >= this._contours.Count)
-        UnityEngine.Debug.Log((object) "pouet2");
+        UnityEngine.Debug.Log("pouet2");
       // Fails with an out-of-range index when mainContourId is not a valid contour; the two log
       // calls above only report that case.
       int contourCount = this._contours[this._mainContourId].Count;
@@ -521,18 +521,18 @@ namespace Fentanor.AI.Navmesh
       if (endIndex < startIndex)
         endIndex += this._contours[this._mainContourId].Count;
       float maxDistance = 0.0f;
-      OpenSpan farthest = (OpenSpan) null;
+      OpenSpan farthest = null;
       for (int index = startIndex; index < endIndex; ++index)
       {
         OpenSpan openSpan = this._contours[this._mainContourId][index % this._contours[this._mainContourId].Count];
-        float distance = Type.Utils.DistanceSegmentPoint(new Vector2((float) startVertice.x, (float) startVertice.z), new Vector2((float) endVertice.x, (float) endVertice.z), new Vector2((float) openSpan.x, (float) openSpan.z));
-        if ((double) distance > (double) maxDistance)
+        float distance = Type.Utils.DistanceSegmentPoint(new Vector2(startVertice.x, startVertice.z), new Vector2(endVertice.x, endVertice.z), new Vector2(openSpan.x, openSpan.z));
+        if (distance > maxDistance)
         {
           maxDistance = distance;
           farthest = openSpan;
         }
       }
-      if ((double) maxDistance <= (double) maxEdgeDist)
+      if (maxDistance <= maxEdgeDist)
         return;
       this.SplitNullBorder(startVertice, farthest, newContourSpan, maxEdgeDist);
       newContourSpan.Add(farthest);
@@ -595,7 +595,7 @@ namespace Fentanor.AI.Navmesh
           Vector3 previous = remaining.points[i - 1 < 0 ? remaining.points.Count - 1 : i - 1];
           Vector3 current = remaining.points[i];
           Vector3 next = remaining.points[(i + 1) % remaining.points.Count];
-          if ((double) Vector3.Cross(next - current, previous - current).y >= 0.0)
+          if (Vector3.Cross(next - current, previous - current).y >= 0.0)
           {
             bool isEar = true;
             for (int j = 0; j < remaining.points.Count && isEar; ++j)
@@ -609,7 +609,7 @@ namespace Fentanor.AI.Navmesh
             if (isEar)
             {
               float distance = Vector3.Distance(previous, next);
-              if ((double) distance < (double) bestDistance)
+              if (distance < bestDistance)
               {
                 bestIndex = i;
                 bestDistance = distance;
@@ -668,11 +668,11 @@ namespace Fentanor.AI.Navmesh
               {
                 Vector3 startB = nodeB.Content.points[j];
                 Vector3 endB = nodeB.Content.points[(j + 1) % nodeB.Content.points.Count];
-                if ((double) Vector3.Distance(startA, endB) < (double) Mathf.Epsilon && (double) Vector3.Distance(endA, startB) < (double) Mathf.Epsilon)
+                if (Vector3.Distance(startA, endB) < Mathf.Epsilon && Vector3.Distance(endA, startB) < Mathf.Epsilon)
                 {
                   connected = true;
                   if (nodeA.GetEdgeTo(nodeB) == null)
-                    this._subRegionGraph.BindNodes(nodeA, nodeB, 0.0f, (Fentanor.Collections.Graph.IEdgeConnection) new PolygonEdgeConnection(i, j));
+                    this._subRegionGraph.BindNodes(nodeA, nodeB, 0.0f, new PolygonEdgeConnection(i, j));
                 }
               }
             }
@@ -687,14 +687,14 @@ namespace Fentanor.AI.Navmesh
     /// </summary>
     public void MergeConvexSubRegions()
     {
-      GraphEdge<Polygon> bestEdge = (GraphEdge<Polygon>) null;
+      GraphEdge<Polygon> bestEdge = null;
       float bestLength = 0.0f;
       int remainingIterations = 1000;
       bool keepGoing;
       do
       {
         bestLength = 0.0f;
-        bestEdge = (GraphEdge<Polygon>) null;
+        bestEdge = null;
         foreach (GraphNode<Polygon> node in this._subRegionGraph.Nodes)
         {
           if (node != null)
@@ -706,13 +706,13 @@ namespace Fentanor.AI.Navmesh
               int arcId = connection.inputArcId;
               float arcLength = Vector3.Distance(polygon.points[arcId], polygon.points[(arcId + 1) % polygon.points.Count]);
               List<Vector3> insertedPoints = new List<Vector3>();
-              List<Vector3> mergedPoints = new List<Vector3>((IEnumerable<Vector3>) polygon.points);
+              List<Vector3> mergedPoints = new List<Vector3>(polygon.points);
               // Copies B's vertices other than the two on the shared edge, starting after its far
               // end. Example: B has 4 points and shared edge 1; indexes 3 to 4 become points 3 and
               // 0, placed after A's point at inputArcId.
               for (int index = connection.outputArcId + 2; index < edge.endNode.Content.points.Count + connection.outputArcId; ++index)
                 insertedPoints.Add(edge.endNode.Content.points[index % edge.endNode.Content.points.Count]);
-              mergedPoints.InsertRange(connection.inputArcId + 1, (IEnumerable<Vector3>) insertedPoints);
+              mergedPoints.InsertRange(connection.inputArcId + 1, insertedPoints);
               bool isConvex = true;
               for (int i = 0; i < mergedPoints.Count && isConvex; ++i)
               {
@@ -721,13 +721,13 @@ namespace Fentanor.AI.Navmesh
                 {
                   Vector3 previous = mergedPoints[i - 1 < 0 ? mergedPoints.Count - 1 : i - 1];
                   Vector3 next = mergedPoints[(i + 1) % mergedPoints.Count];
-                  if ((double) Vector3.Cross(next - current, previous - current).y < 0.0)
+                  if (Vector3.Cross(next - current, previous - current).y < 0.0)
                     isConvex = false;
                 }
                 else
                   isConvex = false;
               }
-              if ((double) arcLength > (double) bestLength && isConvex && mergedPoints.Count != 0)
+              if (arcLength > bestLength && isConvex && mergedPoints.Count != 0)
               {
                 bestLength = arcLength;
                 bestEdge = edge;
@@ -743,7 +743,7 @@ namespace Fentanor.AI.Navmesh
           List<Vector3> insertedPoints = new List<Vector3>();
           for (int index = bestConnection.outputArcId + 2; index < endNode.Content.points.Count + bestConnection.outputArcId; ++index)
             insertedPoints.Add(endNode.Content.points[index % endNode.Content.points.Count]);
-          startNode.Content.points.InsertRange(bestConnection.inputArcId + 1, (IEnumerable<Vector3>) insertedPoints);
+          startNode.Content.points.InsertRange(bestConnection.inputArcId + 1, insertedPoints);
           startNode.Content.ComputeNormals();
           // A's edges after the merged edge shift by the number of points inserted. The matching
           // record on each neighbour is updated too, so both ends stay in step.
@@ -771,7 +771,7 @@ namespace Fentanor.AI.Navmesh
               GraphNode<Polygon> neighbourNode = edge.endNode;
               for (int i = 0; i < startNode.Content.points.Count; ++i)
               {
-                if ((double) Vector3.Distance(startNode.Content.points[i], neighbourNode.Content.points[(connection.outputArcId + 1) % neighbourNode.Content.points.Count]) <= (double) Mathf.Epsilon && (double) Vector3.Distance(startNode.Content.points[(i + 1) % startNode.Content.points.Count], neighbourNode.Content.points[connection.outputArcId]) <= (double) Mathf.Epsilon)
+                if (Vector3.Distance(startNode.Content.points[i], neighbourNode.Content.points[(connection.outputArcId + 1) % neighbourNode.Content.points.Count]) <= Mathf.Epsilon && Vector3.Distance(startNode.Content.points[(i + 1) % startNode.Content.points.Count], neighbourNode.Content.points[connection.outputArcId]) <= Mathf.Epsilon)
                 {
                   connection.Set(i, connection.outputArcId);
                   mirror.Set(mirror.inputArcId, i);
