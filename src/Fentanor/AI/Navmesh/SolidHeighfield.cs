@@ -232,11 +232,11 @@ namespace Fentanor.AI.Navmesh
 								column.AddOrMerge(new SolidSpan(
 									i 				// x in heighfield
 									,k				// z in heighfield
-									, (float)fI				// Xw
-									, (float)fJ				// y smin (floor)
-									, (float)fK				// z smin
-									, (float)fJ - _cellheight / 2	// y smax
-									, (float)fJ + _cellheight / 2	// y smax
+									, fI				// Xw
+									, fJ				// y smin (floor)
+									, fK				// z smin
+									, fJ - _cellheight / 2	// y smax
+									, fJ + _cellheight / 2	// y smax
 									, t.walkable ? 1f : 0f
 									, _maxDot
 									, _minWalkableY
@@ -269,7 +269,7 @@ namespace Fentanor.AI.Navmesh
 						HeightfieldColumn<SolidSpan> column = _matrix[i, (int)cellZ];
 						// This merges into the first span of the column, so FillFromTerrain must
 						// have run first and left at least one span there.
-						column.spans[0].Merge(new SolidSpan((int)i 			// x in heighfield
+						column.spans[0].Merge(new SolidSpan(i 			// x in heighfield
 							,(int)cellZ 			// z in heighfield
 							, wX				// Xw
 							, 0	// y smin (floor)
