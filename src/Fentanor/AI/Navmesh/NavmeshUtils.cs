@@ -16,9 +16,7 @@ namespace Fentanor.AI.Navmesh
     public static List<Vector3> FindPath(Vector3 from, Vector3 destination, Graph<Polygon> navmesh, float walkerSize)
     {
       // get nearest node
-      GraphNode<Polygon> n = navmesh.GetNearestNodeFrom(from);
-      GraphNode<Polygon> e = navmesh.GetNearestNodeFrom(destination);
-      return FindPath(n, e, from, destination, walkerSize);
+      return FindPath(navmesh.GetNearestNodeFrom(from), navmesh.GetNearestNodeFrom(destination), from, destination, walkerSize);
     }
 
     public static List<Vector3> FindPath(GraphNode<Polygon> fromNode, GraphNode<Polygon> destinationNode, Vector3 from, Vector3 destination, float walkerSize)

@@ -157,8 +157,6 @@ namespace Fentanor.AI.Navmesh
                     for (int s = 0; s < column.spans.Count; s++)
                     {
                         OpenSpan span = column.spans[s];
-                        int x_span = span.x;
-                        int z_span = span.z;
 
                         if (upColumn != null)
                         {
@@ -931,12 +929,6 @@ namespace Fentanor.AI.Navmesh
                             // No edge is made when no matching arc is found on the other region.
                             if (arcIdB == -1) continue;
 
-                            Polygon polygonA = _regionIdToGraphNode[region.id].Content;
-                            Polygon polygonB = _regionIdToGraphNode[connectedId].Content;
-                            
-                            int indexA_0 = (arcIdA +  1) % polygonA.points.Count;
-                            int indexB_0 = (arcIdB +  1) % polygonB.points.Count;
-
                             graph.BindNodes(_regionIdToGraphNode[region.id], _regionIdToGraphNode[connectedId], 1, new PolygonEdgeConnection(arcIdA, arcIdB));
                             region.connectedRegions.Add(regionIdButOnlyName[connectedId]);
                             regionIdButOnlyName[connectedId].connectedRegions.Add(region);
@@ -1001,10 +993,7 @@ namespace Fentanor.AI.Navmesh
 
 		    if (maxMin_2 != null && maxMin_1 != null && maxMin_1 != maxMin_2)
 		    {
-                int id1 = connectedMandatoriesVertices.IndexOf(maxMin_1);
-			    int id2 = connectedMandatoriesVertices.IndexOf(maxMin_2);
-
-			    return id2;
+			    return connectedMandatoriesVertices.IndexOf(maxMin_2);
 		    }
     	
     	    return -1;

@@ -119,10 +119,9 @@ namespace Fentanor.AI.Navmesh
    		{
 			// GetInterpolatedNormal takes coordinates normalised to 0..1 over the terrain size;
 			// this assumes the terrain starts at _origin.
-			Vector3 normal  = terrainData.GetInterpolatedNormal (  
+			return terrainData.GetInterpolatedNormal (  
 			    (worldPosition.x - _origin.x) / terrainData.size.x
 				,(worldPosition.z - _origin.z) / terrainData.size.z );
-      		return normal;
    		}
          
 		/// <summary>

@@ -24,8 +24,7 @@ namespace Fentanor.AI.Terrain
 
 		public void Apply (TreeNode<UnitBloc> node)
 		{
-			TerrainBlocNode tnode = node as TerrainBlocNode;
-			_nodes.Add(tnode);
+			_nodes.Add(node as TerrainBlocNode);
 		}
 
 		/// <summary>
