@@ -353,12 +353,12 @@ namespace Fentanor.AI.Navmesh
 					    // In the forward pass the span's own value is not included in the minimum.
 					    // Only neighbours 3 and 0 and the diagonals through neighbour 0 are used,
 					    // and all of them are visited earlier in this row-by-row sweep.
-					    int dBorderMin = neighbourZ3.borderDistance + 2;
+					    int dNeighbourZ3 = neighbourZ3.borderDistance + 2;
 					    int dNeighbourX0 = neighbourX0.borderDistance + 2;
 					    int dNeighbourX0Z3 = neighbourX0Z3 == null ? int.MaxValue : neighbourX0Z3.borderDistance + 3;
 					    int dNeighbourX0Z0 = neighbourX0Z0 == null ? int.MaxValue : neighbourX0Z0.borderDistance + 3;
 						
-					    span.borderDistance = Mathf.Min(dBorderMin, dNeighbourX0, dNeighbourX0Z3, dNeighbourX0Z0);
+					    span.borderDistance = Mathf.Min(dNeighbourZ3, dNeighbourX0, dNeighbourX0Z3, dNeighbourX0Z0);
 				    }
 			    }
 		    }
@@ -478,21 +478,21 @@ namespace Fentanor.AI.Navmesh
 
                     if (span.relatedRegion == null)
                     {
-                        int numID = -1;
+                        int neighbourRegionId = -1;
 
                         // The first of the 8 neighbours (GetNeighbour 0..7) that has a region id
                         // decides which region this span joins. -1 means the neighbour is missing
                         // or has no region.
-                        for (int i = 0; i < 8 && numID == -1; i++)
+                        for (int i = 0; i < 8 && neighbourRegionId == -1; i++)
                         {
                             OpenSpan neighbour = span.GetNeighbour(i);
-                            numID = neighbour == null ? -1 : neighbour.relatedRegionId;
+                            neighbourRegionId = neighbour == null ? -1 : neighbour.relatedRegionId;
                         }
 
                         // A new region is added to both _regionIdToRegion and _regions. Later
                         // steps look regions up by id and also walk the list, so the two must stay
                         // in step.
-                        if (numID == -1)
+                        if (neighbourRegionId == -1)
                         {
                             Region newRegion = new Region();
 
@@ -504,7 +504,7 @@ namespace Fentanor.AI.Navmesh
                         }
                         else
                         {
-                            Region relatedRegion = _regionIdToRegion[numID];
+                            Region relatedRegion = _regionIdToRegion[neighbourRegionId];
 
                             relatedRegion.AddSpan(span);
                             ExpandRegion(relatedRegion, currentDist);
@@ -833,7 +833,7 @@ namespace Fentanor.AI.Navmesh
         private Graph<Polygon> GenerateRegionGraph()
         {
             Graph<Polygon> graph = new Graph<Polygon>(false);
-            Dictionary<int, Region> regionIdButOnlyName = new Dictionary<int, Region>();
+            Dictionary<int, Region> graphRegionById = new Dictionary<int, Region>();
 
             _regionIdToGraphNode.Clear();
 
@@ -849,7 +849,7 @@ namespace Fentanor.AI.Navmesh
                 polygon.color = region.color;
 
                 _regionIdToGraphNode[region.id] = node;
-                regionIdButOnlyName[region.id] = region;
+                graphRegionById[region.id] = region;
 
                 _graphNodeToRegion[node.id] = region;
 
@@ -921,7 +921,7 @@ namespace Fentanor.AI.Navmesh
                         // touch along several arcs can therefore get several edges.
                         if (connectedId != -1 && (edgeConnection == null || ((edgeConnection.content as PolygonEdgeConnection).inputArcId != i)))
                         {
-                            Region connectedRegion = regionIdButOnlyName.ContainsKey(connectedId) ? regionIdButOnlyName[connectedId] : null;
+                            Region connectedRegion = graphRegionById.ContainsKey(connectedId) ? graphRegionById[connectedId] : null;
 
                             int arcIdA = i;
                             int arcIdB = FindMirrorArcId(region, connectedRegion, arcIdA);
@@ -930,8 +930,8 @@ namespace Fentanor.AI.Navmesh
                             if (arcIdB == -1) continue;
 
                             graph.BindNodes(_regionIdToGraphNode[region.id], _regionIdToGraphNode[connectedId], 1, new PolygonEdgeConnection(arcIdA, arcIdB));
-                            region.connectedRegions.Add(regionIdButOnlyName[connectedId]);
-                            regionIdButOnlyName[connectedId].connectedRegions.Add(region);
+                            region.connectedRegions.Add(graphRegionById[connectedId]);
+                            graphRegionById[connectedId].connectedRegions.Add(region);
                         }
                     }
                 }
@@ -957,8 +957,8 @@ namespace Fentanor.AI.Navmesh
 		    OpenSpan A_A = mandatoriesVertices[arcId];
 		    OpenSpan A_B = mandatoriesVertices[(arcId + 1) % mandatoriesVertices.Count];
 
-		    OpenSpan maxMin_1 = null;
-            OpenSpan maxMin_2 = null;
+		    OpenSpan nearest_1 = null;
+            OpenSpan nearest_2 = null;
             
             float minDist_1 = float.MaxValue;
             float minDist_2 = float.MaxValue;
@@ -976,7 +976,7 @@ namespace Fentanor.AI.Navmesh
                 if (dist_1 < minDist_1)
                 {
                     minDist_1 = dist_1;
-                    maxMin_1 = spanB;
+                    nearest_1 = spanB;
                 }
 
                 diff.x = A_B.x - spanB.x;
@@ -987,13 +987,13 @@ namespace Fentanor.AI.Navmesh
                 if (dist_1 < minDist_2)
                 {
                     minDist_2 = dist_1;
-                    maxMin_2 = spanB;
+                    nearest_2 = spanB;
                 }
 		    }
 
-		    if (maxMin_2 != null && maxMin_1 != null && maxMin_1 != maxMin_2)
+		    if (nearest_2 != null && nearest_1 != null && nearest_1 != nearest_2)
 		    {
-			    return connectedMandatoriesVertices.IndexOf(maxMin_2);
+			    return connectedMandatoriesVertices.IndexOf(nearest_2);
 		    }
     	
     	    return -1;
