@@ -94,8 +94,8 @@ namespace Fentanor.AI.Navmesh
         }
 
         // keep firstFromNode and firstToNode as they were before this step's changes
-        GraphNode<Polygon> firstNode2 = firstFromNode;
-        GraphNode<Polygon> firstNode3 = firstToNode;
+        GraphNode<Polygon> previousFirstFromNode = firstFromNode;
+        GraphNode<Polygon> previousFirstToNode = firstToNode;
 
         // new left / right from current position
         Vector3 nlfrom = newLeft-from;
@@ -127,7 +127,7 @@ namespace Fentanor.AI.Navmesh
           pathStack = new Stack<GraphNode<Polygon>>(new Stack<GraphNode<Polygon>>(pathStackClone));
 
           // ignore unwanted nodes
-          while(pathStack.Peek().id != firstNode3.id)
+          while(pathStack.Peek().id != previousFirstToNode.id)
             pathStack.Pop();
 
           if(pathStack.Count > 1)
@@ -175,7 +175,7 @@ namespace Fentanor.AI.Navmesh
 
           pathStack = new Stack<GraphNode<Polygon>>(new Stack<GraphNode<Polygon>>(pathStackClone));
 
-          while(pathStack.Peek().id != firstNode2.id)
+          while(pathStack.Peek().id != previousFirstFromNode.id)
             pathStack.Pop();
 
           if(pathStack.Count > 1)
