@@ -30,7 +30,7 @@ namespace Fentanor.AI.Pathfinding
 
 
 			Queue<GraphNode<Vector3>> q = new Queue<GraphNode<Vector3>>();
-			HashSet<int> hs = new HashSet<int>();
+			HashSet<int> visited = new HashSet<int>();
 
 			// The walk starts at the first waypoint, so it throws on an empty waypoint graph and
 			// reaches only nodes connected to it.
@@ -40,7 +40,7 @@ namespace Fentanor.AI.Pathfinding
 			{
 				GraphNode<Vector3> node = q.Dequeue();
 
-				hs.Add(node.id);
+				visited.Add(node.id);
 
 				adjacents.Clear();
 
@@ -70,7 +70,7 @@ namespace Fentanor.AI.Pathfinding
 					adjacents.Add(navkernel);
 
 					// Marked when queued, so a node reached from two others is processed once.
-					if(hs.Add(edge.endNode.id))
+					if(visited.Add(edge.endNode.id))
 						q.Enqueue(edge.endNode);
 				}
 
