@@ -36,15 +36,14 @@ namespace Fentanor.Collections
 
 		public Vector3 At(float t)
 		{
-			// The names are swapped: t2 holds t cubed and t3 holds t squared. The basis is
-			// 2t³−3t²+1, t³−2t²+t, −2t³+3t², t³−t².
-			float t2 = t * t * t;
-			float t3 = t * t;
+			// The basis is 2t³−3t²+1, t³−2t²+t, −2t³+3t², t³−t².
+			float t3 = t * t * t;
+			float t2 = t * t;
 
-			return (2f*t2 - 3f*t3 + 1) * _start +
-				(t2 - 2*t3 + t) * _tangentStart + 
-				(-2*t2 + 3*t3) * _end + 
-					(t2 - t3) * _tangentEnd; 
+			return (2f*t3 - 3f*t2 + 1) * _start +
+				(t3 - 2*t2 + t) * _tangentStart + 
+				(-2*t3 + 3*t2) * _end + 
+					(t3 - t2) * _tangentEnd; 
 		}
 
 		/// <summary>
@@ -53,13 +52,13 @@ namespace Fentanor.Collections
 		/// </summary>
 		public Vector3 TangentAt(float t)
 		{
-			float t2 = t * t * t;
-			float t3 = t * t;
+			float t3 = t * t * t;
+			float t2 = t * t;
 			
-			return (6f*t3 - 6*t) * _start +
-				(3f*t3 - 4*t+ 1) * _tangentStart + 
-					(-6f*t3 + 6*t) * _end + 
-					(3*t3 - 2*t) * _tangentEnd; 
+			return (6f*t2 - 6*t) * _start +
+				(3f*t2 - 4*t+ 1) * _tangentStart + 
+					(-6f*t2 + 6*t) * _end + 
+					(3*t2 - 2*t) * _tangentEnd; 
 		}
 	}
 }
