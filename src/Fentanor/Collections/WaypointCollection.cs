@@ -47,16 +47,15 @@ namespace Fentanor.Collections
 				Vector3 prev = _waypoints[i-1].Content;
 				bool breakSmoothness = i-1 > increaseX.v0 && _waypoints[i-1].DataContainer.Get<bool>("breakSmoothness");
 				
-				// The "X" candidates compare x and the "Y" candidates compare z, despite the enum
-				// names; increaseY here actually closes when x stops decreasing.
+				// The "X" candidates compare x and the "Y" candidates compare z.
 				if( increaseX.v1 == -1 && ( current.x <= prev.x || (i == _waypoints.Count-1) || breakSmoothness ) )
 					increaseX.v1 = current.x > prev.x && !breakSmoothness ? i : i-1;
 				
-				if( increaseY.v1 == -1 && ( current.x >= prev.x || (i == _waypoints.Count-1) || breakSmoothness ) )
-					increaseY.v1 = current.x < prev.x && !breakSmoothness ? i : i-1;
+				if( decreaseX.v1 == -1 && ( current.x >= prev.x || (i == _waypoints.Count-1) || breakSmoothness ) )
+					decreaseX.v1 = current.x < prev.x && !breakSmoothness ? i : i-1;
 					
-				if( decreaseX.v1 == -1 && ( current.z <= prev.z || (i == _waypoints.Count-1) || breakSmoothness ) )
-					decreaseX.v1 = current.z > prev.z && !breakSmoothness ? i : i-1;
+				if( increaseY.v1 == -1 && ( current.z <= prev.z || (i == _waypoints.Count-1) || breakSmoothness ) )
+					increaseY.v1 = current.z > prev.z && !breakSmoothness ? i : i-1;
 				
 				if( decreaseY.v1 == -1 && ( current.z >= prev.z || (i == _waypoints.Count-1) || breakSmoothness ) )
 					decreaseY.v1 = current.z < prev.z && !breakSmoothness ? i : i-1;				
@@ -67,10 +66,10 @@ namespace Fentanor.Collections
 					{
 						if( increaseX.v1 >= Mathf.Max( increaseY.v1, decreaseX.v1, decreaseY.v1) )
 							_orderedList.Add( new Tuple<int, int, OrderedListType>( increaseX.v0, increaseX.v1, OrderedListType.INCREASE_X ) );
-						else if( increaseY.v1 >= Mathf.Max( increaseX.v1, decreaseX.v1, decreaseY.v1) )
-							_orderedList.Add( new Tuple<int, int, OrderedListType>( increaseY.v0, increaseY.v1, OrderedListType.DECREASE_X ) );
-						else if( decreaseX.v1 >= Mathf.Max( increaseY.v1, increaseX.v1, decreaseY.v1 ) )
-							_orderedList.Add( new Tuple<int, int, OrderedListType>( decreaseX.v0, decreaseX.v1, OrderedListType.INCREASE_Y  ) );
+						else if( decreaseX.v1 >= Mathf.Max( increaseX.v1, increaseY.v1, decreaseY.v1) )
+							_orderedList.Add( new Tuple<int, int, OrderedListType>( decreaseX.v0, decreaseX.v1, OrderedListType.DECREASE_X ) );
+						else if( increaseY.v1 >= Mathf.Max( decreaseX.v1, increaseX.v1, decreaseY.v1 ) )
+							_orderedList.Add( new Tuple<int, int, OrderedListType>( increaseY.v0, increaseY.v1, OrderedListType.INCREASE_Y  ) );
 						else if( decreaseY.v1 >= Mathf.Max( increaseY.v1, decreaseX.v1, increaseX.v1 ) )
 							_orderedList.Add( new Tuple<int, int, OrderedListType>( decreaseY.v0, decreaseY.v1, OrderedListType.DECREASE_Y  ) );
 						
