@@ -87,9 +87,9 @@ namespace Fentanor.AI.Pathfinding {
 			return returned;
 		}//end: GetBestNode
 		
-		private static bool IsDicEmpty(Dictionary<int, AStarNode> dict) {
+		private static bool IsDicNotEmpty(Dictionary<int, AStarNode> dict) {
 			return !(dict.Keys.Count == 0);
-		}//end: IsDicEmpty
+		}//end: IsDicNotEmpty
 		
 		private static Stack<GraphNode<T>> FindPath(GraphNode<T> start, GraphNode<T> end, Dictionary<int, AStarNode> closeList, Dictionary<int, AStarNode> openList, Dictionary<int, GraphNode<T>> nodeIdToNode) {
 			AStarNode fn = closeList[end.id ];

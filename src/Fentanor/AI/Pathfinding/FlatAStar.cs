@@ -110,9 +110,9 @@ namespace Fentanor.AI.Pathfinding
 			return returned;
 		}//end: GetBestNode
 		
-		private static bool IsDicEmpty(Dictionary<int, AStarNode> dict) {
+		private static bool IsDicNotEmpty(Dictionary<int, AStarNode> dict) {
 			return !(dict.Keys.Count == 0);
-		}//end: IsDicEmpty
+		}//end: IsDicNotEmpty
 		
 		private static Stack<Point> FindPath(Point start, Point end, Dictionary<int, AStarNode> closeList, Dictionary<int, AStarNode> openList, FlatMatrix<byte> worldMatrix) {
 			int endId = worldMatrix.ComputeId(end.x, end.y);
