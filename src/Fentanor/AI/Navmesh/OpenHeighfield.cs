@@ -704,18 +704,18 @@ namespace Fentanor.AI.Navmesh
                 // missing sides. The own id is seeded at 0 so it always has a key and then counts
                 // only matching neighbours. For example, own 5 with neighbours 5, 7, 7 and -1
                 // gives {5:1, 7:2, -1:1}.
-                Dictionary<int, int> occurence = new Dictionary<int, int>();
-                occurence[span.relatedRegionId] = 0;
-                occurence[idX0] = !occurence.ContainsKey(idX0) ? 1 : occurence[idX0] + 1;
-                occurence[idZ1] = !occurence.ContainsKey(idZ1) ? 1 : occurence[idZ1] + 1;
-                occurence[idX1] = !occurence.ContainsKey(idX1) ? 1 : occurence[idX1] + 1;
-                occurence[idZ3] = !occurence.ContainsKey(idZ3) ? 1 : occurence[idZ3] + 1;
+                Dictionary<int, int> occurrence = new Dictionary<int, int>();
+                occurrence[span.relatedRegionId] = 0;
+                occurrence[idX0] = !occurrence.ContainsKey(idX0) ? 1 : occurrence[idX0] + 1;
+                occurrence[idZ1] = !occurrence.ContainsKey(idZ1) ? 1 : occurrence[idZ1] + 1;
+                occurrence[idX1] = !occurrence.ContainsKey(idX1) ? 1 : occurrence[idX1] + 1;
+                occurrence[idZ3] = !occurrence.ContainsKey(idZ3) ? 1 : occurrence[idZ3] + 1;
 
                 // On a tie, the first id reached in dictionary enumeration order wins.
                 int max = 0;
                 int maxRegion = 0;
 
-                foreach(KeyValuePair<int, int> region in occurence)
+                foreach(KeyValuePair<int, int> region in occurrence)
                 {
                     if (region.Value > max)
                     {
@@ -727,7 +727,7 @@ namespace Fentanor.AI.Navmesh
                 // A span moves only when exactly one of its four neighbours shares its region and
                 // another id is in the majority. If the majority is -1 (missing sides), the span
                 // is destroyed and its neighbours are checked again.
-                if (maxRegion != span.relatedRegionId && occurence[span.relatedRegionId] == 1)   
+                if (maxRegion != span.relatedRegionId && occurrence[span.relatedRegionId] == 1)   
                 {
                     Region emitterRegion = span.relatedRegion;
                     Region receiverRegion = null;

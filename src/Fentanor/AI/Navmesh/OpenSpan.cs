@@ -95,13 +95,13 @@ namespace Fentanor.AI.Navmesh {
 				return null;
 		}
 
-		public OpenSpan GetNeighbour(int neibourhoodId) {
+		public OpenSpan GetNeighbour(int neighbourhoodId) {
 			// Even ids 0, 2, 4, 6 select the direct neighbours; odd ids select the diagonal that
 			// follows each one clockwise.
-			if(neibourhoodId % 2 == 0)
-				return _neighbours[neibourhoodId / 2];
+			if(neighbourhoodId % 2 == 0)
+				return _neighbours[neighbourhoodId / 2];
 			else
-				return GetDiag(neibourhoodId/2);
+				return GetDiag(neighbourhoodId/2);
 		}
 
 		/// <summary>

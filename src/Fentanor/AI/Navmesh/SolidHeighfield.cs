@@ -293,14 +293,14 @@ namespace Fentanor.AI.Navmesh
 			foreach (MeshFilter m in meshFilters) {
 				Mesh mesh 			= m.sharedMesh;
 				int [] triangles 	= mesh.triangles;
-				Vector3 [] verticles= mesh.vertices;
+				Vector3 [] vertices= mesh.vertices;
 				Vector3 [] normals	= mesh.normals;
 				Transform currentT	= m.transform;
 
 				for (int vId = 0; vId < triangles.Length; vId+= 3) {
-					Vector3 a 	= verticles[triangles[vId]],
-						b 	= verticles[triangles[vId+1]],
-						c	= verticles[triangles[vId+2]];
+					Vector3 a 	= vertices[triangles[vId]],
+						b 	= vertices[triangles[vId+1]],
+						c	= vertices[triangles[vId+2]];
 
 					// TransformVector applies rotation and scale, so the normals are normalised
 					// only after they are averaged.
@@ -361,8 +361,8 @@ namespace Fentanor.AI.Navmesh
 								facePlan.SetNormalAndPoint (ref planeNormal, ref planePoint);
 								// A cell is kept when any triangle vertex is at or below the
 								// horizontal plane one cell height above the cell centre.
-								bool verticlesBelow = facePlan.Distance (ref a) <= 0  || facePlan.Distance (ref b) <= 0  || facePlan.Distance (ref c) <= 0;
-								if (verticlesBelow) {
+								bool verticesBelow = facePlan.Distance (ref a) <= 0  || facePlan.Distance (ref b) <= 0  || facePlan.Distance (ref c) <= 0;
+								if (verticesBelow) {
 									HeightfieldColumn<SolidSpan> column = _matrix[(int)fI, (int)fK];
 									column.AddOrMerge(new SolidSpan((int)fI 			// x in heighfield
 										,(int)fK 			// z in heighfield
