@@ -14,7 +14,7 @@ namespace Fentanor.Type
             bool negative = x < 0f;
             x = System.Math.Min(1f, System.Math.Abs(x));
             float result = (float)System.Math.Sqrt(1f - x) * (1.5707288f + x * (-0.2121144f + x * (0.0742610f - 0.0187293f * x)));
-            return negative ? 3.14159265f - result : result;
+            return negative ? UnityEngine.Mathf.PI - result : result;
         }
     }
 }
