@@ -28,7 +28,7 @@ namespace Fentanor.AI.Pathfinding {
 		/// Path cache shared by every caller of AStar&lt;T&gt;, keyed on the start and end ids; it
 		/// is never cleared, so a change in the graph is not seen by later lookups.
 		/// </summary>
-		private static Dictionary<long , Stack<GraphNode<T>>> _nodeTupleToListId	= new Dictionary<long , Stack<GraphNode<T>>>();
+		private static Dictionary<long , Stack<GraphNode<T>>> _nodeTupleToPath	= new Dictionary<long , Stack<GraphNode<T>>>();
 	
 		private static void AddInCloseList(AStarNode node, Dictionary<int, AStarNode> closeList, Dictionary<int, AStarNode> openList, Dictionary<int, GraphNode<T>> nodeIdToNode) {
 			closeList[node.nodeId ] = node;
@@ -46,27 +46,27 @@ namespace Fentanor.AI.Pathfinding {
 			return list.ContainsKey(node.id );
 		}
 		private static void AddInOpenList(AStarNode node, GraphNode<T> arrival,  Dictionary<int, AStarNode> closeList, Dictionary<int, AStarNode> openList, Dictionary<int, GraphNode<T>> nodeIdToNode) {
-			GraphNode<T> gn1 = nodeIdToNode[node.nodeId];
-			int length = gn1.Edges.Count;
+			GraphNode<T> current = nodeIdToNode[node.nodeId];
+			int length = current.Edges.Count;
 			for (int j = 0; j < length; j++) {
-				GraphNode<T> gn2 = gn1.Edges[j].endNode ;
-				float weight = gn1.Edges[j].weight;
-				if (!IsNodeInList(gn2, closeList)) {	
-					AStarNode newNode = new AStarNode(gn2.id );
-					nodeIdToNode[gn2.id ] = gn2;
+				GraphNode<T> neighbor = current.Edges[j].endNode ;
+				float weight = current.Edges[j].weight;
+				if (!IsNodeInList(neighbor, closeList)) {	
+					AStarNode newNode = new AStarNode(neighbor.id );
+					nodeIdToNode[neighbor.id ] = neighbor;
 					// The heuristic and the step cost are both scaled by the edge weight, so
 					// heavier edges raise both estimates.
-					newNode.hCost = GraphEdge<T>.Distance.Invoke(gn2, arrival) * weight;
-					newNode.gCost = node.gCost + gn1.Edges[j].Size() * weight ;
+					newNode.hCost = GraphEdge<T>.Distance.Invoke(neighbor, arrival) * weight;
+					newNode.gCost = node.gCost + current.Edges[j].Size() * weight ;
 					newNode.fCost = newNode.hCost + newNode.gCost ;
 					newNode.parent = node.nodeId ;
-					if (AStar<T>.IsNodeInList(gn2, openList)) {
+					if (AStar<T>.IsNodeInList(neighbor, openList)) {
 						// An open node is replaced only when the new total cost is lower, so its
 						// parent always points along the cheapest route found so far.
-						if (newNode.fCost < openList[gn2.id].fCost) 
-							openList[gn2.id] = newNode;
+						if (newNode.fCost < openList[neighbor.id].fCost) 
+							openList[neighbor.id] = newNode;
 					} else {
-						openList[gn2.id] = newNode;
+						openList[neighbor.id] = newNode;
 					}	
 				}
 			}
@@ -109,9 +109,9 @@ namespace Fentanor.AI.Pathfinding {
 		public static Stack<GraphNode<T>> GetPath(GraphNode<T> start, GraphNode<T> end) {
 			// The start id fills the high 32 bits and the end id the low bits; for example start 3
 			// and end 5 give 0x0000000300000005.
-			long beginId = ((long)start.id << 32) + end.id;
-			if (AStar<T>._nodeTupleToListId.ContainsKey (beginId)) 
-				return  new Stack<GraphNode<T>>(AStar<T>._nodeTupleToListId[beginId]); // A copy of the stack
+			long pathKey = ((long)start.id << 32) + end.id;
+			if (AStar<T>._nodeTupleToPath.ContainsKey (pathKey)) 
+				return  new Stack<GraphNode<T>>(AStar<T>._nodeTupleToPath[pathKey]); // A copy of the stack
 
 			// Prepare start and end nodes
 			Dictionary<int, GraphNode<T>> nodeIdToNode 	= new Dictionary<int, GraphNode<T>>();
@@ -138,7 +138,7 @@ namespace Fentanor.AI.Pathfinding {
 			{
 				Stack<GraphNode<T>> pathStackCopy 					= FindPath(start, end, closeList, openList, nodeIdToNode);
 				// The cache keeps its own copy, because the caller's stack is emptied as it pops.
-				AStar<T>._nodeTupleToListId[beginId] 	= new Stack<GraphNode<T>>(pathStackCopy);
+				AStar<T>._nodeTupleToPath[pathKey] 	= new Stack<GraphNode<T>>(pathStackCopy);
 				return pathStackCopy;
 			}
 			return null; // No path
