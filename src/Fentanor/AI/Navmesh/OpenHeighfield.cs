@@ -122,12 +122,12 @@ namespace Fentanor.AI.Navmesh
 						}
 						else
 						{
-							SolidSpan tmp = solidSpans.spans[n + 1];
+							SolidSpan nextSpan = solidSpans.spans[n + 1];
 
 							// The gap runs from this span's ceiling to the floor of the next solid
 							// span up the column.
-							if (_deltaHeight < tmp.floor - span.ceil)
-								column.spans.Add(new OpenSpan(span.x, span.z, span.xposition, span.yposition, span.zposition, span.ceil, tmp.floor, span.walkable));
+							if (_deltaHeight < nextSpan.floor - span.ceil)
+								column.spans.Add(new OpenSpan(span.x, span.z, span.xposition, span.yposition, span.zposition, span.ceil, nextSpan.floor, span.walkable));
 						}
 					}
 
@@ -162,15 +162,15 @@ namespace Fentanor.AI.Navmesh
                         {
                             for (int n = 0; n < upColumn.spans.Count; n++)
                             {
-                                OpenSpan tmp = upColumn.spans[n];
+                                OpenSpan candidate = upColumn.spans[n];
 
                                 // Links are written both ways, so when the loop reaches the other
                                 // column its slot is already filled and is not searched again.
                                 // Only the first matching span in the other column is linked.
-                                if (span.neighbours[0] == null && tmp.walkable && span.IsNeigbours(tmp, _deltaHeight, _stepHeight))
+                                if (span.neighbours[0] == null && candidate.walkable && span.IsNeigbours(candidate, _deltaHeight, _stepHeight))
                                 {
-                                    span.neighbours[0] = tmp;
-                                    tmp.neighbours[2] = span;
+                                    span.neighbours[0] = candidate;
+                                    candidate.neighbours[2] = span;
                                 }
                             }
                         }
@@ -179,12 +179,12 @@ namespace Fentanor.AI.Navmesh
                         {
                             for (int n = 0; n < downColumn.spans.Count; n++)
                             {
-                                OpenSpan tmp = downColumn.spans[n];
+                                OpenSpan candidate = downColumn.spans[n];
 
-                                if (span.neighbours[2] == null && tmp.walkable && span.IsNeigbours(tmp, _deltaHeight, _stepHeight))
+                                if (span.neighbours[2] == null && candidate.walkable && span.IsNeigbours(candidate, _deltaHeight, _stepHeight))
                                 {
-                                    span.neighbours[2] = tmp;
-                                    tmp.neighbours[0] = span;
+                                    span.neighbours[2] = candidate;
+                                    candidate.neighbours[0] = span;
                                 }
                             }
                         }
@@ -193,12 +193,12 @@ namespace Fentanor.AI.Navmesh
                         {
                             for (int n = 0; n < leftColumn.spans.Count; n++)
                             {
-                                OpenSpan tmp = leftColumn.spans[n];
+                                OpenSpan candidate = leftColumn.spans[n];
 
-                                if (span.neighbours[3] == null && tmp.walkable && span.IsNeigbours(tmp, _deltaHeight, _stepHeight))
+                                if (span.neighbours[3] == null && candidate.walkable && span.IsNeigbours(candidate, _deltaHeight, _stepHeight))
                                 {
-                                    span.neighbours[3] = tmp;
-                                    tmp.neighbours[1] = span;
+                                    span.neighbours[3] = candidate;
+                                    candidate.neighbours[1] = span;
                                 }
                             }
                         }
@@ -207,12 +207,12 @@ namespace Fentanor.AI.Navmesh
                         {
                             for (int n = 0; n < rightColumn.spans.Count; n++)
                             {
-                                OpenSpan tmp = rightColumn.spans[n];
+                                OpenSpan candidate = rightColumn.spans[n];
 
-                                if (span.neighbours[1] == null && tmp.walkable && span.IsNeigbours(tmp, _deltaHeight, _stepHeight))
+                                if (span.neighbours[1] == null && candidate.walkable && span.IsNeigbours(candidate, _deltaHeight, _stepHeight))
                                 {
-                                    span.neighbours[1] = tmp;
-                                    tmp.neighbours[3] = span;
+                                    span.neighbours[1] = candidate;
+                                    candidate.neighbours[3] = span;
                                 }
                             }
                         }
