@@ -16,9 +16,7 @@ namespace Fentanor.AI.Navmesh
     public static List<Vector3> FindPath(Vector3 from, Vector3 destination, Graph<Polygon> navmesh, float walkerSize)
     {
       // get nearest node
-      GraphNode<Polygon> n = navmesh.GetNearestNodeFrom(from);
-      GraphNode<Polygon> e = navmesh.GetNearestNodeFrom(destination);
-      return FindPath(n, e, from, destination, walkerSize);
+      return FindPath(navmesh.GetNearestNodeFrom(from), navmesh.GetNearestNodeFrom(destination), from, destination, walkerSize);
     }
 
     public static List<Vector3> FindPath(GraphNode<Polygon> fromNode, GraphNode<Polygon> destinationNode, Vector3 from, Vector3 destination, float walkerSize)
@@ -96,8 +94,8 @@ namespace Fentanor.AI.Navmesh
         }
 
         // keep firstFromNode and firstToNode as they were before this step's changes
-        GraphNode<Polygon> firstNode2 = firstFromNode;
-        GraphNode<Polygon> firstNode3 = firstToNode;
+        GraphNode<Polygon> previousFirstFromNode = firstFromNode;
+        GraphNode<Polygon> previousFirstToNode = firstToNode;
 
         // new left / right from current position
         Vector3 nlfrom = newLeft-from;
@@ -129,7 +127,7 @@ namespace Fentanor.AI.Navmesh
           pathStack = new Stack<GraphNode<Polygon>>(new Stack<GraphNode<Polygon>>(pathStackClone));
 
           // ignore unwanted nodes
-          while(pathStack.Peek().id != firstNode3.id)
+          while(pathStack.Peek().id != previousFirstToNode.id)
             pathStack.Pop();
 
           if(pathStack.Count > 1)
@@ -177,7 +175,7 @@ namespace Fentanor.AI.Navmesh
 
           pathStack = new Stack<GraphNode<Polygon>>(new Stack<GraphNode<Polygon>>(pathStackClone));
 
-          while(pathStack.Peek().id != firstNode2.id)
+          while(pathStack.Peek().id != previousFirstFromNode.id)
             pathStack.Pop();
 
           if(pathStack.Count > 1)

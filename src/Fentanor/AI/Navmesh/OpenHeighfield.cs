@@ -122,12 +122,12 @@ namespace Fentanor.AI.Navmesh
 						}
 						else
 						{
-							SolidSpan tmp = solidSpans.spans[n + 1];
+							SolidSpan nextSpan = solidSpans.spans[n + 1];
 
 							// The gap runs from this span's ceiling to the floor of the next solid
 							// span up the column.
-							if (_deltaHeight < tmp.floor - span.ceil)
-								column.spans.Add(new OpenSpan(span.x, span.z, span.xposition, span.yposition, span.zposition, span.ceil, tmp.floor, span.walkable));
+							if (_deltaHeight < nextSpan.floor - span.ceil)
+								column.spans.Add(new OpenSpan(span.x, span.z, span.xposition, span.yposition, span.zposition, span.ceil, nextSpan.floor, span.walkable));
 						}
 					}
 
@@ -157,22 +157,20 @@ namespace Fentanor.AI.Navmesh
                     for (int s = 0; s < column.spans.Count; s++)
                     {
                         OpenSpan span = column.spans[s];
-                        int x_span = span.x;
-                        int z_span = span.z;
 
                         if (upColumn != null)
                         {
                             for (int n = 0; n < upColumn.spans.Count; n++)
                             {
-                                OpenSpan tmp = upColumn.spans[n];
+                                OpenSpan candidate = upColumn.spans[n];
 
                                 // Links are written both ways, so when the loop reaches the other
                                 // column its slot is already filled and is not searched again.
                                 // Only the first matching span in the other column is linked.
-                                if (span.neighbours[0] == null && tmp.walkable && span.IsNeigbours(tmp, _deltaHeight, _stepHeight))
+                                if (span.neighbours[0] == null && candidate.walkable && span.IsNeigbours(candidate, _deltaHeight, _stepHeight))
                                 {
-                                    span.neighbours[0] = tmp;
-                                    tmp.neighbours[2] = span;
+                                    span.neighbours[0] = candidate;
+                                    candidate.neighbours[2] = span;
                                 }
                             }
                         }
@@ -181,12 +179,12 @@ namespace Fentanor.AI.Navmesh
                         {
                             for (int n = 0; n < downColumn.spans.Count; n++)
                             {
-                                OpenSpan tmp = downColumn.spans[n];
+                                OpenSpan candidate = downColumn.spans[n];
 
-                                if (span.neighbours[2] == null && tmp.walkable && span.IsNeigbours(tmp, _deltaHeight, _stepHeight))
+                                if (span.neighbours[2] == null && candidate.walkable && span.IsNeigbours(candidate, _deltaHeight, _stepHeight))
                                 {
-                                    span.neighbours[2] = tmp;
-                                    tmp.neighbours[0] = span;
+                                    span.neighbours[2] = candidate;
+                                    candidate.neighbours[0] = span;
                                 }
                             }
                         }
@@ -195,12 +193,12 @@ namespace Fentanor.AI.Navmesh
                         {
                             for (int n = 0; n < leftColumn.spans.Count; n++)
                             {
-                                OpenSpan tmp = leftColumn.spans[n];
+                                OpenSpan candidate = leftColumn.spans[n];
 
-                                if (span.neighbours[3] == null && tmp.walkable && span.IsNeigbours(tmp, _deltaHeight, _stepHeight))
+                                if (span.neighbours[3] == null && candidate.walkable && span.IsNeigbours(candidate, _deltaHeight, _stepHeight))
                                 {
-                                    span.neighbours[3] = tmp;
-                                    tmp.neighbours[1] = span;
+                                    span.neighbours[3] = candidate;
+                                    candidate.neighbours[1] = span;
                                 }
                             }
                         }
@@ -209,12 +207,12 @@ namespace Fentanor.AI.Navmesh
                         {
                             for (int n = 0; n < rightColumn.spans.Count; n++)
                             {
-                                OpenSpan tmp = rightColumn.spans[n];
+                                OpenSpan candidate = rightColumn.spans[n];
 
-                                if (span.neighbours[1] == null && tmp.walkable && span.IsNeigbours(tmp, _deltaHeight, _stepHeight))
+                                if (span.neighbours[1] == null && candidate.walkable && span.IsNeigbours(candidate, _deltaHeight, _stepHeight))
                                 {
-                                    span.neighbours[1] = tmp;
-                                    tmp.neighbours[3] = span;
+                                    span.neighbours[1] = candidate;
+                                    candidate.neighbours[3] = span;
                                 }
                             }
                         }
@@ -355,12 +353,12 @@ namespace Fentanor.AI.Navmesh
 					    // In the forward pass the span's own value is not included in the minimum.
 					    // Only neighbours 3 and 0 and the diagonals through neighbour 0 are used,
 					    // and all of them are visited earlier in this row-by-row sweep.
-					    int dBorderMin = neighbourZ3.borderDistance + 2;
+					    int dNeighbourZ3 = neighbourZ3.borderDistance + 2;
 					    int dNeighbourX0 = neighbourX0.borderDistance + 2;
 					    int dNeighbourX0Z3 = neighbourX0Z3 == null ? int.MaxValue : neighbourX0Z3.borderDistance + 3;
 					    int dNeighbourX0Z0 = neighbourX0Z0 == null ? int.MaxValue : neighbourX0Z0.borderDistance + 3;
 						
-					    span.borderDistance = Mathf.Min(dBorderMin, dNeighbourX0, dNeighbourX0Z3, dNeighbourX0Z0);
+					    span.borderDistance = Mathf.Min(dNeighbourZ3, dNeighbourX0, dNeighbourX0Z3, dNeighbourX0Z0);
 				    }
 			    }
 		    }
@@ -480,21 +478,21 @@ namespace Fentanor.AI.Navmesh
 
                     if (span.relatedRegion == null)
                     {
-                        int numID = -1;
+                        int neighbourRegionId = -1;
 
                         // The first of the 8 neighbours (GetNeighbour 0..7) that has a region id
                         // decides which region this span joins. -1 means the neighbour is missing
                         // or has no region.
-                        for (int i = 0; i < 8 && numID == -1; i++)
+                        for (int i = 0; i < 8 && neighbourRegionId == -1; i++)
                         {
                             OpenSpan neighbour = span.GetNeighbour(i);
-                            numID = neighbour == null ? -1 : neighbour.relatedRegionId;
+                            neighbourRegionId = neighbour == null ? -1 : neighbour.relatedRegionId;
                         }
 
                         // A new region is added to both _regionIdToRegion and _regions. Later
                         // steps look regions up by id and also walk the list, so the two must stay
                         // in step.
-                        if (numID == -1)
+                        if (neighbourRegionId == -1)
                         {
                             Region newRegion = new Region();
 
@@ -506,7 +504,7 @@ namespace Fentanor.AI.Navmesh
                         }
                         else
                         {
-                            Region relatedRegion = _regionIdToRegion[numID];
+                            Region relatedRegion = _regionIdToRegion[neighbourRegionId];
 
                             relatedRegion.AddSpan(span);
                             ExpandRegion(relatedRegion, currentDist);
@@ -633,10 +631,8 @@ namespace Fentanor.AI.Navmesh
                 {
                     HeightfieldColumn<OpenSpan> column = _matrix[x, z];
 
-                    foreach (OpenSpan spanI in column.spans)
+                    foreach (OpenSpan span in column.spans)
                     {
-                        OpenSpan span = spanI;
-
                         if ((span.neighbours[1] == null && span.neighbours[3] == null) || 
                             (span.neighbours[0] == null && span.neighbours[2] == null))
                             queue.Enqueue(span);
@@ -677,10 +673,8 @@ namespace Fentanor.AI.Navmesh
                 {
                     HeightfieldColumn<OpenSpan> column = _matrix[x, z];
 
-                    foreach (OpenSpan spanI in column.spans)
+                    foreach (OpenSpan span in column.spans)
                     {
-                        OpenSpan span = spanI;
-
                         // A span whose four neighbours are all in its own region can never be
                         // reassigned below, so it is not queued.
                         if (span.numNeighbours == 4)
@@ -710,18 +704,18 @@ namespace Fentanor.AI.Navmesh
                 // missing sides. The own id is seeded at 0 so it always has a key and then counts
                 // only matching neighbours. For example, own 5 with neighbours 5, 7, 7 and -1
                 // gives {5:1, 7:2, -1:1}.
-                Dictionary<int, int> occurence = new Dictionary<int, int>();
-                occurence[span.relatedRegionId] = 0;
-                occurence[idX0] = !occurence.ContainsKey(idX0) ? 1 : occurence[idX0] + 1;
-                occurence[idZ1] = !occurence.ContainsKey(idZ1) ? 1 : occurence[idZ1] + 1;
-                occurence[idX1] = !occurence.ContainsKey(idX1) ? 1 : occurence[idX1] + 1;
-                occurence[idZ3] = !occurence.ContainsKey(idZ3) ? 1 : occurence[idZ3] + 1;
+                Dictionary<int, int> occurrence = new Dictionary<int, int>();
+                occurrence[span.relatedRegionId] = 0;
+                occurrence[idX0] = !occurrence.ContainsKey(idX0) ? 1 : occurrence[idX0] + 1;
+                occurrence[idZ1] = !occurrence.ContainsKey(idZ1) ? 1 : occurrence[idZ1] + 1;
+                occurrence[idX1] = !occurrence.ContainsKey(idX1) ? 1 : occurrence[idX1] + 1;
+                occurrence[idZ3] = !occurrence.ContainsKey(idZ3) ? 1 : occurrence[idZ3] + 1;
 
                 // On a tie, the first id reached in dictionary enumeration order wins.
                 int max = 0;
                 int maxRegion = 0;
 
-                foreach(KeyValuePair<int, int> region in occurence)
+                foreach(KeyValuePair<int, int> region in occurrence)
                 {
                     if (region.Value > max)
                     {
@@ -733,7 +727,7 @@ namespace Fentanor.AI.Navmesh
                 // A span moves only when exactly one of its four neighbours shares its region and
                 // another id is in the majority. If the majority is -1 (missing sides), the span
                 // is destroyed and its neighbours are checked again.
-                if (maxRegion != span.relatedRegionId && occurence[span.relatedRegionId] == 1)   
+                if (maxRegion != span.relatedRegionId && occurrence[span.relatedRegionId] == 1)   
                 {
                     Region emitterRegion = span.relatedRegion;
                     Region receiverRegion = null;
@@ -791,18 +785,16 @@ namespace Fentanor.AI.Navmesh
         public void ComputeHolesAndIslands()
         {
             // Compute the holes and islands
-            foreach (Region regionI in _regions)
+            foreach (Region region in _regions)
             {
-                Region region = regionI;
                 region.SearchHolesAndIslands();
             }
 
             // Compute the splitted island regions
             List<Region> newIslandRegions = new List<Region>();
 
-            foreach (Region regionI in _regions)
+            foreach (Region region in _regions)
             {
-                Region region = regionI;
                 List<Region> newIslands = region.SplitIsland();
 
                 foreach (Region island in newIslands)
@@ -841,7 +833,7 @@ namespace Fentanor.AI.Navmesh
         private Graph<Polygon> GenerateRegionGraph()
         {
             Graph<Polygon> graph = new Graph<Polygon>(false);
-            Dictionary<int, Region> regionIdButOnlyName = new Dictionary<int, Region>();
+            Dictionary<int, Region> graphRegionById = new Dictionary<int, Region>();
 
             _regionIdToGraphNode.Clear();
 
@@ -857,7 +849,7 @@ namespace Fentanor.AI.Navmesh
                 polygon.color = region.color;
 
                 _regionIdToGraphNode[region.id] = node;
-                regionIdButOnlyName[region.id] = region;
+                graphRegionById[region.id] = region;
 
                 _graphNodeToRegion[node.id] = region;
 
@@ -929,7 +921,7 @@ namespace Fentanor.AI.Navmesh
                         // touch along several arcs can therefore get several edges.
                         if (connectedId != -1 && (edgeConnection == null || ((edgeConnection.content as PolygonEdgeConnection).inputArcId != i)))
                         {
-                            Region connectedRegion = regionIdButOnlyName.ContainsKey(connectedId) ? regionIdButOnlyName[connectedId] : null;
+                            Region connectedRegion = graphRegionById.ContainsKey(connectedId) ? graphRegionById[connectedId] : null;
 
                             int arcIdA = i;
                             int arcIdB = FindMirrorArcId(region, connectedRegion, arcIdA);
@@ -937,15 +929,9 @@ namespace Fentanor.AI.Navmesh
                             // No edge is made when no matching arc is found on the other region.
                             if (arcIdB == -1) continue;
 
-                            Polygon polygonA = _regionIdToGraphNode[region.id].Content;
-                            Polygon polygonB = _regionIdToGraphNode[connectedId].Content;
-                            
-                            int indexA_0 = (arcIdA +  1) % polygonA.points.Count;
-                            int indexB_0 = (arcIdB +  1) % polygonB.points.Count;
-
                             graph.BindNodes(_regionIdToGraphNode[region.id], _regionIdToGraphNode[connectedId], 1, new PolygonEdgeConnection(arcIdA, arcIdB));
-                            region.connectedRegions.Add(regionIdButOnlyName[connectedId]);
-                            regionIdButOnlyName[connectedId].connectedRegions.Add(region);
+                            region.connectedRegions.Add(graphRegionById[connectedId]);
+                            graphRegionById[connectedId].connectedRegions.Add(region);
                         }
                     }
                 }
@@ -971,8 +957,8 @@ namespace Fentanor.AI.Navmesh
 		    OpenSpan A_A = mandatoriesVertices[arcId];
 		    OpenSpan A_B = mandatoriesVertices[(arcId + 1) % mandatoriesVertices.Count];
 
-		    OpenSpan maxMin_1 = null;
-            OpenSpan maxMin_2 = null;
+		    OpenSpan nearest_1 = null;
+            OpenSpan nearest_2 = null;
             
             float minDist_1 = float.MaxValue;
             float minDist_2 = float.MaxValue;
@@ -990,7 +976,7 @@ namespace Fentanor.AI.Navmesh
                 if (dist_1 < minDist_1)
                 {
                     minDist_1 = dist_1;
-                    maxMin_1 = spanB;
+                    nearest_1 = spanB;
                 }
 
                 diff.x = A_B.x - spanB.x;
@@ -1001,16 +987,13 @@ namespace Fentanor.AI.Navmesh
                 if (dist_1 < minDist_2)
                 {
                     minDist_2 = dist_1;
-                    maxMin_2 = spanB;
+                    nearest_2 = spanB;
                 }
 		    }
 
-		    if (maxMin_2 != null && maxMin_1 != null && maxMin_1 != maxMin_2)
+		    if (nearest_2 != null && nearest_1 != null && nearest_1 != nearest_2)
 		    {
-                int id1 = connectedMandatoriesVertices.IndexOf(maxMin_1);
-			    int id2 = connectedMandatoriesVertices.IndexOf(maxMin_2);
-
-			    return id2;
+			    return connectedMandatoriesVertices.IndexOf(nearest_2);
 		    }
     	
     	    return -1;
@@ -1026,10 +1009,8 @@ namespace Fentanor.AI.Navmesh
         private void FitRegionGraphBorders()
         {
             // Destroy useless nodes
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 if (!_regionIdToGraphNode.ContainsKey(region.id)) continue;
 
                 GraphNode<Polygon> node = _regionIdToGraphNode[region.id];
@@ -1053,10 +1034,8 @@ namespace Fentanor.AI.Navmesh
             }
 
             // Synchronise the borders
-            foreach (Region regionI in _regions)
+            foreach (Region region in _regions)
             {
-                Region region = regionI;
-
                 if (!_regionIdToGraphNode.ContainsKey(region.id)) continue;
 
                 GraphNode<Polygon> node = _regionIdToGraphNode[region.id];
@@ -1101,10 +1080,8 @@ namespace Fentanor.AI.Navmesh
 
             List<Region> toRemove = new List<Region>();
             
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 if (region.connectedRegions.Count == 0)
                     toRemove.Add(region);
             }
@@ -1114,10 +1091,8 @@ namespace Fentanor.AI.Navmesh
                 _regions.Remove(remove);
             }
 
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 region.FindConvexSubRegions();
                 region.ComputeSubRegionGraph();
                 region.MergeConvexSubRegions();
@@ -1138,10 +1113,8 @@ namespace Fentanor.AI.Navmesh
             Dictionary<int, Graph<Polygon>> regionIdToSubGraph = new Dictionary<int, Graph<Polygon>>();
             Graph<Polygon> newGraph = new Graph<Polygon>(false);
 
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 if (region.mandatoryVertices[0].Count > 2)
                 {
                     regionIdToSubGraph[region.id] = region.subRegionGraph;
@@ -1149,10 +1122,8 @@ namespace Fentanor.AI.Navmesh
                 }
             }
 
-            foreach(Region regionI in _regions)
+            foreach(Region region in _regions)
             {
-                Region region = regionI;
-
                 if (region.mandatoryVertices[0].Count <= 2 && _regionIdToGraphNode.ContainsKey(region.id)) continue;
 
                 GraphNode<Polygon> node = _regionIdToGraphNode[region.id];

@@ -119,10 +119,9 @@ namespace Fentanor.AI.Navmesh
    		{
 			// GetInterpolatedNormal takes coordinates normalised to 0..1 over the terrain size;
 			// this assumes the terrain starts at _origin.
-			Vector3 normal  = terrainData.GetInterpolatedNormal (  
+			return terrainData.GetInterpolatedNormal (  
 			    (worldPosition.x - _origin.x) / terrainData.size.x
 				,(worldPosition.z - _origin.z) / terrainData.size.z );
-      		return normal;
    		}
          
 		/// <summary>
@@ -232,11 +231,11 @@ namespace Fentanor.AI.Navmesh
 								column.AddOrMerge(new SolidSpan(
 									i 				// x in heighfield
 									,k				// z in heighfield
-									, (float)fI				// Xw
-									, (float)fJ				// y smin (floor)
-									, (float)fK				// z smin
-									, (float)fJ - _cellheight / 2	// y smax
-									, (float)fJ + _cellheight / 2	// y smax
+									, fI				// Xw
+									, fJ				// y smin (floor)
+									, fK				// z smin
+									, fJ - _cellheight / 2	// y smax
+									, fJ + _cellheight / 2	// y smax
 									, t.walkable ? 1f : 0f
 									, _maxDot
 									, _minWalkableY
@@ -269,7 +268,7 @@ namespace Fentanor.AI.Navmesh
 						HeightfieldColumn<SolidSpan> column = _matrix[i, (int)cellZ];
 						// This merges into the first span of the column, so FillFromTerrain must
 						// have run first and left at least one span there.
-						column.spans[0].Merge(new SolidSpan((int)i 			// x in heighfield
+						column.spans[0].Merge(new SolidSpan(i 			// x in heighfield
 							,(int)cellZ 			// z in heighfield
 							, wX				// Xw
 							, 0	// y smin (floor)
@@ -294,14 +293,14 @@ namespace Fentanor.AI.Navmesh
 			foreach (MeshFilter m in meshFilters) {
 				Mesh mesh 			= m.sharedMesh;
 				int [] triangles 	= mesh.triangles;
-				Vector3 [] verticles= mesh.vertices;
+				Vector3 [] vertices= mesh.vertices;
 				Vector3 [] normals	= mesh.normals;
 				Transform currentT	= m.transform;
 
 				for (int vId = 0; vId < triangles.Length; vId+= 3) {
-					Vector3 a 	= verticles[triangles[vId]],
-						b 	= verticles[triangles[vId+1]],
-						c	= verticles[triangles[vId+2]];
+					Vector3 a 	= vertices[triangles[vId]],
+						b 	= vertices[triangles[vId+1]],
+						c	= vertices[triangles[vId+2]];
 
 					// TransformVector applies rotation and scale, so the normals are normalised
 					// only after they are averaged.
@@ -362,8 +361,8 @@ namespace Fentanor.AI.Navmesh
 								facePlan.SetNormalAndPoint (ref planeNormal, ref planePoint);
 								// A cell is kept when any triangle vertex is at or below the
 								// horizontal plane one cell height above the cell centre.
-								bool verticlesBelow = facePlan.Distance (ref a) <= 0  || facePlan.Distance (ref b) <= 0  || facePlan.Distance (ref c) <= 0;
-								if (verticlesBelow) {
+								bool verticesBelow = facePlan.Distance (ref a) <= 0  || facePlan.Distance (ref b) <= 0  || facePlan.Distance (ref c) <= 0;
+								if (verticesBelow) {
 									HeightfieldColumn<SolidSpan> column = _matrix[(int)fI, (int)fK];
 									column.AddOrMerge(new SolidSpan((int)fI 			// x in heighfield
 										,(int)fK 			// z in heighfield
