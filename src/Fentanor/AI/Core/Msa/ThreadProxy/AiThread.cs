@@ -886,11 +886,11 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
                 // The variable is negated: it is true when the point is outside. A polygon
                 // containing the point ends the search and becomes the cached polygon.
-                bool pointInside = !currentPolygon.PointInside(position);
+                bool pointOutside = !currentPolygon.PointInside(position);
 
                 int num = currentPolygon.points.Count;
 
-                if (!pointInside)
+                if (!pointOutside)
                 {
                     ok = true;
                     // Containment clears any nearest-edge candidate found on earlier polygons, so
