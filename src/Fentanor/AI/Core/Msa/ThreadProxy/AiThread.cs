@@ -983,8 +983,8 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
             // Mask 1 is ANDed with entries stored under uint.MaxValue in Update.
             List<uint> collidings = _activationOctTree.GetColliding(new Bounds(position, Vector3.one * activation.frustumSize), 1);
-            List<uint> positionToActivate = new List<uint>();
-            List<uint> positionToWakeUp = new List<uint>();
+            List<uint> agentIdsToActivate = new List<uint>();
+            List<uint> agentIdsToDeactivate = new List<uint>();
 
             // The copy begins as everything seen last time. Entries seen again are removed, so
             // what remains left the frustum this round.
@@ -995,7 +995,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 uint curAgent = collidings[i];
                 if (!_agentIdToActiveCount.ContainsKey(curAgent))
                     continue;
-                uint curIndice = _agentIdToActiveCount[curAgent];
+                uint previousCount = _agentIdToActiveCount[curAgent];
 
                 if (!_activeAgentToLastSeen[id].Contains(curAgent))
                 {
@@ -1003,8 +1003,8 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     _activeAgentToLastSeen[id].Add(curAgent);
                     // On the 0 to 1 transition the first watcher is reported; later watchers only
                     // raise the count.
-                    if (curIndice == 0)
-                        positionToActivate.Add(curAgent);
+                    if (previousCount == 0)
+                        agentIdsToActivate.Add(curAgent);
                 }
                 else
                     lastSeen.Remove(curAgent);
@@ -1012,22 +1012,22 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
             foreach (uint agent in lastSeen)
             {
-                uint curIndice = _agentIdToActiveCount[agent];
+                uint previousCount = _agentIdToActiveCount[agent];
                 _agentIdToActiveCount[agent] -= 1;
                 _activeAgentToLastSeen[id].Remove(agent);
                 // On the 1 to 0 transition no active agent watches it anymore. The message carries
                 // the new count, 0.
-                if (curIndice == 1)
-                    positionToWakeUp.Add(agent);
+                if (previousCount == 1)
+                    agentIdsToDeactivate.Add(agent);
             }
 
 
             lock (_threadDecorator.answersQueueLock)
             {
-                foreach (uint currentAgentActivation in positionToActivate)
+                foreach (uint currentAgentActivation in agentIdsToActivate)
                     _threadDecorator.answersQueue.Enqueue(new Message(MessageType.COMPUTE_ACTIVATION, currentAgentActivation, _agentIdToActiveCount[currentAgentActivation]));
 
-                foreach (uint currentAgentActivation in positionToWakeUp)
+                foreach (uint currentAgentActivation in agentIdsToDeactivate)
                     _threadDecorator.answersQueue.Enqueue(new Message(MessageType.COMPUTE_ACTIVATION, currentAgentActivation, _agentIdToActiveCount[currentAgentActivation]));
             }
 
