@@ -127,10 +127,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     // targetId * 100 + type, so a second UPDATE for agent 7 (key 700 + UPDATE) in
                     // the same pass is skipped. The key stays distinct only while the type value
                     // is below 100; the int cast can wrap for very large ids.
-                    int m = (int)msg.targetId * 100 + (int)msg.type;
-                    if (lastMessages.Contains(m))
+                    int key = (int)msg.targetId * 100 + (int)msg.type;
+                    if (lastMessages.Contains(key))
                         continue;
-                    lastMessages.Add(m);
+                    lastMessages.Add(key);
 
 
                     switch (msg.type)
@@ -157,10 +157,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     // The same set of keys is shared with the first pass, so a low-priority
                     // message is also dropped if a message with the same key was already handled
                     // in this batch.
-                    int m = (int)msg.targetId * 100 + (int)msg.type;
-                    if (lastMessages.Contains(m))
+                    int key = (int)msg.targetId * 100 + (int)msg.type;
+                    if (lastMessages.Contains(key))
                         continue;
-                    lastMessages.Add(m);
+                    lastMessages.Add(key);
 
                     switch (msg.type)
                     {
@@ -888,7 +888,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 // containing the point ends the search and becomes the cached polygon.
                 bool pointOutside = !currentPolygon.PointInside(position);
 
-                int num = currentPolygon.points.Count;
+                int numPoints = currentPolygon.points.Count;
 
                 if (!pointOutside)
                 {
@@ -909,10 +909,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     _agentIdToLastPolygon[id] = null;
                     _agentIdToLastPolygonId[id] = 0;
 
-                    for (int k = 0; k < num; k++)
+                    for (int k = 0; k < numPoints; k++)
                     {
                         Vector3 p0 = currentPolygon.points[k];
-                        Vector3 p1 = currentPolygon.points[(k + 1) % num];
+                        Vector3 p1 = currentPolygon.points[(k + 1) % numPoints];
                         float dist = Utils.DistanceSegmentSegment(position, position, p0, p1);
                         if (dist < closestDistance)
                         {
