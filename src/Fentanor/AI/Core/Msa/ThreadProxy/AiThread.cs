@@ -451,7 +451,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 float distance = Vector3.Distance(position, targetPosition);
 
                 //find best place to insert
-                int dist = 0;
+                int insertIndex = 0;
                 Body targetBody = null;
                 Quaternion targetOrientation = default(Quaternion);
 
@@ -480,10 +480,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                             {
                                 // Keep agentIdsToReport and distances in step and sorted by
                                 // ascending distance. Equal distances go after the existing ones.
-                                while (dist < agentIdsToReport.Count && distances[dist] < distance)
-                                    dist++;
-                                agentIdsToReport.Insert(dist, collidings[i]);
-                                distances.Insert(dist, distance);
+                                while (insertIndex < agentIdsToReport.Count && distances[insertIndex] < distance)
+                                    insertIndex++;
+                                agentIdsToReport.Insert(insertIndex, collidings[i]);
+                                distances.Insert(insertIndex, distance);
                             }
                         }
                     }
@@ -542,10 +542,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
                     if (isInFrustum)
                     {
-                        while (dist < agentIdsToReport.Count && distances[dist] < distance)
-                            dist++;
-                        agentIdsToReport.Insert(dist, collidings[i]);
-                        distances.Insert(dist, distance);
+                        while (insertIndex < agentIdsToReport.Count && distances[insertIndex] < distance)
+                            insertIndex++;
+                        agentIdsToReport.Insert(insertIndex, collidings[i]);
+                        distances.Insert(insertIndex, distance);
                     }
                 }
 
@@ -662,17 +662,17 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 float distance = Vector3.Distance(position, _octTree.GetCenter(collidings[i]));
 
                 //find best place to insert
-                int dist = 0;
+                int insertIndex = 0;
                 int max = agentIdsToReport.Count;
 
 
                 if (distance < audition.receptionRange)
                 {
-                    while (dist < max && agentIdsToReport[dist].v1 < distance)
-                        dist++;
+                    while (insertIndex < max && agentIdsToReport[insertIndex].v1 < distance)
+                        insertIndex++;
                     // The audio offset is subtracted so that answers carry plain agent ids. The
                     // list is kept sorted by ascending distance in v1.
-                    agentIdsToReport.Insert(dist, new Tuple<uint, float>(collidings[i] - (uint)OFFSETS.AUDIO_OFFSET, distance));
+                    agentIdsToReport.Insert(insertIndex, new Tuple<uint, float>(collidings[i] - (uint)OFFSETS.AUDIO_OFFSET, distance));
                 }
             }
 
