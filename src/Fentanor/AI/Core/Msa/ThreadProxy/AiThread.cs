@@ -870,10 +870,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 }
             }
 
-            Polygon neigborPolygon = null;
+            Polygon neighborPolygon = null;
 
             float closestDistance = float.MaxValue;
-            uint id_neigborPolygon = 0;
+            uint id_neighborPolygon = 0;
             int segment = -1;
 
             uint id_successor = 0;
@@ -895,11 +895,11 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     ok = true;
                     // Containment clears any nearest-edge candidate found on earlier polygons, so
                     // only the "inside" outcome remains.
-                    neigborPolygon = null;
-                    id_neigborPolygon = id_successor;
+                    neighborPolygon = null;
+                    id_neighborPolygon = id_successor;
 
 
-                    _agentIdToLastPolygonId[id] = id_neigborPolygon;
+                    _agentIdToLastPolygonId[id] = id_neighborPolygon;
                     _agentIdToLastPolygon[id] = currentPolygon;
                 }
                 else
@@ -916,10 +916,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                         float dist = Utils.DistanceSegmentSegment(position, position, p0, p1);
                         if (dist < closestDistance)
                         {
-                            neigborPolygon = currentPolygon;
+                            neighborPolygon = currentPolygon;
                             segment = k;
                             closestDistance = dist;
-                            id_neigborPolygon = id_successor;
+                            id_neighborPolygon = id_successor;
                         }
                     }
                 }
@@ -927,15 +927,15 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
             lock (_threadDecorator.answersQueueLock)
             {
-                if (neigborPolygon != null)
+                if (neighborPolygon != null)
                 {
-                    if (!_agentIdToCurrentPolygon.ContainsKey(id) || _agentIdToCurrentPolygon[id] != id_neigborPolygon)
+                    if (!_agentIdToCurrentPolygon.ContainsKey(id) || _agentIdToCurrentPolygon[id] != id_neighborPolygon)
                     {
                         // The payload packs the polygon id in the high 16 bits and the nearest
                         // edge index in the low bits. For example, polygon 3 and edge 2 give 3 <<
                         // 16 + 2 = 196610. Ids of 65536 or more lose high bits.
-                        _threadDecorator.answersQueue.Enqueue(new Message(MessageType.EXIT_NAVMESH, id, (id_neigborPolygon << 16) + (uint)segment));
-                        _agentIdToCurrentPolygon[id] = id_neigborPolygon;
+                        _threadDecorator.answersQueue.Enqueue(new Message(MessageType.EXIT_NAVMESH, id, (id_neighborPolygon << 16) + (uint)segment));
+                        _agentIdToCurrentPolygon[id] = id_neighborPolygon;
                     }
                 }
                 else if (_agentIdToCurrentPolygon.ContainsKey(id))
@@ -945,7 +945,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 }
                 // This answer always follows. Its payload is the last picked polygon id shifted by
                 // 16, or 0 when none was found.
-                _threadDecorator.answersQueue.Enqueue(new Message(MessageType.COMPUTE_NAVMESH, id, id_neigborPolygon << 16));
+                _threadDecorator.answersQueue.Enqueue(new Message(MessageType.COMPUTE_NAVMESH, id, id_neighborPolygon << 16));
 
             }
 
