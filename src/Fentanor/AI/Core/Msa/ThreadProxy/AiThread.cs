@@ -331,10 +331,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
             if (body != null && _agentIdToNumSyncVisual.ContainsKey(id) && _agentIdToNumSyncVisual[id] > _agentIdToNumUnsyncVisual[id])
             {
                 position += orientation * body.offset;
-                if (_octTree.ElementExist((uint)(id + (uint)OFFSETS.VISIBILITY_OFFSET)))
-                    _octTree.Remove((uint)(id + (uint)OFFSETS.VISIBILITY_OFFSET));
+                if (_octTree.ElementExist(id + (uint)OFFSETS.VISIBILITY_OFFSET))
+                    _octTree.Remove(id + (uint)OFFSETS.VISIBILITY_OFFSET);
 
-                _octTree.Add((uint)(id + (uint)OFFSETS.VISIBILITY_OFFSET), new Bounds(position, Vector3.one * body.boundingBoxRadius * 2f), (uint)MASKS.VISIBILITY_MASK);
+                _octTree.Add(id + (uint)OFFSETS.VISIBILITY_OFFSET, new Bounds(position, Vector3.one * body.boundingBoxRadius * 2f), (uint)MASKS.VISIBILITY_MASK);
 
 
                 if (vision != null)
