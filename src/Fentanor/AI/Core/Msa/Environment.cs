@@ -172,7 +172,7 @@ namespace Fentanor.AI.Core.Msa
 		private float					_fixedLastFrameTime				= -0.02f;
 
 		/// <summary>the environment update deltatime</summary>
-		private float 					_envUdateDeltaTime				= 0f;
+		private float 					_envUpdateDeltaTime				= 0f;
 		/// <summary>the last environment time since the startup</summary>
 		private float					_lastEnvUpdateTime				= 0f;
 
@@ -410,7 +410,7 @@ namespace Fentanor.AI.Core.Msa
 				// step time is reached.
 				_fixedLastFrameTime		= _nextFixedUpdateTime - _fixedDeltaTime;
 				
-				_envUdateDeltaTime		+= realTime - _pauseTime;
+				_envUpdateDeltaTime		+= realTime - _pauseTime;
 				_pause 					= false;
 				
 				_resumed.Execute(this);
@@ -460,7 +460,7 @@ namespace Fentanor.AI.Core.Msa
 				_fixedLastFrameTime			= time;
 				// Unscaled real time since the last step; timers receive this value, so timeScale
 				// does not speed them up.
-				_envUdateDeltaTime 			= time - _lastEnvUpdateTime;
+				_envUpdateDeltaTime 			= time - _lastEnvUpdateTime;
 				_lastEnvUpdateTime 			= time;
 				// The next step is scheduled from the current time, not from the previous due
 				// time, so late frames push later steps back instead of catching up.
@@ -488,7 +488,7 @@ namespace Fentanor.AI.Core.Msa
 				}
 
 				if(_timers.Count > 0)
-					foreach(Timer t in _timers)t.Update(_envUdateDeltaTime);
+					foreach(Timer t in _timers)t.Update(_envUpdateDeltaTime);
 				
 				_proxy.Update();
 			}
