@@ -453,8 +453,7 @@ namespace Fentanor.AI.Core.Msa
 			{
 				// The fixed delta is measured only when a step is due, so it covers the time since
 				// the previous step.
-				bool condition				= time >= _nextFixedUpdateTime;
-			if(condition)
+			if(time >= _nextFixedUpdateTime)
 			{
 				_fixedDeltaTime				= (time - _fixedLastFrameTime) * _timeScale;
 				_fixedLastFrameTime			= time;
