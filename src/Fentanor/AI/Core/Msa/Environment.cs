@@ -223,7 +223,7 @@ namespace Fentanor.AI.Core.Msa
 			// 50 Hz frame.
 			_lastFrameTime		= Time.realtimeSinceStartup 	- 0.02f;
 			// At the default 30 Hz the first fixed update is due about 0.033 s from now.
-			_nextFixedUpdateTime= Time.realtimeSinceStartup 	+ 1f / (float)_updateFrequency;
+			_nextFixedUpdateTime= Time.realtimeSinceStartup 	+ 1f / _updateFrequency;
 			_lastEnvUpdateTime	= Time.realtimeSinceStartup		- 0.02f;
 			_fixedLastFrameTime	= Time.realtimeSinceStartup		- 0.02f;
 		}
@@ -240,7 +240,7 @@ namespace Fentanor.AI.Core.Msa
 
 			_lastFrameTime		= Time.realtimeSinceStartup - 0.02f;
 			_lastEnvUpdateTime	= Time.realtimeSinceStartup - 0.02f;
-			_nextFixedUpdateTime= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
+			_nextFixedUpdateTime= Time.realtimeSinceStartup + 1f / _updateFrequency;
 			_fixedLastFrameTime	= Time.realtimeSinceStartup - 0.02f;
 			
 			_navzoneManager		= new PathManager<Capsule>();
@@ -256,7 +256,7 @@ namespace Fentanor.AI.Core.Msa
 			Time.timeScale		= _timeScale;
 			// All clocks are rebased to now so time spent between construction and Start does not
 			// show up as one large first delta.
-			_nextFixedUpdateTime= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
+			_nextFixedUpdateTime= Time.realtimeSinceStartup + 1f / _updateFrequency;
 			_lastFrameTime		= Time.realtimeSinceStartup  - 0.02f;
 			_lastEnvUpdateTime	= Time.realtimeSinceStartup  - 0.02f;
 			_fixedLastFrameTime	= Time.realtimeSinceStartup - 0.02f;
@@ -391,7 +391,7 @@ namespace Fentanor.AI.Core.Msa
 			// signal is sent.
 			if(_numFrame <= _skippedFrames)
 			{
-				_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
+				_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / _updateFrequency;
 				_lastFrameTime			= Time.realtimeSinceStartup - 0.02f;
 				_lastEnvUpdateTime		= Time.realtimeSinceStartup - 0.02f;
 				_fixedLastFrameTime		= Time.realtimeSinceStartup - 0.02f;
@@ -442,7 +442,7 @@ namespace Fentanor.AI.Core.Msa
 				
 				if(_numFrame++ == _skippedFrames)
 				{
-					_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
+					_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / _updateFrequency;
 					_lastFrameTime			= Time.realtimeSinceStartup - 0.02f;
 					_lastEnvUpdateTime		= Time.realtimeSinceStartup- 0.02f;
 					_fixedLastFrameTime		= Time.realtimeSinceStartup - 0.02f;
@@ -463,7 +463,7 @@ namespace Fentanor.AI.Core.Msa
 				_lastEnvUpdateTime 			= time;
 				// The next step is scheduled from the current time, not from the previous due
 				// time, so late frames push later steps back instead of catching up.
-				_nextFixedUpdateTime		= time + 1f / (float)_updateFrequency;
+				_nextFixedUpdateTime		= time + 1f / _updateFrequency;
 				
 
 				// Subscribers always see started, updated, ended in this order, all before timers
