@@ -249,11 +249,10 @@ namespace  Fentanor.AI.Core
 
 					if (_steering.sqrMagnitude > 0)
 					{
-						// Despite the name this is maxSpeed itself, not squared, so steering is
-						// clamped to a length of maxSpeed.
-						float maxSpeedSquared = _engine.maxSpeed;
+						// Steering is clamped to a length of maxSpeed.
+						float maxSpeed = _engine.maxSpeed;
 						float steeringLength = _steering.magnitude;
-						float factor = maxSpeedSquared / steeringLength;
+						float factor = maxSpeed / steeringLength;
 
 						if (factor < 1)
 							_steering *= factor;
@@ -263,10 +262,10 @@ namespace  Fentanor.AI.Core
 
 					if (_velocity.sqrMagnitude > 0)
 					{
-						float maxSpeedSquared = _engine.maxSpeed;
+						float maxSpeed = _engine.maxSpeed;
 						float velocityLength = _velocity.magnitude;
 						// Velocity is capped at maxSpeed less the steering applied this frame.
-						float factor = (maxSpeedSquared - (_steering.magnitude / fps)) / velocityLength;
+						float factor = (maxSpeed - (_steering.magnitude / fps)) / velocityLength;
 
 						if (factor < 1)
 							_velocity *= factor;
