@@ -185,9 +185,9 @@ namespace  Fentanor.AI.Core
 					Quaternion targetOrientation = Quaternion.LookRotation(targetDirection, Vector3.up);
 					// For unit quaternions the dot is the cosine of half the angle between them;
 					// above 0.99999 the two are treated as equal.
-					float angle = Quaternion.Dot(currentOrientation, targetOrientation);
+					float dot = Quaternion.Dot(currentOrientation, targetOrientation);
 						
-					if (angle > 0.99999f) 
+					if (dot > 0.99999f) 
 					{
 						currentRotation = currentOrientation;
 					}
@@ -196,7 +196,7 @@ namespace  Fentanor.AI.Core
 						
 						// q and -q are the same rotation; flipping the sign makes the
 						// interpolation take the shorter way round.
-						if(angle < 0)
+						if(dot < 0)
 						{
 							
 							currentOrientation.Set(
@@ -205,10 +205,10 @@ namespace  Fentanor.AI.Core
 								currentOrientation.z * -1,
 								currentOrientation.w * -1);
 							
-							angle *= -1f;
+							dot *= -1f;
 						}
 						
-						float theta = Mathf.Acos(angle);
+						float theta = Mathf.Acos(dot);
 						
 						// If the remaining angle fits in one frame's turn, or Acos gave NaN from
 						// rounding past 1, snap to the target rather than overshoot.
@@ -282,13 +282,13 @@ namespace  Fentanor.AI.Core
 				Quaternion currentRotation = Quaternion.identity;
 				Quaternion currentOrientation = _transform.rotation;
 				Quaternion targetOrientation = Quaternion.LookRotation(_currentTargetDirection, Vector3.up);
-				float angle = Quaternion.Dot(currentOrientation, targetOrientation);
+				float dot = Quaternion.Dot(currentOrientation, targetOrientation);
 				
 				// Nearly aligned already, so the actor snaps exactly onto the target orientation.
-				if (angle > 0.99999f) currentRotation = targetOrientation; 
+				if (dot > 0.99999f) currentRotation = targetOrientation; 
 				else
 				{
-					if(angle < 0)
+					if(dot < 0)
 					{
 						currentOrientation.Set(
 							currentOrientation.x * -1,      
@@ -296,11 +296,11 @@ namespace  Fentanor.AI.Core
 							currentOrientation.z * -1,
 							currentOrientation.w * -1);
 						
-						angle *= -1f;
+						dot *= -1f;
 
 					}
 					
-					float theta = Mathf.Acos(angle);
+					float theta = Mathf.Acos(dot);
 					
 					if (theta < _engine.angularSpeed * _engine.angularSpeedFactor / fps || theta < Mathf.Epsilon || float.IsNaN(theta))
 					{ 
