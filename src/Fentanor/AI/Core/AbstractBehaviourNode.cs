@@ -196,7 +196,7 @@ namespace Fentanor.AI.Core
             _nodeData = new DataContainer();
             _nodeData._rawData = json;
 
-            foreach(string jsonKey in ((Dictionary<string, object>)json.fields).Keys)
+            foreach(string jsonKey in json.fields.Keys)
                 AddVariable(jsonKey, DataSourceEnum.NODE);
         }
 

@@ -53,7 +53,7 @@ namespace Fentanor.AI.Core
             {
                 _arguments = arguments;
 
-                foreach (string key in ((Dictionary<string, object>)arguments.fields).Keys)
+                foreach (string key in arguments.fields.Keys)
                 {
                     _parameters.Add(key);
                     _parametersSet.Add(key);
