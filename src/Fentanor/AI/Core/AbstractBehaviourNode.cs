@@ -415,7 +415,7 @@ namespace Fentanor.AI.Core
 
             // UpdateData writes for currentAgent, so it is swapped per tracking agent and restored
             // afterwards.
-            Agent tmp = currentAgent;
+            Agent previousAgent = currentAgent;
 
             if (currentAgent != null && _initializedAgent.Contains(currentAgent.id))
             {
@@ -448,7 +448,7 @@ namespace Fentanor.AI.Core
                     _agentVariableToAgents[locomotion.Owner.id].Remove(agentId);
             }
 
-            currentAgent = tmp;
+            currentAgent = previousAgent;
         }
 
         /// <summary>
