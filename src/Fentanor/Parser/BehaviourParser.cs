@@ -177,7 +177,7 @@ namespace Fentanor.Parser
 			if( Collections.Provider< ActionBehaviourNode >.instance.Contains( actionStr ) )
 			{	
 				ActionBehaviourNode actNode = Collections.Provider< ActionBehaviourNode >.instance.Get( actionStr ).Clone();				
-				actNode.SetParamerters( parameters, nodeKnowledge );
+				actNode.SetParameters( parameters, nodeKnowledge );
 				return actNode;
 			}
 			

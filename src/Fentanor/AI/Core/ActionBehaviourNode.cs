@@ -39,7 +39,7 @@ namespace Fentanor.AI.Core
         /// Parameter names are followed by argument field names, which are appended to the given
         /// list itself.
         /// </summary>
-        internal void SetParamerters(List<string> parameters, JSON arguments)
+        internal void SetParameters(List<string> parameters, JSON arguments)
         {
             if (parameters != null)
             {

@@ -40,7 +40,7 @@ namespace Fentanor.AI.Core.Msa.Module
                 
                 //Instantiate the action
                 ActionBehaviourNode action = Provider<ActionBehaviourNode>.instance.Get(key).Clone() as ActionBehaviourNode;
-                action.SetParamerters(_parameters, _arguments);
+                action.SetParameters(_parameters, _arguments);
                 // The parent then holds a fresh clone with the stored parameters, and this node
                 // drops out of the tree.
                 parent.ReplaceChild(this, action);
