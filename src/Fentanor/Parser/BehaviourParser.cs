@@ -242,7 +242,7 @@ namespace Fentanor.Parser
 		
 		private static TeamBehaviourNode ParseTeamName( Json.Parser.JSON serializedNode )
 		{
-			TeamBehaviourNode jobNode = new TeamBehaviourNode();
+			TeamBehaviourNode teamNode = new TeamBehaviourNode();
 			
 			Json.Parser.JSON[] array = serializedNode.ToArray< Json.Parser.JSON >( TEAM_FILTER );
 			
@@ -252,16 +252,16 @@ namespace Fentanor.Parser
 			{
 				if( array[i].fields.ContainsKey( TEAMNAME ) )
 				{
-					string jobName = array[i].ToString( TEAMNAME );
+					string teamName = array[i].ToString( TEAMNAME );
 					
-					jobNode.AddChild( ParseNode( array[i] ) );
-					jobNode.BindTeamToBehaviorIndex( jobName, i-decal );
+					teamNode.AddChild( ParseNode( array[i] ) );
+					teamNode.BindTeamToBehaviorIndex( teamName, i-decal );
 				}
 				else
 					++decal;
 			}
 			
-			return jobNode;
+			return teamNode;
 		}
 		#endregion Implementation
 	}
