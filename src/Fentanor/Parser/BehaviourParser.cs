@@ -208,9 +208,9 @@ namespace Fentanor.Parser
 			
 			Json.Parser.JSON[] array = serializedNode.ToArray< Json.Parser.JSON >( JOB_FILTER );
 			
-			// Entries without a jobName are skipped, and decal keeps the bound index equal to the
+			// Entries without a jobName are skipped, and numSkipped keeps the bound index equal to the
 			// child's position; e.g. entries [named, unnamed, named] bind indexes 0 and 1.
-			int decal = 0;
+			int numSkipped = 0;
 			for(int i = 0; i < array.Length;++i)
 			{
 				if( array[i].fields.ContainsKey( JOBNAME ) )
@@ -218,10 +218,10 @@ namespace Fentanor.Parser
 					string jobName = array[i].ToString( JOBNAME );
 					
 					jobNode.AddChild( ParseNode( array[i] ) );
-					jobNode.BindJobToBehaviorIndex( jobName, i-decal );
+					jobNode.BindJobToBehaviorIndex( jobName, i-numSkipped );
 				}
 				else
-					++decal;
+					++numSkipped;
 			}
 			
 			return jobNode;
@@ -247,7 +247,7 @@ namespace Fentanor.Parser
 			Json.Parser.JSON[] array = serializedNode.ToArray< Json.Parser.JSON >( TEAM_FILTER );
 			
 			// Same index compaction as the job filter, keyed on teamName.
-			int decal = 0;
+			int numSkipped = 0;
 			for(int i = 0; i < array.Length;++i)
 			{
 				if( array[i].fields.ContainsKey( TEAMNAME ) )
@@ -255,10 +255,10 @@ namespace Fentanor.Parser
 					string teamName = array[i].ToString( TEAMNAME );
 					
 					teamNode.AddChild( ParseNode( array[i] ) );
-					teamNode.BindTeamToBehaviorIndex( teamName, i-decal );
+					teamNode.BindTeamToBehaviorIndex( teamName, i-numSkipped );
 				}
 				else
-					++decal;
+					++numSkipped;
 			}
 			
 			return teamNode;
