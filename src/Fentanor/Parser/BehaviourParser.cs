@@ -198,8 +198,7 @@ namespace Fentanor.Parser
 		
 		private static WaitActionNode ParseWaitNode( Json.Parser.JSON serializedNode )
 		{
-			WaitActionNode waitNode = new WaitActionNode( serializedNode.ToFloat( WAIT ) );
-			return waitNode;
+			return new WaitActionNode( serializedNode.ToFloat( WAIT ) );
 		}
 		
 		private static JobBehaviourNode ParseJobName( Json.Parser.JSON serializedNode )
