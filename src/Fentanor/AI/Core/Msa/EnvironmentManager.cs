@@ -51,8 +51,7 @@ namespace Fentanor.AI.Core.Msa
 		}
 		public Environment GetEnvironment(GameObject gameObject)
 		{
-			int layer = gameObject.layer;
-			return GetEnvironment(layer);
+			return GetEnvironment(gameObject.layer);
 		}
 		public void Dispose()
 		{
