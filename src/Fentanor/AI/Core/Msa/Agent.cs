@@ -136,7 +136,7 @@ namespace Fentanor.AI.Core.Msa
 			
 			if(module != null) 
 			{
-				_modules.Remove((IModule)module);
+				_modules.Remove(module);
 				_moduleRemoved.Execute(new Tuple<Agent, IModule>(this, module));
 			}
 			else
