@@ -87,9 +87,9 @@ namespace Fentanor.AI.Core.Msa
 			return _idToLayerEffect[layerEffectId].effectName;
 		}
 		
-		public LayerEffect GetLayerEffect(byte layerEffecId)
+		public LayerEffect GetLayerEffect(byte layerEffectId)
 		{
-			return _idToLayerEffect[layerEffecId];
+			return _idToLayerEffect[layerEffectId];
 		}
 		
 		public bool Contains(Vector3 position)
