@@ -20,7 +20,7 @@ namespace Fentanor.AI.Controller
 		{
 			_from.Add( from );
 			_to.Add( to );
-			_c.Add( c );
+			_colors.Add( c );
 		}
 		
 		public void Update()
@@ -32,7 +32,7 @@ namespace Fentanor.AI.Controller
 			
 			for( int i = start; i < _from.Count && i < numLine; ++i )
 			{
-				UnityEngine.Debug.DrawLine( _from[i], _to[i], _c[i] );
+				UnityEngine.Debug.DrawLine( _from[i], _to[i], _colors[i] );
 			}
 		}
 		
@@ -42,6 +42,6 @@ namespace Fentanor.AI.Controller
 		
 		private List< Vector3 > _from = new List< Vector3 >();
 		private List< Vector3 > _to = new List< Vector3 >();
-		private List< Color > _c = new List< Color >();
+		private List< Color > _colors = new List< Color >();
 	}
 }
