@@ -177,7 +177,7 @@ namespace Fentanor.Parser
 			if( Collections.Provider< ActionBehaviourNode >.instance.Contains( actionStr ) )
 			{	
 				ActionBehaviourNode actNode = Collections.Provider< ActionBehaviourNode >.instance.Get( actionStr ).Clone();				
-				actNode.SetParamerters( parameters, nodeKnowledge );
+				actNode.SetParameters( parameters, nodeKnowledge );
 				return actNode;
 			}
 			
@@ -198,8 +198,7 @@ namespace Fentanor.Parser
 		
 		private static WaitActionNode ParseWaitNode( Json.Parser.JSON serializedNode )
 		{
-			WaitActionNode waitNode = new WaitActionNode( serializedNode.ToFloat( WAIT ) );
-			return waitNode;
+			return new WaitActionNode( serializedNode.ToFloat( WAIT ) );
 		}
 		
 		private static JobBehaviourNode ParseJobName( Json.Parser.JSON serializedNode )
@@ -208,9 +207,9 @@ namespace Fentanor.Parser
 			
 			Json.Parser.JSON[] array = serializedNode.ToArray< Json.Parser.JSON >( JOB_FILTER );
 			
-			// Entries without a jobName are skipped, and decal keeps the bound index equal to the
+			// Entries without a jobName are skipped, and numSkipped keeps the bound index equal to the
 			// child's position; e.g. entries [named, unnamed, named] bind indexes 0 and 1.
-			int decal = 0;
+			int numSkipped = 0;
 			for(int i = 0; i < array.Length;++i)
 			{
 				if( array[i].fields.ContainsKey( JOBNAME ) )
@@ -218,10 +217,10 @@ namespace Fentanor.Parser
 					string jobName = array[i].ToString( JOBNAME );
 					
 					jobNode.AddChild( ParseNode( array[i] ) );
-					jobNode.BindJobToBehaviorIndex( jobName, i-decal );
+					jobNode.BindJobToBehaviorIndex( jobName, i-numSkipped );
 				}
 				else
-					++decal;
+					++numSkipped;
 			}
 			
 			return jobNode;
@@ -242,26 +241,26 @@ namespace Fentanor.Parser
 		
 		private static TeamBehaviourNode ParseTeamName( Json.Parser.JSON serializedNode )
 		{
-			TeamBehaviourNode jobNode = new TeamBehaviourNode();
+			TeamBehaviourNode teamNode = new TeamBehaviourNode();
 			
 			Json.Parser.JSON[] array = serializedNode.ToArray< Json.Parser.JSON >( TEAM_FILTER );
 			
 			// Same index compaction as the job filter, keyed on teamName.
-			int decal = 0;
+			int numSkipped = 0;
 			for(int i = 0; i < array.Length;++i)
 			{
 				if( array[i].fields.ContainsKey( TEAMNAME ) )
 				{
-					string jobName = array[i].ToString( TEAMNAME );
+					string teamName = array[i].ToString( TEAMNAME );
 					
-					jobNode.AddChild( ParseNode( array[i] ) );
-					jobNode.BindTeamToBehaviorIndex( jobName, i-decal );
+					teamNode.AddChild( ParseNode( array[i] ) );
+					teamNode.BindTeamToBehaviorIndex( teamName, i-numSkipped );
 				}
 				else
-					++decal;
+					++numSkipped;
 			}
 			
-			return jobNode;
+			return teamNode;
 		}
 		#endregion Implementation
 	}

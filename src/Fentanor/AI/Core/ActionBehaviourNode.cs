@@ -39,7 +39,7 @@ namespace Fentanor.AI.Core
         /// Parameter names are followed by argument field names, which are appended to the given
         /// list itself.
         /// </summary>
-        internal void SetParamerters(List<string> parameters, JSON arguments)
+        internal void SetParameters(List<string> parameters, JSON arguments)
         {
             if (parameters != null)
             {
@@ -53,7 +53,7 @@ namespace Fentanor.AI.Core
             {
                 _arguments = arguments;
 
-                foreach (string key in ((Dictionary<string, object>)arguments.fields).Keys)
+                foreach (string key in arguments.fields.Keys)
                 {
                     _parameters.Add(key);
                     _parametersSet.Add(key);

@@ -172,7 +172,7 @@ namespace Fentanor.AI.Core.Msa
 		private float					_fixedLastFrameTime				= -0.02f;
 
 		/// <summary>the environment update deltatime</summary>
-		private float 					_envUdateDeltaTime				= 0f;
+		private float 					_envUpdateDeltaTime				= 0f;
 		/// <summary>the last environment time since the startup</summary>
 		private float					_lastEnvUpdateTime				= 0f;
 
@@ -223,7 +223,7 @@ namespace Fentanor.AI.Core.Msa
 			// 50 Hz frame.
 			_lastFrameTime		= Time.realtimeSinceStartup 	- 0.02f;
 			// At the default 30 Hz the first fixed update is due about 0.033 s from now.
-			_nextFixedUpdateTime= Time.realtimeSinceStartup 	+ 1f / (float)_updateFrequency;
+			_nextFixedUpdateTime= Time.realtimeSinceStartup 	+ 1f / _updateFrequency;
 			_lastEnvUpdateTime	= Time.realtimeSinceStartup		- 0.02f;
 			_fixedLastFrameTime	= Time.realtimeSinceStartup		- 0.02f;
 		}
@@ -240,7 +240,7 @@ namespace Fentanor.AI.Core.Msa
 
 			_lastFrameTime		= Time.realtimeSinceStartup - 0.02f;
 			_lastEnvUpdateTime	= Time.realtimeSinceStartup - 0.02f;
-			_nextFixedUpdateTime= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
+			_nextFixedUpdateTime= Time.realtimeSinceStartup + 1f / _updateFrequency;
 			_fixedLastFrameTime	= Time.realtimeSinceStartup - 0.02f;
 			
 			_navzoneManager		= new PathManager<Capsule>();
@@ -256,7 +256,7 @@ namespace Fentanor.AI.Core.Msa
 			Time.timeScale		= _timeScale;
 			// All clocks are rebased to now so time spent between construction and Start does not
 			// show up as one large first delta.
-			_nextFixedUpdateTime= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
+			_nextFixedUpdateTime= Time.realtimeSinceStartup + 1f / _updateFrequency;
 			_lastFrameTime		= Time.realtimeSinceStartup  - 0.02f;
 			_lastEnvUpdateTime	= Time.realtimeSinceStartup  - 0.02f;
 			_fixedLastFrameTime	= Time.realtimeSinceStartup - 0.02f;
@@ -391,7 +391,7 @@ namespace Fentanor.AI.Core.Msa
 			// signal is sent.
 			if(_numFrame <= _skippedFrames)
 			{
-				_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
+				_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / _updateFrequency;
 				_lastFrameTime			= Time.realtimeSinceStartup - 0.02f;
 				_lastEnvUpdateTime		= Time.realtimeSinceStartup - 0.02f;
 				_fixedLastFrameTime		= Time.realtimeSinceStartup - 0.02f;
@@ -410,7 +410,7 @@ namespace Fentanor.AI.Core.Msa
 				// step time is reached.
 				_fixedLastFrameTime		= _nextFixedUpdateTime - _fixedDeltaTime;
 				
-				_envUdateDeltaTime		+= realTime - _pauseTime;
+				_envUpdateDeltaTime		+= realTime - _pauseTime;
 				_pause 					= false;
 				
 				_resumed.Execute(this);
@@ -442,7 +442,7 @@ namespace Fentanor.AI.Core.Msa
 				
 				if(_numFrame++ == _skippedFrames)
 				{
-					_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / (float)_updateFrequency;
+					_nextFixedUpdateTime	= Time.realtimeSinceStartup + 1f / _updateFrequency;
 					_lastFrameTime			= Time.realtimeSinceStartup - 0.02f;
 					_lastEnvUpdateTime		= Time.realtimeSinceStartup- 0.02f;
 					_fixedLastFrameTime		= Time.realtimeSinceStartup - 0.02f;
@@ -453,18 +453,17 @@ namespace Fentanor.AI.Core.Msa
 			{
 				// The fixed delta is measured only when a step is due, so it covers the time since
 				// the previous step.
-				bool condition				= time >= _nextFixedUpdateTime;
-			if(condition)
+			if(time >= _nextFixedUpdateTime)
 			{
 				_fixedDeltaTime				= (time - _fixedLastFrameTime) * _timeScale;
 				_fixedLastFrameTime			= time;
 				// Unscaled real time since the last step; timers receive this value, so timeScale
 				// does not speed them up.
-				_envUdateDeltaTime 			= time - _lastEnvUpdateTime;
+				_envUpdateDeltaTime 			= time - _lastEnvUpdateTime;
 				_lastEnvUpdateTime 			= time;
 				// The next step is scheduled from the current time, not from the previous due
 				// time, so late frames push later steps back instead of catching up.
-				_nextFixedUpdateTime		= time + 1f / (float)_updateFrequency;
+				_nextFixedUpdateTime		= time + 1f / _updateFrequency;
 				
 
 				// Subscribers always see started, updated, ended in this order, all before timers
@@ -488,7 +487,7 @@ namespace Fentanor.AI.Core.Msa
 				}
 
 				if(_timers.Count > 0)
-					foreach(Timer t in _timers)t.Update(_envUdateDeltaTime);
+					foreach(Timer t in _timers)t.Update(_envUpdateDeltaTime);
 				
 				_proxy.Update();
 			}

@@ -127,10 +127,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     // targetId * 100 + type, so a second UPDATE for agent 7 (key 700 + UPDATE) in
                     // the same pass is skipped. The key stays distinct only while the type value
                     // is below 100; the int cast can wrap for very large ids.
-                    int m = (int)msg.targetId * 100 + (int)msg.type;
-                    if (lastMessages.Contains(m))
+                    int key = (int)msg.targetId * 100 + (int)msg.type;
+                    if (lastMessages.Contains(key))
                         continue;
-                    lastMessages.Add(m);
+                    lastMessages.Add(key);
 
 
                     switch (msg.type)
@@ -157,10 +157,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     // The same set of keys is shared with the first pass, so a low-priority
                     // message is also dropped if a message with the same key was already handled
                     // in this batch.
-                    int m = (int)msg.targetId * 100 + (int)msg.type;
-                    if (lastMessages.Contains(m))
+                    int key = (int)msg.targetId * 100 + (int)msg.type;
+                    if (lastMessages.Contains(key))
                         continue;
-                    lastMessages.Add(m);
+                    lastMessages.Add(key);
 
                     switch (msg.type)
                     {
@@ -331,10 +331,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
             if (body != null && _agentIdToNumSyncVisual.ContainsKey(id) && _agentIdToNumSyncVisual[id] > _agentIdToNumUnsyncVisual[id])
             {
                 position += orientation * body.offset;
-                if (_octTree.ElementExist((uint)(id + (uint)OFFSETS.VISIBILITY_OFFSET)))
-                    _octTree.Remove((uint)(id + (uint)OFFSETS.VISIBILITY_OFFSET));
+                if (_octTree.ElementExist(id + (uint)OFFSETS.VISIBILITY_OFFSET))
+                    _octTree.Remove(id + (uint)OFFSETS.VISIBILITY_OFFSET);
 
-                _octTree.Add((uint)(id + (uint)OFFSETS.VISIBILITY_OFFSET), new Bounds(position, Vector3.one * body.boundingBoxRadius * 2f), (uint)MASKS.VISIBILITY_MASK);
+                _octTree.Add(id + (uint)OFFSETS.VISIBILITY_OFFSET, new Bounds(position, Vector3.one * body.boundingBoxRadius * 2f), (uint)MASKS.VISIBILITY_MASK);
 
 
                 if (vision != null)
@@ -451,7 +451,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 float distance = Vector3.Distance(position, targetPosition);
 
                 //find best place to insert
-                int dist = 0;
+                int insertIndex = 0;
                 Body targetBody = null;
                 Quaternion targetOrientation = default(Quaternion);
 
@@ -480,10 +480,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                             {
                                 // Keep agentIdsToReport and distances in step and sorted by
                                 // ascending distance. Equal distances go after the existing ones.
-                                while (dist < agentIdsToReport.Count && distances[dist] < distance)
-                                    dist++;
-                                agentIdsToReport.Insert(dist, collidings[i]);
-                                distances.Insert(dist, distance);
+                                while (insertIndex < agentIdsToReport.Count && distances[insertIndex] < distance)
+                                    insertIndex++;
+                                agentIdsToReport.Insert(insertIndex, collidings[i]);
+                                distances.Insert(insertIndex, distance);
                             }
                         }
                     }
@@ -542,10 +542,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
                     if (isInFrustum)
                     {
-                        while (dist < agentIdsToReport.Count && distances[dist] < distance)
-                            dist++;
-                        agentIdsToReport.Insert(dist, collidings[i]);
-                        distances.Insert(dist, distance);
+                        while (insertIndex < agentIdsToReport.Count && distances[insertIndex] < distance)
+                            insertIndex++;
+                        agentIdsToReport.Insert(insertIndex, collidings[i]);
+                        distances.Insert(insertIndex, distance);
                     }
                 }
 
@@ -662,17 +662,17 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 float distance = Vector3.Distance(position, _octTree.GetCenter(collidings[i]));
 
                 //find best place to insert
-                int dist = 0;
+                int insertIndex = 0;
                 int max = agentIdsToReport.Count;
 
 
                 if (distance < audition.receptionRange)
                 {
-                    while (dist < max && agentIdsToReport[dist].v1 < distance)
-                        dist++;
+                    while (insertIndex < max && agentIdsToReport[insertIndex].v1 < distance)
+                        insertIndex++;
                     // The audio offset is subtracted so that answers carry plain agent ids. The
                     // list is kept sorted by ascending distance in v1.
-                    agentIdsToReport.Insert(dist, new Tuple<uint, float>(collidings[i] - (uint)OFFSETS.AUDIO_OFFSET, distance));
+                    agentIdsToReport.Insert(insertIndex, new Tuple<uint, float>(collidings[i] - (uint)OFFSETS.AUDIO_OFFSET, distance));
                 }
             }
 
@@ -870,10 +870,10 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 }
             }
 
-            Polygon neigborPolygon = null;
+            Polygon neighborPolygon = null;
 
             float closestDistance = float.MaxValue;
-            uint id_neigborPolygon = 0;
+            uint id_neighborPolygon = 0;
             int segment = -1;
 
             uint id_successor = 0;
@@ -886,20 +886,20 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
                 // The variable is negated: it is true when the point is outside. A polygon
                 // containing the point ends the search and becomes the cached polygon.
-                bool pointInside = !currentPolygon.PointInside(position);
+                bool pointOutside = !currentPolygon.PointInside(position);
 
-                int num = currentPolygon.points.Count;
+                int numPoints = currentPolygon.points.Count;
 
-                if (!pointInside)
+                if (!pointOutside)
                 {
                     ok = true;
                     // Containment clears any nearest-edge candidate found on earlier polygons, so
                     // only the "inside" outcome remains.
-                    neigborPolygon = null;
-                    id_neigborPolygon = id_successor;
+                    neighborPolygon = null;
+                    id_neighborPolygon = id_successor;
 
 
-                    _agentIdToLastPolygonId[id] = id_neigborPolygon;
+                    _agentIdToLastPolygonId[id] = id_neighborPolygon;
                     _agentIdToLastPolygon[id] = currentPolygon;
                 }
                 else
@@ -909,17 +909,17 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     _agentIdToLastPolygon[id] = null;
                     _agentIdToLastPolygonId[id] = 0;
 
-                    for (int k = 0; k < num; k++)
+                    for (int k = 0; k < numPoints; k++)
                     {
                         Vector3 p0 = currentPolygon.points[k];
-                        Vector3 p1 = currentPolygon.points[(k + 1) % num];
+                        Vector3 p1 = currentPolygon.points[(k + 1) % numPoints];
                         float dist = Utils.DistanceSegmentSegment(position, position, p0, p1);
                         if (dist < closestDistance)
                         {
-                            neigborPolygon = currentPolygon;
+                            neighborPolygon = currentPolygon;
                             segment = k;
                             closestDistance = dist;
-                            id_neigborPolygon = id_successor;
+                            id_neighborPolygon = id_successor;
                         }
                     }
                 }
@@ -927,15 +927,15 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
             lock (_threadDecorator.answersQueueLock)
             {
-                if (neigborPolygon != null)
+                if (neighborPolygon != null)
                 {
-                    if (!_agentIdToCurrentPolygon.ContainsKey(id) || _agentIdToCurrentPolygon[id] != id_neigborPolygon)
+                    if (!_agentIdToCurrentPolygon.ContainsKey(id) || _agentIdToCurrentPolygon[id] != id_neighborPolygon)
                     {
                         // The payload packs the polygon id in the high 16 bits and the nearest
                         // edge index in the low bits. For example, polygon 3 and edge 2 give 3 <<
                         // 16 + 2 = 196610. Ids of 65536 or more lose high bits.
-                        _threadDecorator.answersQueue.Enqueue(new Message(MessageType.EXIT_NAVMESH, id, (id_neigborPolygon << 16) + (uint)segment));
-                        _agentIdToCurrentPolygon[id] = id_neigborPolygon;
+                        _threadDecorator.answersQueue.Enqueue(new Message(MessageType.EXIT_NAVMESH, id, (id_neighborPolygon << 16) + (uint)segment));
+                        _agentIdToCurrentPolygon[id] = id_neighborPolygon;
                     }
                 }
                 else if (_agentIdToCurrentPolygon.ContainsKey(id))
@@ -945,7 +945,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 }
                 // This answer always follows. Its payload is the last picked polygon id shifted by
                 // 16, or 0 when none was found.
-                _threadDecorator.answersQueue.Enqueue(new Message(MessageType.COMPUTE_NAVMESH, id, id_neigborPolygon << 16));
+                _threadDecorator.answersQueue.Enqueue(new Message(MessageType.COMPUTE_NAVMESH, id, id_neighborPolygon << 16));
 
             }
 
@@ -983,8 +983,8 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
             // Mask 1 is ANDed with entries stored under uint.MaxValue in Update.
             List<uint> collidings = _activationOctTree.GetColliding(new Bounds(position, Vector3.one * activation.frustumSize), 1);
-            List<uint> positionToActivate = new List<uint>();
-            List<uint> positionToWakeUp = new List<uint>();
+            List<uint> agentIdsToActivate = new List<uint>();
+            List<uint> agentIdsToDeactivate = new List<uint>();
 
             // The copy begins as everything seen last time. Entries seen again are removed, so
             // what remains left the frustum this round.
@@ -995,7 +995,7 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                 uint curAgent = collidings[i];
                 if (!_agentIdToActiveCount.ContainsKey(curAgent))
                     continue;
-                uint curIndice = _agentIdToActiveCount[curAgent];
+                uint previousCount = _agentIdToActiveCount[curAgent];
 
                 if (!_activeAgentToLastSeen[id].Contains(curAgent))
                 {
@@ -1003,8 +1003,8 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
                     _activeAgentToLastSeen[id].Add(curAgent);
                     // On the 0 to 1 transition the first watcher is reported; later watchers only
                     // raise the count.
-                    if (curIndice == 0)
-                        positionToActivate.Add(curAgent);
+                    if (previousCount == 0)
+                        agentIdsToActivate.Add(curAgent);
                 }
                 else
                     lastSeen.Remove(curAgent);
@@ -1012,22 +1012,22 @@ namespace Fentanor.AI.Core.Msa.ThreadProxy
 
             foreach (uint agent in lastSeen)
             {
-                uint curIndice = _agentIdToActiveCount[agent];
+                uint previousCount = _agentIdToActiveCount[agent];
                 _agentIdToActiveCount[agent] -= 1;
                 _activeAgentToLastSeen[id].Remove(agent);
                 // On the 1 to 0 transition no active agent watches it anymore. The message carries
                 // the new count, 0.
-                if (curIndice == 1)
-                    positionToWakeUp.Add(agent);
+                if (previousCount == 1)
+                    agentIdsToDeactivate.Add(agent);
             }
 
 
             lock (_threadDecorator.answersQueueLock)
             {
-                foreach (uint currentAgentActivation in positionToActivate)
+                foreach (uint currentAgentActivation in agentIdsToActivate)
                     _threadDecorator.answersQueue.Enqueue(new Message(MessageType.COMPUTE_ACTIVATION, currentAgentActivation, _agentIdToActiveCount[currentAgentActivation]));
 
-                foreach (uint currentAgentActivation in positionToWakeUp)
+                foreach (uint currentAgentActivation in agentIdsToDeactivate)
                     _threadDecorator.answersQueue.Enqueue(new Message(MessageType.COMPUTE_ACTIVATION, currentAgentActivation, _agentIdToActiveCount[currentAgentActivation]));
             }
 
